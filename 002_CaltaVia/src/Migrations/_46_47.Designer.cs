@@ -1,0 +1,28 @@
+namespace CaltaVia.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class _46_47 : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(_46_47));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201805140937155_46_47"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

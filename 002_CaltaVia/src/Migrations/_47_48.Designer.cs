@@ -1,0 +1,27 @@
+namespace CaltaVia.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class _47_48 : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(_47_48));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201810240907386_47_48"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}
