@@ -43,7 +43,7 @@ namespace BelteVo
             return result.OrderByDescending(t => t.WP_DATE).FirstOrDefault();
         }
 
-        public double GetCfEsWs(DateTime beginDate, string okatoId, string cpTotalOkatoId)
+        public double GetCfEsWs(DateTime beginDate, string okatoId, string cpTotalOkatoId = null)
         {
             try
             {

@@ -58,7 +58,7 @@ namespace BelteVo
                 {
                     foreach (Document tmpDoc in Documents)
                     {
-                        var Reports = TechReports.Where(x => x.DOC_ID == tmpDoc.DOC_ID).ToList();
+                        var Reports = TechReports.Where(x => x.DocId == tmpDoc.DOC_ID).ToList();
                         if (Reports.Any())
                             tmpDoc.CalcActiveTimeWaste(Reports, oCalcPeriod.Begin, oCalcPeriod.End);
                     }
@@ -90,11 +90,10 @@ namespace BelteVo
 
                                 if (tmpObjType.GetVehiclePollutions() != null)
                                 {
-                                    // Vehicle rows are matched to an object by the OKATO's TerId.
-                                    // The other pollution kinds match by the object type's OBJ_ID.
+                                    // Vehicle rows are matched to an object by the object type's OBJ_ID.
                                     var oObject = CObjects.Find(delegate(CObject obj)
                                     {
-                                        return obj.OBJ_ID == tmpOkato.TerId;
+                                        return obj.OBJ_ID == tmpObjType.OBJ_ID;
                                     });
 
                                     var dDatePeriodBegin = oCalcPeriod.Begin;
@@ -1252,7 +1251,7 @@ namespace BelteVo
                                         // every period day counts as active. This must happen
                                         // before overlaps are resolved.
                                         foreach (Document tmpDoc in lDocs)
-                                            if (TechReports == null || !TechReports.Any(x => x.DOC_ID == tmpDoc.DOC_ID))
+                                            if (TechReports == null || !TechReports.Any(x => x.DocId == tmpDoc.DOC_ID))
                                                 // нет тех отчетов для данного документа, расчитать все дни как активные
                                                 tmpDoc.CalcActiveTimeWaste(new List<DocTechReport>(),
                                                                            oCalcPeriod.Begin,

@@ -708,7 +708,7 @@ namespace BelteVo
             }
         }
 
-        public double GetCfEsEm(DateTime beginDate, string okatoId, string cpTotalOkatoId)
+        public double GetCfEsEm(DateTime beginDate, string okatoId, string cpTotalOkatoId = null)
         {
             try
             {
