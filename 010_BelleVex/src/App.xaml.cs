@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Text;
 
-using ZalraNor;
 namespace BelleVex
 {
     /// <summary>

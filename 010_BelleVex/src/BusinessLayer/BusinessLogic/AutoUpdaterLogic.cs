@@ -112,25 +112,7 @@ namespace BelleVex.BusinessLayer.BusinessLogic
                             xmlDoc.SelectSingleNode("Info")[
                                 Assembly.GetExecutingAssembly().GetName().ProcessorArchitecture
                                 == ProcessorArchitecture.X86 ? "x86Link" : "x64Link"].InnerText;
-                        var autoUpdateWindow = new AutoUpdateWindow();
-                        autoUpdateWindow.DataContext = new AutoUpdateModel(this)
-                        {
-                            NewVersion = serverVersion,
-                            CurrentVersion = currentVersion,
-                            ChangeLog =
-                                new StreamReader(
-                                ((HttpWebResponse)CreateHttpWebRequest(CommonHelper.UpdatePath + "changes.txt").
-                                GetResponse()).
-                                GetResponseStream(), System.Text.Encoding.GetEncoding(1251)).ReadToEnd(),
-                            Window = autoUpdateWindow,
-                        };
-                        var messageNode = xmlDoc.SelectSingleNode("Info")["Message"];
-                        if (messageNode != null)
-                        {
-                            ((AutoUpdateModel)autoUpdateWindow.DataContext).Message =
-                                messageNode.InnerText;
-                        }
-                        autoUpdateWindow.ShowDialog();
+                        ShowAutoUpdateWindow(xmlDoc, serverVersion, currentVersion);
                     }
                     else
                     {
@@ -149,6 +131,33 @@ namespace BelleVex.BusinessLayer.BusinessLogic
                 End();
             }
             return false;
+        }
+
+        /// <summary>
+        /// Показывает окно автоматического обновления (отдельный метод: под Mono, где нет WPF,
+        /// остальная логика обновления компилируется и работает без него).
+        /// </summary>
+        private void ShowAutoUpdateWindow(XmlDocument xmlDoc, string serverVersion, string currentVersion)
+        {
+            var autoUpdateWindow = new AutoUpdateWindow();
+            autoUpdateWindow.DataContext = new AutoUpdateModel(this)
+            {
+                NewVersion = serverVersion,
+                CurrentVersion = currentVersion,
+                ChangeLog =
+                    new StreamReader(
+                    ((HttpWebResponse)CreateHttpWebRequest(CommonHelper.UpdatePath + "changes.txt").
+                    GetResponse()).
+                    GetResponseStream(), System.Text.Encoding.GetEncoding(1251)).ReadToEnd(),
+                Window = autoUpdateWindow,
+            };
+            var messageNode = xmlDoc.SelectSingleNode("Info")["Message"];
+            if (messageNode != null)
+            {
+                ((AutoUpdateModel)autoUpdateWindow.DataContext).Message =
+                    messageNode.InnerText;
+            }
+            autoUpdateWindow.ShowDialog();
         }
 
         /// <summary>
