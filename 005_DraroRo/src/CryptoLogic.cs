@@ -69,6 +69,11 @@ namespace DraroRo
 		//путь до сертификата ФС
 		private const string CertFC_Path = "rpn.cer";
 
+		//типы криптопровайдера, которые возвращает GetCryptoProviderType
+		public const byte CRYPTO_ERROR = 0;
+		public const byte CRYPTO_CRYPTO_PRO = 1;
+		public const byte CRYPTO_INFOTECS = 2;
+
 		#endregion
 
 		#region Импорты функций CSP

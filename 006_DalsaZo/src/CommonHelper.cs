@@ -43,7 +43,7 @@ namespace DalsaZo
 		#endregion
 
 		#region Пути (все оканчиваются разделителем: к ним дописывается имя файла)
-		public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory;
+		public static readonly string AppPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 		public static readonly string DesktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + Path.DirectorySeparatorChar;
 		public static readonly string CryptoolsPath = AppPath + "cryptools" + Path.DirectorySeparatorChar;
 		/// <summary>Папка вложений: файлы "Id.zip" организаций и документов.</summary>
