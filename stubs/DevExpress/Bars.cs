@@ -1,5 +1,4 @@
 // Plain stand-in for DevExpress (DevExpress.Xpf.Bars and DevExpress.Xpf.LayoutControl); builds only, no DevExpress behaviour.
-using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -7,10 +6,7 @@ namespace DevExpress.Xpf.Bars
 {
 	public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
-	public class ItemClickEventArgs : RoutedEventArgs
-	{
-		public BarItem Item { get; set; }
-	}
+	public class ItemClickEventArgs : RoutedEventArgs { }
 
 	public class BarItem : FrameworkContentElement
 	{

@@ -7,7 +7,6 @@ using System.Windows.Markup;
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/grid", "DevExpress.Xpf.Grid")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/grid", "DevExpress.Xpf.Grid.LookUp")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors", "DevExpress.Xpf.Editors")]
-[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors/settings", "DevExpress.Xpf.Editors.Settings")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/bars", "DevExpress.Xpf.Bars")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/layoutcontrol", "DevExpress.Xpf.LayoutControl")]
 
@@ -15,11 +14,9 @@ namespace DevExpress.Xpf.Core
 {
 	public static class DXMessageBox
 	{
-		public static MessageBoxResult Show(string messageBoxText) { return MessageBox.Show(messageBoxText); }
-		public static MessageBoxResult Show(string messageBoxText, string caption) { return MessageBox.Show(messageBoxText, caption); }
 		public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button) { return MessageBox.Show(messageBoxText, caption, button); }
 		public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) { return MessageBox.Show(messageBoxText, caption, button, icon); }
-		public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) { return MessageBox.Show(messageBoxText, caption, button, icon, defaultResult); }
+		public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) { return MessageBox.Show(owner, messageBoxText, caption, button, icon); }
 	}
 
 	public class DXTabControl : TabControl
@@ -32,7 +29,7 @@ namespace DevExpress.Xpf.Core
 	public class Theme
 	{
 		public static readonly Theme Office2007Blue = new Theme("Office2007Blue");
-		public Theme(string name) { Name = name; }
+		Theme(string name) { Name = name; }
 		public string Name { get; private set; }
 	}
 

@@ -1,4 +1,4 @@
-// Plain stand-in for DevExpress (DevExpress.Xpf.Editors and DevExpress.Xpf.Editors.Settings); builds only, no DevExpress behaviour.
+// Plain stand-in for DevExpress (DevExpress.Xpf.Editors); builds only, no DevExpress behaviour.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -31,20 +31,7 @@ namespace DevExpress.Xpf.Editors
 
 	public class DateEdit : TextEdit { }
 
-	public class LookUpEditBase : TextEdit
-	{
-		public object ItemsSource { get; set; }
-	}
+	public class ComboBoxEdit : TextEdit { }
 
-	public class ComboBoxEdit : LookUpEditBase { }
-
-	public class CheckEdit : BaseEdit
-	{
-		public bool? IsChecked { get; set; }
-	}
-}
-
-namespace DevExpress.Xpf.Editors.Settings
-{
-	public class BaseEditSettings : DependencyObject { }
+	public class CheckEdit : BaseEdit { }
 }

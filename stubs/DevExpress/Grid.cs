@@ -1,15 +1,13 @@
 // Plain stand-in for DevExpress (DevExpress.Xpf.Grid and DevExpress.Xpf.Grid.LookUp); builds only, no DevExpress behaviour.
-using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.Xpf.Grid
 {
-	public enum ExceptionMode { DisplayError, ThrowException, NoAction, Ignore }
+	public enum ExceptionMode { NoAction, Ignore }
 
 	public class GridColumn : FrameworkContentElement
 	{
@@ -19,7 +17,7 @@ namespace DevExpress.Xpf.Grid
 
 	public class GridSummaryItem : FrameworkContentElement
 	{
-		public string FieldName { get; set; }
+		public SummaryItemType SummaryType { get; set; }
 	}
 
 	public class DataControlBase : Control
@@ -32,7 +30,9 @@ namespace DevExpress.Xpf.Grid
 		readonly ObservableCollection<GridColumn> columns = new ObservableCollection<GridColumn>();
 		readonly ObservableCollection<GridSummaryItem> totalSummary = new ObservableCollection<GridSummaryItem>();
 
-		public TableView View { get; set; }
+		TableView view;
+
+		public TableView View { get { return view; } set { view = value; if (value != null) value.Grid = this; } }
 		public ObservableCollection<GridColumn> Columns { get { return columns; } }
 		public ObservableCollection<GridSummaryItem> TotalSummary { get { return totalSummary; } }
 		public string FilterString { get; set; }
@@ -44,7 +44,7 @@ namespace DevExpress.Xpf.Grid
 
 	public class TableView : Control
 	{
-		public GridControl Grid { get; set; }
+		public GridControl Grid { get; internal set; }
 		public int FocusedRowHandle { get; set; }
 		public void MoveNextRow() { }
 		public void CancelRowEdit() { }
@@ -65,43 +65,33 @@ namespace DevExpress.Xpf.Grid
 	public class GridRowValidationEventArgs : RoutedEventArgs
 	{
 		public object Row { get; set; }
-		public int RowHandle { get; set; }
 		public bool IsValid { get; set; }
-		public object ErrorContent { get; set; }
 	}
 
 	public class InvalidRowExceptionEventArgs : RoutedEventArgs
 	{
 		public object Row { get; set; }
-		public int RowHandle { get; set; }
 		public string ErrorText { get; set; }
 		public string WindowCaption { get; set; }
 		public ExceptionMode ExceptionMode { get; set; }
-		public Exception Exception { get; set; }
 	}
 
 	public class CellValueChangedEventArgs : RoutedEventArgs
 	{
-		public object Row { get; set; }
-		public int RowHandle { get; set; }
 		public GridColumn Column { get; set; }
 		public object Value { get; set; }
 		public object OldValue { get; set; }
 	}
 
-	public class InitNewRowEventArgs : RoutedEventArgs
-	{
-		public int RowHandle { get; set; }
-	}
+	public class InitNewRowEventArgs : RoutedEventArgs { }
 
 	public class CurrentItemChangedEventArgs : RoutedEventArgs
 	{
 		public object NewItem { get; set; }
-		public object OldItem { get; set; }
 	}
 }
 
 namespace DevExpress.Xpf.Grid.LookUp
 {
-	public class LookUpEdit : DevExpress.Xpf.Editors.LookUpEditBase { }
+	public class LookUpEdit : DevExpress.Xpf.Editors.TextEdit { }
 }
