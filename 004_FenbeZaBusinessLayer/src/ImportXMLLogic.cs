@@ -7,7 +7,6 @@ using System.Data.Entity.Migrations;
 using System.Data.Entity;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.Environment.DataAccessProtocol;
 
 namespace FenbeZa. BusinessLayer. BusinessLogic. BusinessWorkflow
 {

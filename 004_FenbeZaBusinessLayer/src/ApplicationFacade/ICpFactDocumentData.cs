@@ -108,6 +108,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
 		List<RptTechWasteDoc> ListRptTechWasteDoc { get; set; }
 		
         String CobjectTerrId { get; set; }
+        /// <summary>
+        /// Связь документа с объектом (разрешения на сброс действуют по ней).
+        /// </summary>
+        String DocObjId { get; set; }
 		String TechWasteNote { get; set; }
 		/// <summary>
 		/// Extension dates of the tech waste documents; each entry may be null.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
-using FenbeZa.Core;
 
 namespace FenbeZa.BusinessLayer.ApplicationFacade
 {

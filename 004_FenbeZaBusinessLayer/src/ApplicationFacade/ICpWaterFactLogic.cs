@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
-using FenbeZa.Core;
 
 namespace FenbeZa.BusinessLayer.ApplicationFacade
 {
@@ -48,5 +47,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         /// Recalculates a single line in place with no sibling lines, unlike the waste version.
         /// </summary>
         void RecalcFact(ICpWaterFact f);
+
+        /// <summary>
+        /// Строки выпуска по веществу для расчета: сохраненные факты или новый факт, если их нет.
+        /// </summary>
+        List<ICpWaterFact> GetCalcData(string cpWaterPaymentId, string orgPolId);
     }
 }

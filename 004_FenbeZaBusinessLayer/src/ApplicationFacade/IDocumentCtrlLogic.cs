@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
 using System.Linq.Expressions;
-using FenbeZa.Core;
 
 namespace FenbeZa.BusinessLayer.ApplicationFacade
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
-using CaltaVia.Helpers;
 using System.Xml.Serialization;
 using DalsaZo;
 

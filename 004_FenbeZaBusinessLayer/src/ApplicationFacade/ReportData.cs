@@ -302,6 +302,14 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
     /// Permit or supporting document attached to a report row, together with the dates and limits
     /// derived from it for the period calculation.
     /// </summary>
+    /// <summary>
+    /// Вещество, по которому в документе установлен норматив выброса.
+    /// </summary>
+    public class ReportStatEmiss
+    {
+        public string OrgPollutantId { get; set; }
+    }
+
     public class ReportDocumentData: ICpFactDocumentData
     {
         public string Id { get; set; }
@@ -392,6 +400,7 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         public decimal LIMps { get; set; }
 
         public string CobjectTerrId { set; get; }
+        public string DocObjId { get; set; }
         public List<string> EmissId { get; set; }
         public List<string> OrgPollutionId { get; set; }
 
@@ -411,6 +420,23 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         /// Creates the four helper lists so callers can add to them without a null check;
         /// ListRptTechWasteDoc is not created.
         /// </summary>
+        /// <summary>
+        /// Строка документа для расчета факта: реквизиты и сроки действия документа.
+        /// </summary>
+        public static readonly System.Linq.Expressions.Expression<Func<CaltaVia.DocEntity, ReportDocumentData>> FromDoc = d => new ReportDocumentData
+        {
+            Id = d.Id,
+            Date = d.Date,
+            Number = d.Number,
+            BeginDate = d.BeginDate,
+            EndDate = d.EndDate,
+            ExtBDate = d.ExtBDate,
+            ExtEDate = d.ExtEDate,
+            StopDate = d.StopDate,
+            OrgId = d.OrganizationId,
+            IsReCalc = d.IsReCalc
+        };
+
         public ReportDocumentData()
         {
             EmissId = new List<string>();

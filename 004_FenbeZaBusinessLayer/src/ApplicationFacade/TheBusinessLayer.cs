@@ -1,5 +1,4 @@
 using CaltaVia;
-using FenbeZa.BusinessLayer.BusinessLogic.BusinessLogic;
 using FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow;
 
 namespace FenbeZa.BusinessLayer.ApplicationFacade

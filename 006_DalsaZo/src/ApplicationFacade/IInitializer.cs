@@ -33,6 +33,10 @@ namespace DalsaZo.ApplicationFacade
 		public bool Successful { get; set; }
 		public string ErrorInfo { get; set; }
 
+		public InitializerEventArgs()
+		{
+		}
+
 		public InitializerEventArgs(string stage, double progress, bool successful, string errorInfo)
 		{
 			Stage = stage;

@@ -564,5 +564,103 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
         }
 
         #endregion Other
+
+        #region Расчет показателей ПНГ
+
+        /// <summary>
+        /// Пересчитывает показатели сжигания ПНГ (ф. 6ПВК): расчет платы загружается в ядро вместе
+        /// с показателями объектов и организаций и с суммами выбросов стационарных объектов и ПНГ,
+        /// ядро вычисляет коэффициенты, а они записываются в расчет (cp и БД) и в показатели.
+        /// </summary>
+        public void RecalcApg(ICalcPaymentData cp)
+        {
+            TheBusinessLayer.CalculateLogic.CLLoadMainCalc(cp.Id, true);
+            var calc = Common.CLMain.GetMainCalc();
+            calc.ClearApgPolluterOrgs();
+            calc.ClearTotalOkato();
+
+            using (var context = new MainContext())
+            {
+                var factors = context.CpApgFactors.Where(t => t.CalcPaymentId == cp.Id).ToList();
+                foreach (var factor in factors)
+                {
+                    var polluter = factor.CObjectId != null ? calc.GetApgPolluterObject(factor.Id) : calc.AddNewApgPolluterOrg();
+                    polluter.APG_ID = factor.Id;
+                    polluter.ORG_ID = factor.OrganizationId;
+                    polluter.OBJ_ID = factor.CObjectId;
+                    polluter.APG_OUTPUT = Convert.ToDouble(factor.Output ?? 0);
+                    polluter.APG_BURNING = Convert.ToDouble(factor.Burning ?? 0);
+                    polluter.APG_SCOPE_SUPP = Convert.ToDouble(factor.ScopeSupp ?? 0);
+                    polluter.APG_PLAN_STOP = factor.PlanStop ?? 0;
+                    polluter.APG_INITIAL_DEV = factor.InitialDev;
+                    polluter.APG_REG_SYS = factor.RegSys;
+                    polluter.APG_VC_NONHC = Convert.ToDouble(factor.VcNonHc ?? 0);
+                    polluter.APG_DEPL_LEV = Convert.ToDouble(factor.DeplLev ?? 0);
+                    polluter.APG_SUM_EXPENSES = Convert.ToDouble(factor.SumExpenses ?? 0);
+                    polluter.APG_YEAR_OUTPUT = Convert.ToDouble(factor.YearOutput ?? 0);
+                }
+
+                // Суммы выбросов по объектам всех ОКАТО расчета.
+                foreach (var totalOkato in context.CpTotalOkatos.Where(t => t.CalcPaymentId == cp.Id).ToList())
+                {
+                    var tok = calc.AddNewTotalOkato();
+                    tok.TOK_ID = totalOkato.Id;
+                    foreach (var emiss in context.CpStatObjEmisses.Where(t => t.CpTotalOkatoId == totalOkato.Id && t.CObjectId != null).ToList())
+                    {
+                        var facts = context.CpStatObjEmissFacts.Where(t => t.CpStatObjEmissId == emiss.Id).ToList();
+                        if (emiss.ApgEmiss == 0)
+                        {
+                            var stat = tok.AddNewObjTypeStat();
+                            stat.OBT_ID = emiss.Id;
+                            stat.OBJ_ID = emiss.CObjectId;
+                            foreach (var fact in facts)
+                            {
+                                var pollution = stat.AddNewStatPollution();
+                                pollution.SEF_ID = fact.Id;
+                                pollution.S_EMISS = Convert.ToDouble(fact.SEmiss);
+                            }
+                        }
+                        else
+                        {
+                            var apg = tok.AddNewObjTypeApg();
+                            apg.OBT_ID = emiss.Id;
+                            apg.OBJ_ID = emiss.CObjectId;
+                            foreach (var fact in facts)
+                            {
+                                var pollution = apg.AddNewApgPollution();
+                                pollution.AGF_ID = fact.Id;
+                                pollution.SUMLIMG = Convert.ToDouble(fact.SumLimG ?? 0);
+                                pollution.SUMAPG = Convert.ToDouble(fact.SEmiss);
+                            }
+                        }
+                    }
+                }
+
+                calc.DoApgCalc();
+
+                cp.IntegrApgFactor = Convert.ToDecimal(calc.CF_Z);
+                cp.FactApgFactor = Convert.ToDecimal(calc.FACT_APG_FACTOR);
+                cp.CcApgFactor = Convert.ToDecimal(calc.CF_I);
+                var entity = context.CalcPayments.Find(cp.Id);
+                entity.IntegrApgFactor = cp.IntegrApgFactor;
+                entity.FactApgFactor = cp.FactApgFactor;
+                entity.CcApgFactor = cp.CcApgFactor;
+
+                foreach (var factor in factors)
+                {
+                    var polluter = factor.CObjectId != null ? calc.GetApgPolluterObject(factor.Id) : calc.GetApgPolluterOrg(factor.Id);
+                    factor.STotal = Convert.ToDecimal(polluter.APG_STOTAL);
+                    factor.Stk = Convert.ToDecimal(polluter.APG_STK);
+                    factor.STotalI = Convert.ToDecimal(polluter.APG_STOTAL_I);
+                    factor.StkI = Convert.ToDecimal(polluter.APG_STK_I);
+                    factor.BurningZle = Convert.ToDecimal(polluter.APG_BURNING_ZLE);
+                    factor.BurningZm = Convert.ToDecimal(polluter.APG_BURNING_ZM);
+                    factor.STotalWoRegSys = Convert.ToDecimal(polluter.APG_STOTAL_WOREG_SYS);
+                }
+                context.SaveChanges();
+            }
+        }
+
+        #endregion
     }
 }

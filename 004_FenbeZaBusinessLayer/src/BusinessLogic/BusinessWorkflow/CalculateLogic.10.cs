@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using BelteVo;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow.InnerClass;
-using DataAccessLayer.Exceptions;
 using CaltaVia;
-using DataAccessLayer.Common;
-using DataAccessLayer.Common.Exceptions;
 
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
@@ -21,7 +17,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 		/// </summary>
 		public void CLLoadCObject(string cObjectId)
 		{
-			IMainCalc mainCalc = CLMain.GetMainCalc();
+			IMainCalc mainCalc = Common.CLMain.GetMainCalc();
 			using (MainContext mct = new MainContext())
 			{
 				CObjectEntity cObject = mct.CObjects.Find(cObjectId);

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
+using static FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
 using CaltaVia;
-using DalsaZo.Helpers;
-using Pbp.Common.Enums;
 using BelteVo;
-using FenbeZa.BusinessLayer.ApplicationFacade.Criterias;
-using FrameworkCore.Criteria;
-using FenbeZa.Helpers;
-using Pbp.Common.Helpers;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {

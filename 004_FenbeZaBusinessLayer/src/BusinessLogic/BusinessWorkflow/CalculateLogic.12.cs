@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
-using FenbeZa.DataLayer.DbLimits;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow {
     public partial class CalculateLogic {

@@ -4,7 +4,6 @@ using System.Linq;
 using CaltaVia;
 using DalsaZo;
 using FenbeZa.BusinessLayer.BusinessLogic;
-using FenbeZa.BusinessLayer.ApplicationFacade.Exception;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using BelteVo;
 
@@ -89,9 +88,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 List<CpTotalOkatoEntity> listOkatoInCp =
                     context.CpTotalOkatos.Where(o => o.CalcPaymentId == calcPaymentId).ToList();
                 var cp = context.CalcPayments.Find(calcPaymentId);
-                var listOrgPollutant = context.OrgPollutants.Where(t => t.Kind == TerrPollutantKind.WasteU && t.OrganizationId == cp.OrganizationId).ToList();
+                var listOrgPollutant = context.OrgPollutants.Where(t => t.Kind == 3 && t.OrganizationId == cp.OrganizationId).ToList();
                 //objects without code
-                foreach (var cObjEnt in context.CObjects.Where(t => t.OrganizationId == cp.OrganizationId && t.Type == CObject.CObjectTypes.RegObject && t.Code == null && t.NotRegObj != true))
+                foreach (var cObjEnt in context.CObjects.Where(t => t.OrganizationId == cp.OrganizationId && t.Type == 1 && t.Code == null && t.NotRegObj != true))
                 {
                     // Lists registrable sites with no code unless they are marked as not
                     // registered.

@@ -3,13 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Data.Entity;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.BusinessLogic.ApplicationFacade;
 using FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow;
-using FenbeZa.BusinessLayer.BusinessLogic.PlausibilityChecking;
 using CaltaVia;
-using FenbeZa.BusinessLayer.BusinessLogic.BusinessObjects;
 using BelteVo;
-using System.Data.Objects.DataClasses;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
@@ -128,8 +124,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             {
                 var listDocs = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByEmissFactByOrgPollutionId<ReportDocumentData>(
                 factData.CpStatObjEmissId, factData.OrgPolId,
-                (query) => query.Where(doc => doc.DocQuat != null && doc.DocQuat.YearQuat == factData.RptYear && doc.DocQuat.Quat == factData.Quat).
-                OrderBy(doc => doc.DocQuat.Quat).ThenByDescending(doc => doc.Date)));
+                (query) => query.OrderByDescending(doc => doc.Date).Select(ReportDocumentData.FromDoc)));
 
                 if (listDocs.Count != 0)
                 {
@@ -145,7 +140,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                 if (factData.Id != null)
                 {
-                    listDocs.ForEach(d => TheBusinessLayer.CpStatObjEmissFactLogic.CreateOrUpdateDoc(factData.Id, d.Id, d.PDdf));
+                    listDocs.ForEach(d => TheBusinessLayer.CpStatObjEmissFactLogic.CreateOrUpdateDoc(factData.Id, d.Id, d.PDdf, d.VSdf));
                 }
             }
         }
@@ -213,7 +208,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
         /// </param>
         public void GetWasteFact(ICpWastePaymentData wp, List<ICpWasteFact> oldFacts)
         {
-            if (wp.WspTko == (int) EnumWspTko.NONE_TKO)
+            if (wp.WspTko == 0)
             {
                 using (var mainContext = new MainContext())
                 {
@@ -252,7 +247,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             {
                                 //если расчет по СНОВ и у вида отхода нет лимита или 
                                 //если расчет по объекту и у вида отхода есть лимит и для того же объекта или ВМЕ, то данные из предыдущих расчетов не используем
-                                if (wp.FRof == (int) EnumFROF.SNOW ? lwp.WasteLimitYears.Count <= 0 && lwp.WasteTrLimitYears.Count <= 0 :
+                                if (wp.FRof == 0 ? lwp.WasteLimitYears.Count <= 0 && lwp.WasteTrLimitYears.Count <= 0 :
                                     lwp.WasteLimitYears.Count > 0 || lwp.WasteTrLimitYears.Count > 0)
                                 {
                                     unloadFacts.Add(lwp.OrgPollutantId);
@@ -308,11 +303,11 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             
             if (oldFacts.Any())
             {
-                TheBusinessLayer.CpWasteFactLogic.RecalcFacts(oldFacts);
+                TheBusinessLayer.CpWasteFactLogic.RecalcFacts(oldFacts, null);
                 foreach (var f in oldFacts)
                 {
                     TheBusinessLayer.CpWasteFactLogic.CreateOrUpdate(f);
-                    if (wp.WspTko == (int)EnumWspTko.NONE_TKO)
+                    if (wp.WspTko == 0)
                     {
                         f.ListDocumentWasteFact.ForEach(doc => TheBusinessLayer.CpWasteFactLogic.CreateOrUpdateDoc(f.Id, doc.Id, doc.PDdf));
                         TheBusinessLayer.CpWasteFactLogic.DeleteInvalidDocs(f.Id, f.ListDocumentWasteFact.Select(t => t.Id).ToList());
@@ -345,7 +340,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     else
                     {
                         listDocs = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.
-                            GetDocumentsByCpWasteFact<ReportDocumentData>(f.Id, query => query));
+                            GetDocumentsByCpWasteFact<ReportDocumentData>(f.Id, query => query.Select(ReportDocumentData.FromDoc)));
                         listDocs.ForEach(d =>
                             {
                                 d.Note = string.Format("Лимит № {0}, от {1}", d.Number, d.Date.ToShortDateString());

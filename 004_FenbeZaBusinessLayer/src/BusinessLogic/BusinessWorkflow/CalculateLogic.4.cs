@@ -49,7 +49,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                          }
                          else
                          {
-                             listDoc = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByCpWasteFact<ReportDocumentData>(fact.Id));
+                             listDoc = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByCpWasteFact<ReportDocumentData>(fact.Id, q => q.Select(ReportDocumentData.FromDoc)));
                              if (fact.CalcMode == 1)
                              {
                                  // In manual mode (CalcMode 1) the saved RazmLimit of each link
@@ -109,6 +109,17 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 // object. This is what lets callers filter permits by pollutant.
                 listDoc.ForEach(doc => doc.OrgPollutionId.AddRange(mainContext.WaterLimits.Where(emissPol => emissPol.DocObj != null && emissPol.DocObj.Doc.Id == doc.Id && emissPol.DocObj.CObject.Id == cobjectId).Select(emissPol => emissPol.OrgPollutant.Id).Distinct().ToList()));
                 return listDoc;
+            }
+        }
+
+        /// <summary>
+        /// Список веществ разрешения, для которых по его связи с объектом (DocObjId) заданы лимиты сброса.
+        /// </summary>
+        private void GetDocumentLimitsByOrgPol(ICpFactDocumentData doc)
+        {
+            using (var mainContext = new CaltaVia.MainContext())
+            {
+                doc.OrgPollutionId = mainContext.WaterLimits.Where(l => l.DocObjId == doc.DocObjId).Select(l => l.OrgPollutantId).Distinct().ToList();
             }
         }
 
@@ -196,12 +207,12 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             continue;
                         }
 
-                        // Vs takes the first non-zero Min limit found for this pollutant among the
-                        // matching permits. If none is set, it falls back to 0.
+                        // VSS takes the first non-zero annual VSS limit found for this pollutant
+                        // among the matching permits. If none is set, it falls back to 0.
                         var vs = (from limit in mainContext.WaterLimits
                                   where listFactDoc.Select(d => d.DocObjId).Contains(limit.DocObjId) &&
-                                        limit.OrgPollutantId == orgPolId && limit.Min.HasValue && limit.Min != 0
-                                  select limit.Min).Cast<decimal?>().FirstOrDefault() ?? 0;
+                                        limit.OrgPollutantId == orgPolId && limit.PermVSSY.HasValue && limit.PermVSSY != 0
+                                  select limit.PermVSSY).Cast<decimal?>().FirstOrDefault() ?? 0;
 
                         foreach (var fact in TheBusinessLayer.CpWaterFactLogic.GetCalcData(cpWaterPaymentId, orgPolId))
                         {
@@ -211,19 +222,21 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             fact.ListDocumentWaterFact = new List<ICpFactDocumentData>();
                             foreach (var d in listFactDoc)
                             {
-                                // RazmLimit starts as null on a new entity, so it is set to 0
+                                // PDSG starts as null on a new entity, so it is set to 0
                                 // first; otherwise the += would stay null. For example, permits
-                                // with PDdf 5 and 7 give RazmLimit 12.
-                                if (docFact.RazmLimit == null)
+                                // with PDdf 5 and 7 give PDSG 12.
+                                if (docFact.PDSG == null)
                                 {
-                                    docFact.RazmLimit = new decimal();
+                                    docFact.PDSG = new decimal();
                                 }
-                                docFact.RazmLimit += d.PDdf;
+                                docFact.PDSG += d.PDdf;
                                 fact.ListDocumentWaterFact.Add(d);
                             }
-                            fact.Vs = vs;
-                            fact.DocCalc = docFact;
+                            fact.VSS = vs;
+                            fact.PDSG = docFact.PDSG;
                             TheBusinessLayer.CpWaterFactLogic.RecalcFact(fact);
+                            TheBusinessLayer.CpWaterFactLogic.CreateOrUpdate(fact);
+                            fact.ListDocumentWaterFact.ForEach(d => TheBusinessLayer.CpWaterFactLogic.CreateOrUpdateDoc(fact.Id, d.Id, d.PDdf, d.VSdf));
                         }
                     }
 
@@ -330,7 +343,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     else
                     {
                         //Получаем список разрешений привязанных к предприятию
-                        tmpListDocforFact = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByCpWaterFact<ReportDocumentData>(fact.Id, cobjectId));
+                        tmpListDocforFact = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByCpWaterFact<ReportDocumentData>(fact.Id, cobjectId, q => q));
                         tmpListDocforFact.ForEach(doc =>
                         {
                             // The note is rebuilt from the permit number and date in the short

@@ -5,7 +5,6 @@ using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 using System.Data;
 using BelteVo;
-using FenbeZa.Common;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
@@ -74,11 +73,11 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     {
                         // ставки от ресурсов
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(cobjectOkato.Id);
-                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, cobjectOkato.Id));
-                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, cobjectOkato.Id));
+                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, cobjectOkato.Id, null));
+                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, cobjectOkato.Id, null));
 
                         string cpTotalOkatoId = CreateCpTotalOkato(calcPaymentId, cobjectOkato, bccPlata, CfEsEm, CfEsWs, dataContext);
-                        CLLoadTotalOkato(cpTotalOkatoId);
+                        CLLoadTotalOkato(cpTotalOkatoId, true);
 
                         foreach (CObjectEntity obj in listCobject.Where(o => o.Okato == cobjectOkato))
                         {
@@ -103,7 +102,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                                 if (listDocument.Any())
                                 {
                                     cpEmiss = CreateCpStatObjEmiss(cpTotalOkatoId, obj, CfPa, CfUa, dataContext);
-                                    TheBusinessLayer.CpStatObjEmissLogic.CLLoadCalc(cpEmiss);
+                                    TheBusinessLayer.CpStatObjEmissLogic.CLLoadCalc(cpEmiss, false);
                                     GetStatFact(obj.Id, cpTotalOkatoId, cpEmiss, null, null, null);
                                 }
                                 else
@@ -136,7 +135,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                                 // for this object.
                                 if (listDocument.Any() & emissCreate)
                                 {
-                                    TheBusinessLayer.CpWaterPaymentLogic.CLLoadCalc(cpEmiss);
+                                    TheBusinessLayer.CpWaterPaymentLogic.CLLoadCalc(cpEmiss, false);
                                     GetWaterFact(obj.Id, cpTotalOkatoId, cpEmiss, null, null);
                                 }
                             }
@@ -155,11 +154,11 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     if (dataContext.Docs.Where(d => d.OrganizationId == org.Id).Any() && listCfEsRootOkato.Contains(rootCpEsOkato))
                     {
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(entityOkato.Id);
-                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, entityOkato.Id));
-                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, entityOkato.Id));
+                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, entityOkato.Id, null));
+                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, entityOkato.Id, null));
 
                         string cpTotalOkatoId = CreateCpTotalOkato(calcPaymentId, entityOkato, bccPlata, CfEsEm, CfEsWs, dataContext);
-                        CLLoadTotalOkato(cpTotalOkatoId);
+                        CLLoadTotalOkato(cpTotalOkatoId, true);
 
                         List<ICpFactDocumentData> listDoc = GetDocuments20074ByOrganization(org.Id, calcPeriod.Begin, calcPeriod.End);
                         decimal CfPa = Convert.ToDecimal(MainCalcData.GetCfPa(calcPeriod.Begin, null));
@@ -168,7 +167,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             decimal CfUa = Convert.ToDecimal(MainCalcData.GetCfUa(calcPeriod.Begin, null, entityOkato.Code));
                             cpEmiss = CreateCpStatObjEmiss(cpTotalOkatoId, null, CfPa, CfUa, dataContext);
                             TheBusinessLayer.CpStatObjEmissLogic.CLLoadCalc(cpEmiss, true);
-                            GetStatFact(null, cpTotalOkatoId, cpEmiss, organizationId, listDoc);
+                            GetStatFact(null, cpTotalOkatoId, cpEmiss, organizationId, listDoc, null);
                         }
                         GC.Collect();
                     }

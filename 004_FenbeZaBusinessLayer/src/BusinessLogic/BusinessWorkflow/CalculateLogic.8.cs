@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using FenbeZa.BusinessLayer.BusinessEntities;
 using CaltaVia;
-using CaltaVia.Helpers;
-using BelteVo.Emiss;
 using DalsaZo;
-using EntityState=System.Data.EntityState;
+using EntityState=System.Data.Entity.EntityState;
 using BelteVo;
-using PelveRelLibHelper;
 using System.Data;
-using System.Data.Objects;
 using BelteVo;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
@@ -44,8 +41,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         // The territory is loaded before GetCfEsEm and GetCfEsWs are called for
                         // it.
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(okato.OkatoId);
-                        okato.CfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(clbegin, okato.OkatoId));
-                        okato.CfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(clbegin, okato.OkatoId));
+                        okato.CfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(clbegin, okato.OkatoId, null));
+                        okato.CfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(clbegin, okato.OkatoId, null));
                     }
                     //запоминаем значения для поиска
                     if (isClosing)
@@ -65,7 +62,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         {
                             // A stationary source without an object gets the organization's full
                             // address instead.
-                            statObj.LocAddr = statObj.CObject == null ? TheBusinessLayer.OrganizationLogic.GetFullAddress(payment.OrganizationId) : statObj.CObject.Location;
+                            statObj.LocAddr = statObj.CObject == null ? TheBusinessLayer.OrganizationLogic.GetFullAddress(payment.OrganizationId, true) : statObj.CObject.Location;
                             TheBusinessLayer.CObjectLogic.GetInfo(statObj.CObjectId, statObj);
                         }
 
@@ -86,7 +83,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             // The waste object row is looked up only when the object's type is a
                             // waste object; otherwise wso stays null and the flags below become
                             // false.
-                            var wso = waste.CObjectId != null && waste.CObject.Type == (int)WasteObjectType.WasteObject ? context.WasteObjects.Find(waste.CObjectId): null;
+                            var wso = waste.CObjectId != null && waste.CObject.Type == CObjectEntity.CObjectType.Waste ? context.WasteObjects.Find(waste.CObjectId): null;
                             waste.RegnumWso = wso != null ? wso.RegNumWSO : null;
                             
                             // For an unknown management object type, IndSpec, IndZone and LocAddr
@@ -105,7 +102,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             //Предприятие без ТЗР производит отходы не на своей территории
                             if (waste.CObjectTerrId == null)
                             {
-                                waste.ObjTerrLocAddr = TheBusinessLayer.OrganizationLogic.GetFullAddress(waste.CpTotalOkato.CalcPayment.OrganizationId);
+                                waste.ObjTerrLocAddr = TheBusinessLayer.OrganizationLogic.GetFullAddress(waste.CpTotalOkato.CalcPayment.OrganizationId, true);
                                 waste.ObjTerrName = null;
                                 waste.ObjCategory = null;
                                 waste.ObjCode = null;

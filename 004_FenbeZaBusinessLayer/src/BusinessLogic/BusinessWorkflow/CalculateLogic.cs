@@ -30,7 +30,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 		{
 			using (var mainContext = new MainContext())
 			{
-				List<ICpFactDocumentData> retValue = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocuments20074ByCobject<ReportDocumentData>(cobjId, beginRptDate, endRptDate, a => a.Select(doc => new ReportDocumentData())).ToList());
+				List<ICpFactDocumentData> retValue = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocuments20074ByCobject<ReportDocumentData>(cobjId, beginRptDate, endRptDate, a => a.Select(ReportDocumentData.FromDoc)).ToList());
 				retValue.ForEach(delegate(ICpFactDocumentData doc)
 				{
 					// Only emissions tied to both this document and this site count; duplicate
@@ -46,7 +46,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 		{
 			using (var mainContext = new MainContext())
 			{
-				List<ICpFactDocumentData> retValue = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocuments20074ByOrganization<ReportDocumentData>(orgId, beginRptDate, endRptDate, a => a.Select(doc => new ReportDocumentData())).ToList());
+				List<ICpFactDocumentData> retValue = new List<ICpFactDocumentData>(TheBusinessLayer.DocumentCtrlLogic.GetDocuments20074ByOrganization<ReportDocumentData>(orgId, beginRptDate, endRptDate, a => a.Select(ReportDocumentData.FromDoc)).ToList());
 				retValue.ForEach(delegate(ICpFactDocumentData doc)
 				{
 					doc.OrgPollutionId.AddRange(mainContext.EmissPollutants.Where(emissPol => emissPol.Doc != null && emissPol.Doc.Id == doc.Id).Select(emissPol => emissPol.OrgPollutant.Id).Distinct().ToList());

@@ -550,7 +550,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
             #region Запустить расчет
             // Starts the calculation for this one stationary pollution, identified by its SEF_ID.
-            Common.CLMain.DoCalculation(0, 4, EntityType.StatPollution, statPollution.SEF_ID);
+            Common.CLMain.DoCalculation(0, 4, EntityType.EPollution, statPollution.SEF_ID);
             #endregion
 
             #region Получить данные расчетов выбросов загрязняющего вещества стационарным объектом
@@ -676,7 +676,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             #region Запустить расчет для загрязняющего вещества
             // The APG pollutant is calculated through the same entity type as stationary
             // pollution, using its AGF_ID.
-            Common.CLMain.DoCalculation(0, 4, EntityType.StatPollution, apgPollution.AGF_ID);
+            Common.CLMain.DoCalculation(0, 4, EntityType.EPollution, apgPollution.AGF_ID);
             #endregion
 
             #region Получить данные расчетов выбросов загрязняющего вещества стационарным объектом

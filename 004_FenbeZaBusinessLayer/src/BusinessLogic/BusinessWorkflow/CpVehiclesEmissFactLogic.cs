@@ -176,7 +176,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             ppollution.RASX = Convert.ToDouble(f.Rasx);
             ppollution.CF_PA = Convert.ToDouble(f.CfPa);
             ppollution.CF_UA = Convert.ToDouble(f.CfUa);
-            Common.CLMain.DoCalculation(0, 4, EntityType.CpVehiclesEmissFact, f.Id);
+            Common.CLMain.DoCalculation(0, 4, EntityType.EPollution, f.Id);
 
             // Reads the first territory, first vehicle type and first pollution, relying on the
             // calculation holding only this line.

@@ -186,7 +186,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 CpVehiclesEmissEntity cpe = ctx.CpVehiclesEmisses.Find(cpVehiclesEmissId);
                 // The calculation runs for the parent territory, but only this entry's lines are
                 // updated from its results.
-                Common.CLMain.DoCalculation(0, 4, EntityType.CpVehiclesEmiss, cpe.CpTotalOkato.Id);
+                Common.CLMain.DoCalculation(0, 4, EntityType.EOkato, cpe.CpTotalOkato.Id);
                 foreach (var item in cpe.CpVehiclesEmissFacts)
                 {
                     // Results are matched to stored lines by id, which CLLoadFacts sets as VEF_ID.

@@ -590,7 +590,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 }
 
                 //ВЫЧИСЛЕНИЕ
-                Common.CLMain.DoCalculation(0, 4, EntityType.ObjType, objTypeWaste.OBT_ID);
+                Common.CLMain.DoCalculation(0, 4, EntityType.EObject, objTypeWaste.OBT_ID);
                 // When factId is given, only that fact receives results, although all facts were
                 // passed to the calculation.
                 IEnumerable<ICpWasteFact> lc = (factId != null) ? fList.Where(t => t.Id == factId) : fList;

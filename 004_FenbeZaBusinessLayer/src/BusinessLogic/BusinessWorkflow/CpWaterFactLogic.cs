@@ -279,6 +279,32 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 			}
 		}
 
+		/// Строки выпуска по веществу для расчета: сохраненные факты или новый факт, если их нет
+		public List<ICpWaterFact> GetCalcData(string cpWaterPaymentId, string orgPolId)
+		{
+			using (var context = new MainContext())
+			{
+				context.Configuration.AutoDetectChangesEnabled = false;
+				CpWaterPaymentEntity payment = context.CpWaterPayments.Find(cpWaterPaymentId);
+				List<ICpWaterFact> facts = context.CpWaterFacts.Where(t => t.CpWaterPaymentId == cpWaterPaymentId && t.OrgPollutantId == orgPolId).ToList()
+					.Select(t => (ICpWaterFact)new ReportCpWaterFactData { Id = t.Id, LineNum = t.LineNum, SBG = t.SBG, PDSG = t.PDSG, LimG = t.LimG, Eu = t.Eu ?? 0, CalcMode = t.CalcMode }).ToList();
+				if (!facts.Any())
+				{
+					facts.Add(new ReportCpWaterFactData());
+				}
+				foreach (ICpWaterFact f in facts)
+				{
+					f.CpWaterPaymentId = cpWaterPaymentId;
+					f.OrgPolId = orgPolId;
+					f.CpTotalOkatoId = payment.CpTotalOkatoId;
+					f.CalcPaymentId = payment.CpTotalOkato.CalcPaymentId;
+					f.CObjectId = payment.CObjectId;
+					f.RptPeriod = payment.CpTotalOkato.CalcPayment.RptPeriod;
+				}
+				return facts;
+			}
+		}
+
 		//Пересчитать сезонный факт
 		public void RecalcFact(ICpWaterFact f)
 		{
@@ -380,7 +406,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 				}
 			}
 			
-			Common.CLMain.DoCalculation((byte)CalcCoreConsts.CalcAcion.FillData, (byte)CalcCoreConsts.CalcAtt.Set79, (EntityType)CalcCoreConsts.ObjectType.Pollution, mainCalcPollution.WEF_ID);
+			Common.CLMain.DoCalculation(0, 4, EntityType.EPollution, mainCalcPollution.WEF_ID);
 			
 			// Подменим объект на посчитанный
 			IWaterPollution mainCalcPolAfter = calc.GetCalculatedData().GetWaterPollutionById(mainCalcPollution.WEF_ID);

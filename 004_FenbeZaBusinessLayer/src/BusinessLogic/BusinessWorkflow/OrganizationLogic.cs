@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
 using System;
-using FenbeZa.BusinessLayer.ApplicationFacade.ExecutionResults;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity;
 using System.Data.Entity.Validation;

@@ -7,7 +7,6 @@ using System.Data.Entity.Validation;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
 using System;
-using FenbeZa.Environment.DataAccessProtocol;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {

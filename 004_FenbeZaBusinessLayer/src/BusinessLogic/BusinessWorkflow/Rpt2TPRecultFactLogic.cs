@@ -9,7 +9,7 @@ using CaltaVia;
 
 using FenbeZa;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
+using static FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {

@@ -9,7 +9,7 @@ using CaltaVia;
 
 using FenbeZa;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
+using static FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
@@ -136,7 +136,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             // The shared report columns are filled through the base-type view first, and then the
             // reclamation-specific columns are set.
             BaseRptEntity baseRptEntity = entity;
-            RptBaseLogic.FillBaseFields(rpt, ref baseRptEntity);
+            TheBusinessLayer.RptBaseLogic.FillBaseFields(rpt, ref baseRptEntity);
 
             entity.StoredBegin = rpt.StoredBegin;
             entity.RemovedS = rpt.RemovedS;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
-    using BusinessLayer.ApplicationFacade.TheBusinessLayer;
+    using static BusinessLayer.ApplicationFacade.TheBusinessLayer;
     using CaltaVia;
     using BusinessLayer.ApplicationFacade;
 
@@ -92,7 +92,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 // FillBaseFields takes the base type by ref, so a base-typed variable is needed;
                 // it still points to the same entity that is added next.
                 BaseRptEntity brpt = rpt;
-                RptBaseLogic.FillBaseFields(data, ref brpt);
+                TheBusinessLayer.RptBaseLogic.FillBaseFields(data, ref brpt);
                 ctx.RptGoods.Add(rpt);
                 ctx.SaveChanges();
                 data.Id = rpt.Id;
@@ -110,7 +110,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 // Handled through the base type, so only base report fields change; an unknown Id
                 // leaves null and FillBaseFields gets it.
                 BaseRptEntity brpt = ctx.RptGoods.Find(data.Id);
-                RptBaseLogic.FillBaseFields(data, ref brpt);
+                TheBusinessLayer.RptBaseLogic.FillBaseFields(data, ref brpt);
                 ctx.SaveChanges();
             }
         }

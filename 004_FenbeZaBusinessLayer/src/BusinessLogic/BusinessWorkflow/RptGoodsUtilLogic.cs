@@ -5,6 +5,7 @@ using System.Data.Entity.Validation;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using FenbeZa.BusinessLayer.BusinessEntities;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
@@ -225,9 +226,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 }
 
                 //Обороты в упаковках
-                if (ent.ProductType == (byte)RptGoodsUtilFactProductType.ParcelBox)
+                if (ent.ProductType == (byte)RptGoodsProductType.Goods)
                 {
-                    // ParcelBox lines take goods mass, other lines take packaging mass, so the
+                    // Goods lines take goods mass, other lines take packaging mass, so the
                     // same column 7 holds different source figures depending on ProductType.
                     ent.GoodsValue = fg.Sum(t => t.GoodsValue ?? 0); //7    Масса товаров, упакованных в потребительскую тару, кг
                 }
@@ -249,7 +250,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                 ent.UtilGoods = TheBusinessLayer.RptGoodsUtilFactLogic.CalcUtilGoods(ent.GoodsValue, ent.Util.Ratio, ent.UnitMeasureId); //(7) Масса товаров, упакованных в потребительскую тару, использованной при производстве товаров с учетом НРМПТ, приведенная в соответствии с установленными нормативами утилизации отходов от использования товаров, кг
                 //Обороты в упаковках
-                var wastes = TheBusinessLayer.RptGoodsUtilFactLogic.CalcWaste(ent.ProductType == (byte)RptGoodsUtilFactProductType.ParcelBox ? ent.UtilGoods : ent.TotalPackValue, ent.GoodsUtilValue); //11    Оборотные отходы от использования товаров (части товаров), упакованных или не упакованных в потребительскую тару, нормативы утилизации которых установлены п.1 Правил, кг (12=11-7).
+                var wastes = TheBusinessLayer.RptGoodsUtilFactLogic.CalcWaste(ent.ProductType == (byte)RptGoodsProductType.Goods ? ent.UtilGoods : ent.TotalPackValue, ent.GoodsUtilValue); //11    Оборотные отходы от использования товаров (части товаров), упакованных или не упакованных в потребительскую тару, нормативы утилизации которых установлены п.1 Правил, кг (12=11-7).
                 // CalcWaste returns two values: index 0 goes to WasteUtilValue and index 1 to
                 // WasteNNUtilValue; swapping the order would swap the two columns.
                 ent.WasteUtilValue = wastes[0];
@@ -290,7 +291,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 }
 
                 //Обороты в упаковках
-                if (ent.ProductType == (byte)RptGoodsUtilFactProductType.ParcelBox)
+                if (ent.ProductType == (byte)RptGoodsProductType.Goods)
                 {
                     ent.GoodsValue = fg.Sum(t => t.GoodsValue ?? 0); //7    Масса товаров, упакованных в потребительскую тару, кг
                 }
@@ -298,7 +299,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 {
                     ent.GoodsValue = fg.Sum(t => t.PackValue ?? 0); //7    Масса товаров, упакованных в потребительскую тару, кг
                     // Unlike the 2018+ path, RePackValue is refreshed on every run here, but only
-                    // for lines that are not ParcelBox.
+                    // for lines that are not goods.
                     ent.RePackValue = fg.Sum(t => t.RePackValue ?? 0); //2.2.1.12. Масса перерабатываемого пакетов,упаковочного материала из группы материалов, кг с учетом НРМПТ
                     ent.LowerCoeff = TheBusinessLayer.RptGoodsUtilFactLogic.CalcLowerCoeff(ent.RePackRatio);
                     ent.RePackLCValue = TheBusinessLayer.RptGoodsUtilFactLogic.CalcRePackLC(ent.RePackValue, ent.Util.Ratio, ent.LowerCoeff); //8	Масса переработанных пакетов, упаковочного материала из классификационных групп материалов, шт (кг), кг (м3),с учетом НРМПТ
@@ -312,7 +313,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                 ent.UtilGoods = TheBusinessLayer.RptGoodsUtilFactLogic.CalcUtilGoods(ent.GoodsValue, ent.Util.Ratio, ent.UnitMeasureId); //(7) Масса товаров, упакованных в потребительскую тару, использованной при производстве товаров с учетом НРМПТ, приведенная в соответствии с установленными нормативами утилизации отходов от использования товаров, кг
                 //Обороты в упаковках
-                var wastes = TheBusinessLayer.RptGoodsUtilFactLogic.CalcWaste(ent.ProductType == (byte)RptGoodsUtilFactProductType.ParcelBox ? ent.UtilGoods : ent.TotalPackValue, ent.GoodsUtilValue); //11    Оборотные отходы от использования товаров (части товаров), упакованных или не упакованных в потребительскую тару, нормативы утилизации которых установлены п.1 Правил, кг (12=11-7).
+                var wastes = TheBusinessLayer.RptGoodsUtilFactLogic.CalcWaste(ent.ProductType == (byte)RptGoodsProductType.Goods ? ent.UtilGoods : ent.TotalPackValue, ent.GoodsUtilValue); //11    Оборотные отходы от использования товаров (части товаров), упакованных или не упакованных в потребительскую тару, нормативы утилизации которых установлены п.1 Правил, кг (12=11-7).
                 ent.WasteUtilValue = wastes[0];
                 ent.WasteNNUtilValue = wastes[1];
             }

@@ -1,5 +1,5 @@
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
+using static FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
 using DalsaZo;
 using CaltaVia;
 using System;
@@ -127,7 +127,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
     {
       // A ref argument must match the parameter type exactly, so the base-typed local is passed.
       BaseRptEntity _entity = entity;
-      RptBaseLogic.FillBaseFields(rpt, ref _entity);
+      TheBusinessLayer.RptBaseLogic.FillBaseFields(rpt, ref _entity);
       
       entity.FirmName = rpt.FirmName;
       entity.DocId = rpt.DocId;
@@ -318,7 +318,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 RptMspWaste = rpt,
                 OrganizationId = wp.OrganizationId,
                 FName = wp.Organization.Fname,
-                Location = OrganizationLogic.GetFullAddress(wp.OrganizationId, true),
+                Location = TheBusinessLayer.OrganizationLogic.GetFullAddress(wp.OrganizationId, true),
                 Inn = wp.Organization.Inn,
                 Okato = wp.Organization.OkatoPhis == null ? wp.Organization.OkatoJur : wp.Organization.OkatoPhis,
                 //Ищем возможное уведомление
@@ -389,7 +389,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             trfact.Apr = fgo.Where(t => t.CpWastePayment.FRof == 2).Sum(t => t.Drpred ?? 0);
             trfact.WApr = fgo.Where(t => t.CpWastePayment.FRof == 2).Sum(t => ((t.Razm ?? 0) + t.DrpredRaz) ?? 0);
 
-            trfact.Total = RptMSPTrFactLogic.CalcTotal(trfact.Apr, trfact.WApr);
+            trfact.Total = TheBusinessLayer.RptMSPTrFactLogic.CalcTotal(trfact.Apr, trfact.WApr);
             fact.RptMspTrFacts.Add(trfact);
           }
 
@@ -411,10 +411,10 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
           fact.OobuTw = null;
           fact.OostOw = wsfr + fg.Where(t => t.CpWastePayment.CpTotalOkato.CalcPayment.RptPeriod == 0 || t.CpWastePayment.CpTotalOkato.CalcPayment.RptPeriod == 4).Sum(t => t.AccumWaste ?? 0);
           fact.OostTw = null;
-          fact.Oost = RptMSPFactLogic.CalcOost(fact.OostOw, fact.OostTw);
+          fact.Oost = TheBusinessLayer.RptMSPFactLogic.CalcOost(fact.OostOw, fact.OostTw);
           // This runs after the transfer facts are added, so their totals are part of the
           // accumulated amount.
-          fact.AccumWaste = RptMSPFactLogic.CalcAccumWaste(fact.Id, fact.Waste, fact.WRec, fact.WUse, fact.Wrh, fact.Oobu, fact.BpAccumWaste, fact.RptMspTrFacts.Sum(t => t.Total ?? 0));
+          fact.AccumWaste = TheBusinessLayer.RptMSPFactLogic.CalcAccumWaste(fact.Id, fact.Waste, fact.WRec, fact.WUse, fact.Wrh, fact.Oobu, fact.BpAccumWaste, fact.RptMspTrFacts.Sum(t => t.Total ?? 0));
         }
         context.SaveChanges();
         // Tracked transfer facts are dropped after saving.

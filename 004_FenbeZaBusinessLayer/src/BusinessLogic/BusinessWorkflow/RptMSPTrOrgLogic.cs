@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using CaltaVia;
 using System.Data.Entity.Validation;
 using System.Data.Entity.Infrastructure;
-using System.Data.Objects;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {

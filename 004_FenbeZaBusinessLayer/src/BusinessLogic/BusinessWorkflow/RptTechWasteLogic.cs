@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
+using static FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer;
 using System.Linq.Expressions;
 using CaltaVia;
 using System.Data.Entity.Validation;
 using System.Data.Entity.Infrastructure;
-using System.Data.Objects;
 
 namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 {
@@ -113,7 +112,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             // The base fields are shared by all report kinds, so the entity is passed as its base
             // type to the common filler.
             BaseRptEntity baseRpt = entity;
-            RptBaseLogic.FillBaseFields(rpt, ref baseRpt);
+            TheBusinessLayer.RptBaseLogic.FillBaseFields(rpt, ref baseRpt);
         }
         #endregion
 

@@ -1,9 +1,3 @@
-using FenbeZa.EntityHelpers.InitDataReaders;
-using FenbeZa.EntityHelpers.InitDataReaders.InitDataXMLV500.AgrExclReaders;
-using FenbeZa.EntityHelpers.InitDataReaders.InitDataXMLV500.CF_WS2016Readers;
-using FenbeZa.EntityHelpers.InitDataReaders.InitDataXMLV500.DetailCalcData;
-using FenbeZa.EntityHelpers.InitDataReaders.InitDataXMLV500.Pay344Readers;
-using FenbeZa.EntityHelpers.InitDataReaders.InitDataXMLV500.RateReaders;
 
 namespace FenbeZa.DataLayer.ApplicationFacade
 {
