@@ -85,6 +85,7 @@ namespace CaltaVia
 		public DbSet<ProductionValueEntity> ProductionValues { get; set; }
 		public DbSet<RPNAgencyEntity> RPNAgencys { get; set; }
 		public DbSet<RateEnvChargeEntity> RateEnvCharges { get; set; }
+		public DbSet<RateWaterPayOut> RateWaterPayOuts { get; set; }
 		public DbSet<Rpt2TPRecultFactEntity> Rpt2TPRecultFacts { get; set; }
 		public DbSet<Rpt2TPRecultEntity> Rpt2TPRecults { get; set; }
 		public DbSet<Rpt2TPWasteFactEntity> Rpt2TPWasteFacts { get; set; }
@@ -110,6 +111,8 @@ namespace CaltaVia
 		public DbSet<UnitMeasureEntity> UnitMeasures { get; set; }
 		public DbSet<UtilEntity> Utils { get; set; }
 		public DbSet<VersionEntity> Version { get; set; }
+		public DbSet<VolumeMeasureRecord> VolumeMeasureRecords { get; set; }
+		public DbSet<VolumeTransmitRecord> VolumeTransmitRecords { get; set; }
 		public DbSet<WasteConvEntity> WasteConvs { get; set; }
 		public DbSet<WasteLimitYearEntity> WasteLimitYears { get; set; }
 		public DbSet<WasteNormyEntity> WasteNormies { get; set; }
@@ -155,6 +158,11 @@ namespace CaltaVia
 			// Две ссылки организации на другую организацию (головная и объединение) не пара друг другу.
 			modelBuilder.Entity<OrganizationEntity>().HasOptional(t => t.Parent).WithMany().HasForeignKey(t => t.ParentId);
 			modelBuilder.Entity<OrganizationEntity>().HasOptional(t => t.Union).WithMany().HasForeignKey(t => t.UnionId);
+
+			// Записи по коду ОКАТО (ключ - код ОКАТО расчета) удаляются вместе с ним, как и прочие его строки.
+			modelBuilder.Entity<VolumeMeasureRecord>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
+			modelBuilder.Entity<VolumeTransmitRecord>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
+			modelBuilder.Entity<RateWaterPayOut>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
 		}
 	}
 }

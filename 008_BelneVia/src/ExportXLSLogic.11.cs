@@ -6,7 +6,6 @@ using System.IO;
 using System.Reflection;
 using SpreadsheetGear;
 using FenbeZa.BusinessLayer;
-using BelneVia.Model.Lists;
 using BelneVia.Model.Declaration;
 using BelneVia.Model;
 

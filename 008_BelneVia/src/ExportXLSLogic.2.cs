@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
-using PelveRelModelLib;
 
 namespace BelneVia
 {
@@ -22,10 +21,10 @@ namespace BelneVia
             int pageCount = 2;
             int strCount = 1;
             // Indexed by the APG emission type to pick the detail template; type 1 loads
-            // page31.xls and type 2 loads page32.xls.
-            string[] epn = new string[] { "3", "31", "32" };
+            // page31.xls and type 2 loads page32.xls; index 3 is the water page, page5.xls.
+            string[] epn = new string[] { "3", "31", "32", "5" };
             // Sheet name prefixes, indexed by the APG emission type in the same way as epn.
-            string[] wsn = new string[] { "атм.с. ", "пнг. ", "пнг.п. " };
+            string[] wsn = new string[] { "атм.с. ", "пнг. ", "пнг.п. ", "вод. " };
             var ResAssembly = Assembly.Load("BelneVia");
 
             var s = ResAssembly.GetManifestResourceStream("BelneVia.Resources.Declaration.page1.xls");
@@ -97,13 +96,13 @@ namespace BelneVia
 
             // A missing APG factor counts as 0, which later suppresses the charged-type name.
             var cp = TheBusinessLayer.CalcPaymentLogic.GetCalcPayment(cpId, a => new { CmApgFactor = a.CmApgFactor ?? 0, IsClosed = a.CpmClose });
-            // The type name is fetched only when the APG factor is positive; First throws if no
-            // active type exists in set 28.
-            var sEntype = cp.CmApgFactor > 0 ? TheBusinessLayer.GeneralLogic.GetEntypes(a => a.Where(b => b.State == ConstModelLib.OnState), 28).First().Name : null;
+            // The type name is fetched only when the APG factor is positive; First throws if set
+            // 28 has no type with that code.
+            var sEntype = cp.CmApgFactor > 0 ? TheBusinessLayer.GeneralLogic.GetEntypes(a => a.Where(b => b.Code == cp.CmApgFactor), 28).First().Name : null;
             var Okato = TheBusinessLayer.GeneralLogic.GetOkato(CommonHelper.CommonOkatoMskId, a => a.Select(o => new { o.Code, o.OktmoCode }));
             // Ordering by LineNum fixes both the page order and which row becomes the head of each
             // group.
-            List<Model.CpTotalOkato> SortedOkatoList = TheBusinessLayer.CpTotalOkatoLogic.GetCpTotalOkatosByCp(cpId, a => a.Select(o => new Model.CpTotalOkato() { LineNum = o.LineNum, Code = o.Code, OktmoCode = o.OktmoCode, Id = o.Id })).OrderBy(t => t.LineNum).ToList();
+            List<Model.CpTotalOkato> SortedOkatoList = TheBusinessLayer.CpTotalOkatoLogic.GetCpTotalOkatosByCp(cpId, a => a.Select(o => new Model.CpTotalOkato() { LineNum = o.LineNum, Code = o.Okato.Code, OktmoCode = o.Okato.OktmoCode, Id = o.Id })).OrderBy(t => t.LineNum).ToList();
             List<List<Model.CpTotalOkato>> OkatoListGroup = new List<List<Model.CpTotalOkato>>();
             foreach (Model.CpTotalOkato t in SortedOkatoList)
             {
@@ -307,7 +306,7 @@ namespace BelneVia
                     // Only objects with a positive APG type are kept. They are ordered by type and
                     // object type, and one page is made for each combination of head object,
                     // NullObj flag and type.
-                    var StatGroups = TheBusinessLayer.CpStatObjEmissLogic.GetCpStatObjEmissesByCp(cpId, a => a.Select(x => new { x.HeadObjId, x.ObjId, x.ObjType, x.Id, x.NullObj, x.ApgEmiss }))
+                    var StatGroups = TheBusinessLayer.CpStatObjEmissLogic.GetCpStatObjEmissesByCp(cpId, a => a.Select(x => new { HeadObjId = x.CObjectParentId, ObjId = x.CObjectId, ObjType = (byte?)x.CObject.Type, x.Id, NullObj = x.CObjectId == null, x.ApgEmiss }))
                         .Where(t => t.ApgEmiss > 0)
                         .OrderBy(t => t.ApgEmiss)
                         .ThenBy(t => t.ObjType)

@@ -6,6 +6,7 @@ using System.Reflection;
 using SpreadsheetGear;
 
 using AppFacade = FenbeZa.BusinessLayer.ApplicationFacade;
+using CaltaVia;
 using DalsaZo;
 using BelneVia.Model;
 
@@ -173,24 +174,13 @@ namespace BelneVia
             {
                 Id = t.Id,
                 LineNum = t.LineNum,
-                Code = t.Code,
-                OktmoCode = t.OktmoCode,
-                OrgName = t.OrgName,
-                BccDoc = t.BccDoc,
-                SNoPriv = t.SNoPriv,
-                SAirPDV = t.SAirPDV,
-                SAirVSV = t.SAirVSV,
-                SAirLim = t.SAirLim,
-                STransp = t.STransp,
-                SWtPDS = t.SWtPDS,
-                SWtVSS = t.SWtVSS,
-                SWtLim = t.SWtLim,
-                SWsInLim = t.SWsInLim,
-                SWsNoLim = t.SWsNoLim,
-                SAction = t.SAction,
-                SSocial = t.SSocial,
-                SSewage = t.SSewage,
-                SPay = t.SPay
+                Code = t.Okato.Code,
+                OktmoCode = t.Okato.OktmoCode,
+                OrgName = t.CalcPayment.Organization.Sname,
+                Bcc = t.BudgetClassCode.Code,
+                SAction = t.SAction ?? 0,
+                SSocial = t.SSocial ?? 0,
+                SSewage = t.SSewage ?? 0
             })).OrderBy(t => t.LineNum).ToList();
 
             List<List<CpTotalOkato>> okatoGroupList = new List<List<CpTotalOkato>>();

@@ -15,7 +15,7 @@ namespace BelneVia
     /// workbook. ExportGoods uses the older layout; ExportGoods2018 uses the 2018 layout with
     /// grouped rows.
     /// </summary>
-    public class ExportXLSLogic : IExportXLSLogic
+    public partial class ExportXLSLogic : IExportXLSLogic
     {
 
         public void ExportGoods(string rptId, string fileName)

@@ -58,7 +58,7 @@ namespace BelneVia
             }
 
             // Заполняем реквизиты организации
-            ws.Range["A4"].Value = ws.Range["A4"].Value + rpt.Year + " год";
+            ws.Range["A4"].Value = ws.Range["A4"].Value + rpt.Year.ToString() + " год";
             ws.Range["A6"].Value = ws.Range["A6"].Value + rpt.RPN;
             // With no union name the cell is cleared, which drops the template's label line.
             ws.Range["A7"].Value = string.IsNullOrEmpty(rpt.UnionName)
@@ -275,13 +275,13 @@ namespace BelneVia
 
             // ---------------------- 1-я Вкладка -------------------------
             // Заполняем реквизиты организации
-            ws.Range["A3"].Value = ws.Range["A3"].Value + rpt.Year + " год";
+            ws.Range["A3"].Value = ws.Range["A3"].Value + rpt.Year.ToString() + " год";
             ws.Range["A5"].Value = ws.Range["A5"].Value + rpt.RPN;
             ws.Range["A6"].Value = string.IsNullOrEmpty(rpt.UnionName)
                 ? null
                 : ws.Range["A6"].Value.ToString().Replace("#", unionTypeTxt) + rpt.UnionName;
-            ws.Range["A9"].Value = ws.Range["A10"].Value.ToString().Replace("#", typeTxt);
-            ws.Range["A15"].Value = ws.Range["A16"].Value.ToString().Replace("#", typeTxt);
+            ws.Range["A9"].Value = ws.Range["A9"].Value.ToString().Replace("#", typeTxt);
+            ws.Range["A15"].Value = ws.Range["A15"].Value.ToString().Replace("#", typeTxt);
             if (rpt.Inn.Length == 10)
             {
                 var r = ws.Range["A9"];

@@ -82,13 +82,13 @@ namespace BelneVia
 
 			int row = 38;
 			// The grand total in M37 sums every row, while the listing below shows only rows whose
-			// Which is 0 or 1, so rows with any other Which count here but are never listed.
+			// Type is 0 or 1, so rows with any other Type count here but are never listed.
 			sheet.Range["M37"].Value = rpt.Rows.Sum(s => s.SumEco);
 
 			// Перебираем группы товара и его упаковки
 			for (byte type_i = 0; type_i < 2; type_i++)
 			{
-				var grp = rpt.Rows.Where(w => w.Which == type_i).ToList();
+				var grp = rpt.Rows.Where(w => w.Type == type_i).ToList();
 				var grpList = grp.Select(s => s.GroupNum).Distinct().ToList();
 
 				// Group headers are numbered in ascending GroupNum order, not in the order the
@@ -235,7 +235,7 @@ namespace BelneVia
 			// Перебираем группы товара и его упаковки
 			for (byte type_i = 0; type_i < 2; type_i++)
 			{
-				var grp = rpt.Rows.Where(w => w.Which == type_i).ToList();
+				var grp = rpt.Rows.Where(w => w.Type == type_i).ToList();
 				var grpList = grp.Select(s => s.GroupNum).Distinct().ToList();
 
 				grpList.Sort(); // на всякий случай сортируем пришедшие в БД группы

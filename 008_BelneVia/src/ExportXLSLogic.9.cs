@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using SpreadsheetGear;
 using DalsaZo;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia
 {

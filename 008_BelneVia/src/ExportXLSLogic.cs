@@ -1,5 +1,6 @@
 using CaltaVia;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia
 {

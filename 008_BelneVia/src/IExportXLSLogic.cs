@@ -1,7 +1,6 @@
 using BelneVia.Model;
 using SpreadsheetGear;
 using DalsaZo;
-using BelneVia.Model.Data.d2018;
 
 namespace BelneVia
 {

@@ -43,6 +43,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         public static ICpWasteFactLogic CpWasteFactLogic { get; set; }
         public static ICpWaterPaymentLogic CpWaterPaymentLogic { get; set; }
         public static ICpWaterFactLogic CpWaterFactLogic { get; set; }
+        public static CpAddEmissLogic CpAddEmissLogic { get; set; }
+        public static VolumeMeasureRecordLogic VolumeMeasureRecordLogic { get; set; }
+        public static VolumeTransmitRecordLogic VolumeTransmitRecordLogic { get; set; }
+        public static RateWaterPayOutLogic RateWaterPayOutLogic { get; set; }
 
         /// <summary>
         /// импорт/xml
@@ -111,6 +115,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
             CpWasteFactLogic = new CpWasteFactLogic();
             CpWaterPaymentLogic = new CpWaterPaymentLogic();
             CpWaterFactLogic = new CpWaterFactLogic();
+            CpAddEmissLogic = new CpAddEmissLogic();
+            VolumeMeasureRecordLogic = new VolumeMeasureRecordLogic();
+            VolumeTransmitRecordLogic = new VolumeTransmitRecordLogic();
+            RateWaterPayOutLogic = new RateWaterPayOutLogic();
 
             // ImportXMLLogic is skipped here, so only ImportXMLWorkFlow is ready after start-up.
             ExportXMLLogic = new ExportXMLLogic();

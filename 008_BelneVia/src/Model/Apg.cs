@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer;
 using CaltaVia;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

@@ -53,6 +53,11 @@ namespace BelneVia.Model
     public string OktmoCode { get; set; }
     
     /// <summary>
+    /// Gets or sets the short name of the organisation of the calculation.
+    /// </summary>
+    public string OrgName { get; set; }
+    
+    /// <summary>
     /// Gets or sets the order number.
     /// </summary>
     /// <value>

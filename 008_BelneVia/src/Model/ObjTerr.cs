@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using FenbeZa.BusinessLayer;
 using CaltaVia;
 using DalsaZo;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

@@ -1,5 +1,6 @@
 using FenbeZa.BusinessLayer;
 using System;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

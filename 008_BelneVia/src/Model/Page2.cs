@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

@@ -84,7 +84,7 @@ namespace BelneVia.Model
                  });
 
             // Если это обособленное подразделение, подставляем полное название юридического лица
-            if (this.Page2TPDocData.ParentId.HasValue)
+            if (this.Page2TPDocData.ParentId != null)
             {
                 // ParentId has a value here, so the organisation is looked up by its parent.
                 var org = TheBusinessLayer.OrganizationLogic.GetOrganization(this.Page2TPDocData.ParentId,

@@ -1,7 +1,6 @@
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 using SpreadsheetGear;
-using BelneVia.Helpers;
 
 namespace BelneVia.Model
 {

@@ -1,6 +1,5 @@
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
-using BelneVia.Helpers;
 
 namespace BelneVia.Model
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
-using BelneVia.Helpers;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelveRelBusinessEntities;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model.Declaration

@@ -3,6 +3,7 @@ using System.Linq;
 
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model.Declaration
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
 using DalsaZo;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model.Declaration
 {
@@ -43,6 +44,23 @@ namespace BelneVia.Model.Declaration
             string strCount1 = strCount.ToString("00"); 
             PageNum1 = strCount1[0].ToString();
             PageNum2 = strCount1[1].ToString();
+        }
+
+        /// <summary>
+        /// Territory page of the declaration. Without lists it covers the emission lines of the
+        /// territory cpTotalOkatoId: those of gas flaring when kind is ConstModelLib.ConvOkato (laid
+        /// out as ApgEmiss 1), the others otherwise (as ApgEmiss 2). The territory code stands as
+        /// the object code.
+        /// </summary>
+        public void GetData(string cpId, string cpTotalOkatoId, List<string> cpIdList, List<string> objIdList, byte? apgEmiss, string okatoCode, byte? kind)
+        {
+            bool conv = kind == ConstModelLib.ConvOkato;
+            var lines = ApplicationFacade.TheBusinessLayer.CpStatObjEmissLogic.GetCpStatObjEmissesByOkato(cpTotalOkatoId,
+                t => t.Where(a => conv ? a.ApgEmiss != 0 : a.ApgEmiss == 0).OrderBy(a => a.LineNum).Select(a => new { a.Id, a.CObjectId }));
+            cpIdList = cpIdList ?? lines.Select(a => a.Id).ToList();
+            bool isClosed = ApplicationFacade.TheBusinessLayer.CalcPaymentLogic.GetCalcPayment(cpId, a => a.CpmClose);
+            GetData(cpId, null, cpIdList, objIdList ?? lines.Select(a => a.CObjectId).ToList(), apgEmiss ?? (byte)(conv ? 1 : 2), isClosed && cpIdList.Count > 0);
+            ObjCode = okatoCode;
         }
 
         /// <summary>

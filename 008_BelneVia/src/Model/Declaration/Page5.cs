@@ -4,6 +4,7 @@ using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
 using DalsaZo;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace BelneVia.Model.Declaration
 {

@@ -1,0 +1,112 @@
+using System;
+using System.Configuration;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.IO;
+using BelneVia;
+using CaltaVia;
+using FenbeZa.BusinessLayer.ApplicationFacade;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace PelveRel.Tests
+{
+	/// <summary>
+	/// Выгрузка отчетов в Excel (BelneVia): отчет из БД заполняет встроенный шаблон .xls так, как его
+	/// вызывает ViewModelReport.exportXLS; файл читается обратно NPOI.
+	/// </summary>
+	public class BelneViaTests
+	{
+		// 2-ТП (рекультивация): подписи шаблона дополняются годом, факты по видам нарушений встают в
+		// таблицу D6:K16 (столбец - вид нарушения), итоги по плодородному слою - в раздел 2.
+		[Fact]
+		public void Export2TPRecult_FillsTemplateFromReport()
+		{
+			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
+			Directory.CreateDirectory(Path.GetDirectoryName(db));
+			File.Delete(db);
+			Database.SetInitializer<MainContext>(null);
+			using (var context = new MainContext())
+			{
+				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45000000000", Name = "Москва" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", Okpo = "12345678", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.Rpt2TPRecults.Add(new Rpt2TPRecultEntity
+				{
+					Id = "rpt", DocYear = 2020, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва, Тверская, 1", RPNId = "rpn", OrganizationId = "org",
+					OkatoId = "okato", RptOkatoId = "okato", Phone = "123-45-67", CreateDate = new DateTime(2021, 3, 5), StoredBegin = 10.5m, StoredEnd = 7m
+				});
+				context.Rpt2TPRecultFacts.Add(new Rpt2TPRecultFactEntity { Id = "f1", Rpt2TPRecultId = "rpt", DisturbType = 1, DisturbBeginAll = 4.25m, ProcessingEnd = 1m });
+				context.Rpt2TPRecultFacts.Add(new Rpt2TPRecultFactEntity { Id = "f8", Rpt2TPRecultId = "rpt", DisturbType = 8, Forest = 2m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.Rpt2TPRecult.xls");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.Export2TPRecult("rpt", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			Assert.Equal(3, wb.NumberOfSheets);
+			Func<int, string, ICell> cell = (sheet, address) =>
+			{
+				var a = new NPOI.SS.Util.CellReference(address);
+				return wb.GetSheetAt(sheet).GetRow(a.Row).GetCell(a.Col);
+			};
+			Assert.Equal("2020", cell(0, "BY13").StringCellValue);
+			Assert.Equal("Ромашка", cell(0, "AV30").StringCellValue);
+			Assert.Equal("12345678", cell(0, "W40").StringCellValue);
+			Assert.StartsWith("Нарушено земель на начало 2020", cell(1, "A6").StringCellValue);
+			Assert.Equal("Нарушено земель за 2020 г.", cell(1, "A8").StringCellValue);
+			Assert.Equal(4.25, cell(1, "D6").NumericCellValue);
+			Assert.Equal(1, cell(1, "D16").NumericCellValue);
+			Assert.Equal(2, cell(1, "K13").NumericCellValue);
+			Assert.Equal(CellType.Blank, cell(1, "E6").CellType);
+			Assert.Equal(10.5, cell(2, "E5").NumericCellValue);
+			Assert.Equal(7, cell(2, "E17").NumericCellValue);
+			Assert.Equal("марта", cell(2, "K34").StringCellValue);
+		}
+			// Расчет платы до 2016 года (ViewModelCalculate.exportXLS -> Export): на странице раздела 1 под
+		// таблицей строки кода ОКАТО: сумма платы за выбросы стационарных объектов (C73), учтенный объем
+		// (C84); строки без записи остаются пустыми.
+		[Fact]
+		public void ExportCP_WritesTerritorySumsBelowPage2()
+		{
+			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
+			Directory.CreateDirectory(Path.GetDirectoryName(db));
+			File.Delete(db);
+			Database.SetInitializer<MainContext>(null);
+			using (var context = new MainContext())
+			{
+				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "46000000000", Name = "Московская область" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201010016000120", Name = "Плата за выбросы" });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", Kind = 1, OrganizationId = "org" });
+				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2013, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
+				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total", LineNum = 1, CalcPaymentId = "calc", OkatoId = "okato", BudgetClassCodeId = "kbk" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "stat", LineNum = 1, CpTotalOkatoId = "total" });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f1", LineNum = 1, CpStatObjEmissId = "stat", OrgPollutantId = "pol", SEmiss = 100m, SumRsg1 = 100m });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f2", LineNum = 2, CpStatObjEmissId = "stat", OrgPollutantId = "pol", SEmiss = 50.5m, SumRsg1 = 50.5m });
+				context.VolumeMeasureRecords.Add(new VolumeMeasureRecord { CpTotalOkatoId = "total", SumEmiss = 7.5m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.CP.xls");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.Export("calc", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			Assert.Equal(2, wb.NumberOfSheets);
+			var sheet = wb.GetSheet("стр.2 46000000000-1");
+			Assert.Equal(150.5, sheet.GetRow(72).GetCell(2).NumericCellValue);
+			Assert.Equal("Ромашка", sheet.GetRow(72).GetCell(3).StringCellValue);
+			Assert.Equal(7.5, sheet.GetRow(83).GetCell(2).NumericCellValue);
+			Assert.True(sheet.GetRow(86) == null || sheet.GetRow(86).GetCell(2) == null || sheet.GetRow(86).GetCell(2).CellType == CellType.Blank);
+		}
+}
+}
