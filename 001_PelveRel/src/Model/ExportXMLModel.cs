@@ -1,6 +1,7 @@
 using System;
 using PelveRel.Model.Shared;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DraroRo;
 using DalsaZo;
 using PelveRel.Properties;

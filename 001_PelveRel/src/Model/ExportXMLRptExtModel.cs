@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using PelveRel.Model.Shared;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
 using DevExpress.Xpf.Core;
 

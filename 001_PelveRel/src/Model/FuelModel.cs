@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using PelveRel.Model.Shared;
 
 namespace PelveRel.Model
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using PelveRel.Utils;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
 using DevExpress.Xpf.Core;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.DataLogic;
 using DevExpress.XtraEditors.DXErrorProvider;
 
 namespace PelveRel.Model

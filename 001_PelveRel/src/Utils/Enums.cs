@@ -17,7 +17,7 @@ namespace PelveRel.Utils
 		/// equal Organization, not None. Compare against None explicitly, and add new members
 		/// before None so existing numeric values stay the same if they are ever stored or cast.
 		/// </summary>
-		CpWaterAll, CpWasteAll, CpStat, CpApg, CpVehicles, CpWater, CpWaste, CpWasteTko, None}
+		CpWaterAll, CpWasteAll, CpStat, CpApg, CpVehicles, CpWater, CpWaste, CpWasteTko, NonExist, None}
 	/// <summary>
 	/// Типы групп в дереве реестра
 	/// </summary>
@@ -34,7 +34,11 @@ namespace PelveRel.Utils
 		/// the matching DocumentCtrl view models.
 		/// </summary>
 		Cobject1, Cobject2, Cobject3, Cobject4, Poo, Pon, DocumentCtrl20074, DocumentCtrl20075, DocumentCtrl20107,
-		DocumentCtrl20170, DocumentCtrl20084, DocumentCtrl20085, DocumentCtrl20191,	DocumentCtrl20192}
+		DocumentCtrl20170, DocumentCtrl20084, DocumentCtrl20085, DocumentCtrl20191,	DocumentCtrl20192,
+		/// <summary>
+		/// Источники выбросов из списка ПОО/ПОН: строки ПОН (без типа) и ПОО.
+		/// </summary>
+		PooStack = Pon, PooMobile = Poo}
 	/// <summary>
 	/// Типы групп в дереве отчетов
 	/// </summary>
@@ -45,4 +49,8 @@ namespace PelveRel.Utils
 		/// new members before None to keep the earlier numeric values unchanged.
 		/// </summary>
 		RptCalcUtilAll, RptCalcUtil, None}
+	/// <summary>
+	/// Состояние строки (ValbeFen.SetActionType): 1 - добавлена, 2 - изменена, 3 - удалена
+	/// </summary>
+	public enum enRowState { Inserted = 1, Modified, Deleted }
 }

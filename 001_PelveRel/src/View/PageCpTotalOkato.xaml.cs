@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PelveRel.Model.Shared;
 using PelveRel.ViewModel.CpTotalOkato;
-using PelveRelBusinessEntities;
 using DevExpress.Xpf.Grid;
 
 namespace PelveRel.View

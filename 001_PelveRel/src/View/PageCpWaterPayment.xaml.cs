@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using PelveRel.Helper;
 using PelveRel.Model.DocumentCtrlEdit;
 using PelveRel.Model.Shared.Calculate;
 using PelveRel.ViewModel.CpWaterPayment;

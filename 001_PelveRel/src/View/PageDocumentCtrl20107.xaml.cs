@@ -1,6 +1,5 @@
 namespace PelveRel.View
 {
-    using PelveRel.Comparison;
     using PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107;
     using DevExpress.Data.Filtering;
     using DevExpress.Xpf.Core;

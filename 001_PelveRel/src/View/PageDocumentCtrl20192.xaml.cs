@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PelveRel.Core;
 using DevExpress.Mvvm.UI;
 using System.Windows.Interop;
-using PelveRel.OrganizationHelper;
-using PelveRel.Helpers;
 using PelveRel.ViewModel;
 using DevExpress.Xpf.Printing;
 using DevExpress.XtraReports.UI;

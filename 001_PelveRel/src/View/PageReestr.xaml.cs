@@ -1,11 +1,7 @@
 namespace PelveRel.View
 {
-    using PelveRel.Comparison;
-    using PelveRel.Resources;
     using PelveRel.ViewModel;
-    using PelveRel.ViewModel.ListOrganization;
     using PelveRel.ViewModel.ReestrTree;
-    using PelveRelBusinessEntities;
     using DalsaZo;
     using System;
     using System.Windows;

@@ -1,8 +1,6 @@
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Grid.LookUp;
 using DevExpress.Xpf.Layout.Core;
-using MassCommand.Notify;
-using POCOViewModelInterfaceAndImplementer;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -4,7 +4,6 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Grid.LookUp;
 using DevExpress.Xpf.Layout.Core;
-using POCOViewModelInterfaceAndImplementer;
 using System;
 using System.Windows;
 using System.Windows.Input;

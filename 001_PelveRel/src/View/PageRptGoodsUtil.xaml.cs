@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PropertyChanged;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Core;
 using ViewModelRptGoodsUtil = PelveRel.ViewModel.RptWaste.ViewModelRptGoodsUtil;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
-using PropertyChanged;
 using ViewModelRptTechWaste = PelveRel.ViewModel.RptWaste.ViewModelRptTechWaste;
 using DevExpress.Xpf.Core;
 namespace PelveRel.View

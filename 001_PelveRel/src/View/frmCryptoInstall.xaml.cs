@@ -1,5 +1,4 @@
 using System.Windows;
-using PelveRel.Crypto;
 using PelveRel.Model;
 
 namespace PelveRel.View

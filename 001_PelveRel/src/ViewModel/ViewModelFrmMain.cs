@@ -11,6 +11,7 @@ using PelveRel.Utils;
 using PelveRel.Model.Shared;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using System.Linq;
 using DraroRo;
 using PelveRel.Model.About;

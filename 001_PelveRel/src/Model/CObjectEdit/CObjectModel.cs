@@ -7,7 +7,6 @@ using PelveRel.Model.Shared;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 using System.Diagnostics;
-using NordaVio.Security;
 
 namespace PelveRel.Model.CObjectEdit
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using FenbeZa.BusinessLayer;
 using System.Collections.ObjectModel;
 
-using Pelverel.Helper;
+using DXErrorProvider = DevExpress.XtraEditors.DXErrorProvider;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using PelveRel.Model.Shared;

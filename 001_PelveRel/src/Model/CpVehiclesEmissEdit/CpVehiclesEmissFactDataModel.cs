@@ -10,7 +10,6 @@ using DraroRo;
 using DalsaZo;
 #endregion
 #region using DalsaZo.Control;
-using DalsaZo.Control;
 #endregion
 
 namespace PelveRel.Model.CpVehiclesEmissEdit
@@ -178,6 +177,25 @@ public System.Boolean IsRecalcAllowed
     }
 }
 
+
+        /// <summary>
+        /// Строка редактируется в таблице (между BeginEdit и EndEdit/CancelEdit).
+        /// </summary>
+        public bool IsEdited { get; private set; }
+
+        public override void BeginEdit() { base.BeginEdit(); IsEdited = true; }
+
+        public override void EndEdit() { base.EndEdit(); IsEdited = false; }
+
+        public override void CancelEdit() { base.CancelEdit(); IsEdited = false; }
+
+        /// <summary>
+        /// Пересчитывает выброс по данным, заданным до включения пересчета (IsRecalcAllowed).
+        /// </summary>
+        public void Initialize()
+        {
+            TheBusinessLayer.CpVehiclesEmissFactLogic.CalcSVEmiss(this);
+        }
 
         #endregion
 

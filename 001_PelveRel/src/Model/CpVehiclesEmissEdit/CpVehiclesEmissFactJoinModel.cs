@@ -8,7 +8,6 @@ using DraroRo;
 using DalsaZo;
 #endregion
 #region using DalsaZo.Control;
-using DalsaZo.Control;
 #endregion
 
 namespace PelveRel.Model.CpVehiclesEmissEdit

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using CaltaVia.ApplicationFacade;
 using PelveRel.Model.Shared.Calculate;
-using NotifyIf;
 
 namespace PelveRel.Model.CpWaterPaymentEdit
 {

@@ -7,20 +7,14 @@ using PelveRel.Utils;
 using System.Windows.Controls;
 using System.Diagnostics;
 using PelveRel.Model.Shared;
-using DalsaZo.HttpWarpper;
 using DalsaZo;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using PelveRel.Infrastructure.ErrorHandling;
 using DevExpress.XtraEditors.DXErrorProvider;
 using System.IO;
 using System.Xml.Serialization;
 using System.Windows;
-using PelveRel.Resources;
-using PelveRel.Behaviors.PFADBehavior;
-using PelveRel.View.Requests;
 using DevExpress.XtraEditors;
 using System.ComponentModel;
-using PelveRel.Utils.PointF3;
 using System.Reflection;
 
 namespace PelveRel.Model.OrganizationEdit

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using FenbeZa.BusinessLayer;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DevExpress.XtraEditors.DXErrorProvider;
 using PelveRel.Model.Shared;
 using System.Collections.ObjectModel;

@@ -1,4 +1,3 @@
-using PelveRel.Model.Data;
 using PelveRel.Utils;
 using DevExpress.Mvvm;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using PelveRel.Model.Shared;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DevExpress.XtraEditors.DXErrorProvider;
 using CaltaVia.ApplicationFacade;
 

@@ -1,11 +1,8 @@
 namespace PelveRel.Model.RptWaste
 {
-    using PelveRel.Helper;
     using CaltaVia;
     using FenbeZa.BusinessLayer.ApplicationFacade;
-    using FenbeZa.Crosscutting.DataTransferObjects;
     using global::PelveRel.Model;
-    using global::PelveRel.Model.Common;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

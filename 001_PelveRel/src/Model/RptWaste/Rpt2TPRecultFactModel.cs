@@ -5,8 +5,6 @@ namespace PelveRel.Model.RptWaste
   using System.Security.Permissions;
   using FenbeZa.BusinessLayer.ApplicationFacade;
   using FenbeZa.BusinessLayer;
-  using FenbeZa.BusinessLayer.Support.Filter;
-  using FenbeZa.BusinessLayer.Support.Sort;
 
 	/// <summary>
   /// Класс-модель для: Rpt2TPRecultFactModel

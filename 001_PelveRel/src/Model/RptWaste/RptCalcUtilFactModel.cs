@@ -1,5 +1,3 @@
-using PelveRel.Model.Common.Classes;
-using PelveRel.Model.Common.Interfaces;
 using PelveRel.Model.Shared;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;

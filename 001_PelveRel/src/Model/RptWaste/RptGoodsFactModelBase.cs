@@ -6,6 +6,7 @@ using DevExpress.XtraEditors.DXErrorProvider;
 using PelveRel.Model.Shared;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace PelveRel.Model.RptWaste
 {

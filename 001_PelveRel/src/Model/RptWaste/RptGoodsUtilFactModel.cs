@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Windows;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.PresentationLayer.VVFacade;
 namespace PelveRel.Model.RptWaste
 {
     /// <summary>

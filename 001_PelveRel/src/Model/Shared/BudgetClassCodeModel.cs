@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace PelveRel.Model.Shared
 {

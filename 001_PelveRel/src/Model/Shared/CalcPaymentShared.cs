@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 // РАСЧЕТЫ = ОБЩЕЕ
 namespace PelveRel.Model.Shared

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using CaltaVia;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 // Справочники
 namespace PelveRel.Model.Shared

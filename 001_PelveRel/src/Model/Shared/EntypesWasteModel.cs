@@ -1,4 +1,3 @@
-using PelveRel.Model.Attributes;
 
 namespace PelveRel.Model.Shared {
     public class EntypesWasteModel : ModelBase {

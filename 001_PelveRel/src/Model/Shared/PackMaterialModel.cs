@@ -1,7 +1,5 @@
 using CaltaVia;
 using FenbeZa;
-using FenbeZa.BusinessLayer.LogicInterfaces;
-using FenbeZa.Utilities;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using System.Linq;
 using System.Collections.Generic;

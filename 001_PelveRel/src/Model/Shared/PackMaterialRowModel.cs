@@ -1,4 +1,3 @@
-using PelveRel.Model.History;
 namespace PelveRel.Model.Shared
 {
     /// <summary>

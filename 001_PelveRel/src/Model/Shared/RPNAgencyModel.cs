@@ -4,8 +4,6 @@ using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using FenbeZa.BusinessLayer;
 using System.Security.Cryptography;
-using FenbeZa.BusinessLayer.Common;
-using System.Data.Objects.SqlClient;
 using System.Windows;
 using System.Data;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelveRel.Model;
-using FenbeZa.BusinessLayer.Common;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using FenbeZa.BusinessLayer;
 
@@ -75,10 +74,10 @@ namespace PelveRel.Model.Shared
     public class WastePollutionFinder : ModelBase, IPollutionFinder
     {
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public string Id { get; set; }
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public string Id344 { get; set; } // Заменитель Id (Код вещества по ФККО)
 
         private string _Id913;
@@ -92,26 +91,26 @@ namespace PelveRel.Model.Shared
 
 
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public Int32 Code { get; set; }
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public string CodeStr { get; set; }
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public string Name { get; set; }
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public Decimal Pdv { get; set; }
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public Decimal Vsv { get; set; }
 
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public int? Code344 { get; set; }// Заменитель Code (Код вещества по Реестру 344)
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public string Name344 { get; set; } //заменитель Name (Наименование вещества в соответствии со Справочником кодов видов отходов Справочника кодов 344)
 
 
@@ -143,19 +142,19 @@ namespace PelveRel.Model.Shared
             } }
         } //заменитель Name - Наименование искусственного вещества с одной степенью в Реестре АИС «Платежи» - внутренний код из классификатора
 
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public DateTime? MapBeginDate { get; set; }// вывести в выпадалку до новой даты - дата начала действия
 
 
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public DateTime? StartDate { get; set; }
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public DateTime? StopDate { get; set; }
         [Cancel()]
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         public byte? Class { get; set; }
 
         private bool _IsChecked;
@@ -173,7 +172,7 @@ namespace PelveRel.Model.Shared
             }
         }
         
-        [PelveRel.Engine.StopNotify()]
+        [StopNotify()]
         [Cancel()]
         public bool IsExists { get; set; }
     }

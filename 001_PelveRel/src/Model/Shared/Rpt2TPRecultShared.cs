@@ -1,10 +1,6 @@
 using CaltaVia;
 using FenbeZa;
-using FenbeZa.BusinessLayer.LogicInterfaces;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.PersistenceLayer.DataMappers;
-using FenbeZa.PersistenceLayer.DataMappers.MapperInterfaces;
-using FenbeZa.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,9 +1,7 @@
 using PelveRel.ViewModel;
 using CaltaVia;
 using FenbeZa;
-using FenbeZa.BusinessLayer.LogicInterfaces;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

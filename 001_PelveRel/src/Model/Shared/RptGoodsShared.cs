@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace PelveRel.Model.Shared
 {

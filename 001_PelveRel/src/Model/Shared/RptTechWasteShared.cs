@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace PelveRel.Model.Shared
 {

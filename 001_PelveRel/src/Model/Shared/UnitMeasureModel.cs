@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using System.Security.Cryptography;
-using FenbeZa.BusinessLayer.Common;
-using System.Data.Objects.SqlClient;
 using FenbeZa.BusinessLayer;
 using System.Windows;
-using FenbeZa.BusinessLayer.Core;
 
 namespace PelveRel.Model.Shared
 {

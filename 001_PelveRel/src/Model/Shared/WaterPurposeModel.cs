@@ -1,5 +1,6 @@
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 using System.Collections.ObjectModel;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 
 namespace PelveRel.Model.Shared

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using PelveRel.Model.OutCalcEdit;
 using DalsaZo;
 using PelveRel.Model.CalcPaymentEdit;
 using System.Collections.ObjectModel;
 using System.Windows;
 using DevExpress.Xpf.Core;
 using PelveRel.Model.Shared;
-using CaltaVia.Subsoil;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using CaltaVia;
 using System.Diagnostics;
@@ -18,10 +16,8 @@ using PelveRel.ViewModel.CalculateTree;
 using DevExpress.Xpf.Grid;
 using PelveRel.Utils;
 using DevExpress.Xpf.Editors;
-using PelveRel.Model.CalculateEdit;
 using BelneVia;
 
-using ExportXLSLogic = BelneVia.TheExportXLS.ExportXLSLogic;
 
 namespace PelveRel.ViewModel.CalcPayment
 {
@@ -834,7 +830,7 @@ namespace PelveRel.ViewModel.CalcPayment
             DefaultExt = ".xls",
             Filter = "Файлы Excel (*.xls)|*.xls",
             InitialDirectory = PelveRel.Properties.Settings.Default.XLSExportPath,
-            FileName = ExportXLSLogic.GetFileName(Model.Id, 0)
+            FileName = BelneVia.TheExportXLS.ExportXLSLogic.GetFileName(Model.Id, 0)
           };
 
         if (saveFileDialog.ShowDialog() == DialogResult.OK)
@@ -847,7 +843,7 @@ namespace PelveRel.ViewModel.CalcPayment
           // file dialog can change it.
           Directory.SetCurrentDirectory(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName));
           System.Windows.Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Wait;
-          ExportXLSLogic.ExportApg(Model.Id, saveFileDialog.FileName);
+          BelneVia.TheExportXLS.ExportXLSLogic.ExportApg(Model.Id, saveFileDialog.FileName);
           // The cursor is restored on success here and in the catch block on failure.
           System.Windows.Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Arrow;
           // Opens the exported file with the program the system associates with .xls files.

@@ -1,6 +1,7 @@
 using PelveRel.Model;
 using PelveRel.Utils;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
 using DevExpress.Xpf.Core;
 using System;

@@ -22,6 +22,7 @@ namespace PelveRel.ViewModel.CalculateTree
     using PelveRel.ViewModel.CpWastePayment;
     using BelteVo;
     using FenbeZa.BusinessLayer;
+    using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
     using CaltaVia;
     using PelveRel.Model.CpWastePaymentEdit;
     using PelveRel.Model;

@@ -1,10 +1,9 @@
 using System.Windows;
 using System.Windows.Input;
-using PelveRel.Dict;
 using PelveRel.Model.CpTotalOkatoEdit;
 using PelveRel.Utils;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using PelveRel.Model.KprTotalOkato;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 
 namespace PelveRel.ViewModel.CpTotalOkato
 {

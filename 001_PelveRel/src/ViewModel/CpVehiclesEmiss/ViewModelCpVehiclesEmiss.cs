@@ -3,6 +3,7 @@ using System.Windows.Input;
 using PelveRel.Model.CpVehiclesEmissEdit;
 using PelveRel.Utils;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
 using PelveRel.ViewModel.CalculateTree;
 using CaltaVia;

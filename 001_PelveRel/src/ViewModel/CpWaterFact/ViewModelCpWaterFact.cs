@@ -65,3 +65,88 @@ namespace PelveRel.ViewModel.CpWaterFact
         Model.Shared.Calculate.CpWaterFactRowModel CurrentFact { get; set; }
     }
 }
+
+namespace PelveRel.ViewModel.CpWaterFact
+{
+    using System.Windows;
+    using DalsaZo;
+    using PelveRel.Utils;
+
+    /// <summary>
+    /// Окно сброса вещества с переходом по сбросам выпуска; команды получают окно параметром.
+    /// </summary>
+    public class ViewModelCpWaterFact : ViewModelBase, IViewModelCpWaterFact
+    {
+        CpWaterFactModel model;
+        public CpWaterFactModel Model
+        {
+            get { return model; }
+            set { if (model != value) { model = value; RaisePropertyChanged("Model"); } }
+        }
+
+        public ICommand SaveEmissFact { get; private set; }
+        public ICommand CancelEmissFact { get; private set; }
+        public ICommand ChangeEmissFact { get; private set; }
+        public ICommand RightFact { get; private set; }
+        public ICommand LeftFact { get; private set; }
+
+        public ViewModelCpWaterFact(CpWaterFactModel model)
+        {
+            Model = model;
+            SaveEmissFact = new RelayCommand(saveEmissFact, p => Model.IsChanged);
+            CancelEmissFact = new RelayCommand(cancelEmissFact);
+            ChangeEmissFact = new RelayCommand(p => Model.RefreshData());
+            RightFact = new RelayCommand(p => MoveFact(Model.RightFactMove), p => Model.CurrentFact < Model.Facts.Count - 1);
+            LeftFact = new RelayCommand(p => MoveFact(Model.LeftFactMove), p => Model.CurrentFact >= 1);
+        }
+
+        public ViewModelCpWaterFact() : this(new CpWaterFactModel()) { }
+
+        /// <summary>
+        /// Окно закрывается с DialogResult true, только если изменения сохранены; ошибка пересчета оставляет окно открытым.
+        /// </summary>
+        void saveEmissFact(object data)
+        {
+            var window = (Window)data;
+            if (Model.IsChanged)
+            {
+                try
+                {
+                    if (!beforeSave()) return;
+                    window.DialogResult = true;
+                }
+                catch
+                {
+                    window.DialogResult = false;
+                }
+            }
+            else
+                window.DialogResult = false;
+            window.Close();
+        }
+
+        void cancelEmissFact(object data)
+        {
+            ((Window)data).DialogResult = false;
+            ((Window)data).Close();
+        }
+
+        /// <summary>
+        /// Несохраненные изменения при переходе предлагается сохранить; неудачное сохранение переход отменяет.
+        /// </summary>
+        void MoveFact(System.Action move)
+        {
+            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes && !beforeSave())
+                return;
+            move();
+        }
+
+        bool beforeSave()
+        {
+            if (!Model.RefreshData()) return false;
+            Model.SaveFact();
+            Model.IsChangeAnyRecord = true;
+            return true;
+        }
+    }
+}

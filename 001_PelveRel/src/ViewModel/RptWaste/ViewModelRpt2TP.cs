@@ -2,6 +2,7 @@ using PelveRel.Model.RptWaste;
 using PelveRel.Model.Shared;
 using PelveRel.Utils;
 using FenbeZa.BusinessLayer;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using DalsaZo;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;

@@ -365,7 +365,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20074
                     (sender as TableView).MoveNextRow();
                 }
                 else
-                    e.ExceptionMode = ExceptionMode.Nothing;
+                    e.ExceptionMode = ExceptionMode.NoAction;
             }
         }
 
@@ -421,7 +421,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20074
                     (sender as TableView).MoveNextRow();
                 }
                 else
-                    e.ExceptionMode = ExceptionMode.Nothing;
+                    e.ExceptionMode = ExceptionMode.NoAction;
             }
         }
         /// <summary>

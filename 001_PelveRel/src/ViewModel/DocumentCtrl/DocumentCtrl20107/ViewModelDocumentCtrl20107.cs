@@ -7,6 +7,7 @@ using PelveRel.View;
 using DalsaZo;
 using PelveRel.Model.CObjectEdit;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using ApplicationFacade = FenbeZa.BusinessLayer.ApplicationFacade;
 using PelveRel.Model.DocumentCtrlEdit;
 using PelveRel.Model.Shared;
 using PelveRel.Model.Finder;
@@ -982,7 +983,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
                 // added to the list before it gets its values.
                 if (Model.CurrentDocWastePollutant == null)
                 {
-                    Model.CurrentDocWastePollutant = new WastePollutantModel();
+                    Model.CurrentDocWastePollutant = new PelveRel.Model.WastePollutantModel();
                     initDocWastePollutant(null);
                     Model.ListWastePollutant.Add(Model.CurrentDocWastePollutant);
                     Model.CurrentDocWastePollutant = Model.ListWastePollutant.Last();
