@@ -45,9 +45,9 @@ namespace PelveRel
     public enum FKKOTypes { Wastes = 0 }
 
     /// <summary>
-    /// Цели передачи отходов (тип передачи в отчете МСП): использование, обезвреживание, хранение, захоронение
+    /// Тип передачи отходов в отчете МСП (RMTF_TRTYPE): 7 - использование, 8 - обезвреживание, 9 - размещение (хранение), 10 - захоронение
     /// </summary>
-    public enum MoveAim { Use = 1, Rh, St, Bu }
+    public enum MoveAim { Use = 7, Rh, St, Bu }
 
     /// <summary>
     /// Тип создания расчета из существующего (CalculateLogic.CreateCorrectedOrFromExistCalculatePayment): 1 - корректирующий, 2 - новый

@@ -1,7 +1,6 @@
 using System.Windows;
 using DevExpress.Xpf.Grid;
 using PelveRel.ViewModel.RptWaste;
-using PelveRel.ViewModel.RptPayment;
 using DevExpress.Xpf.Core;
 
 namespace PelveRel.View

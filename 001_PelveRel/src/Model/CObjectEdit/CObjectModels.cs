@@ -588,8 +588,8 @@ namespace PelveRel.Model.CObjectEdit
                 });
             // Only the first coordinate record is used. If the object has none, X and Y keep
             // whatever the constructor left in them.
-            CoordModel coord = TheBusinessLayer.CObjectLogic.GetCoords<CoordModel>(Id: obj.Id,
-                            SelectorData: ent =>
+            CoordModel coord = TheBusinessLayer.CObjectLogic.GetCoords<CoordModel>(id: obj.Id,
+                            projectionMethod: ent =>
                                 ent.Select(a => new CoordModel()
                                 {
                                     X = a.X,

@@ -139,7 +139,7 @@ namespace PelveRel.Model.RptWaste
                     OrganizationId = rpt.OrganizationId,
                     OkatoId = rpt.OkatoId,
                     _RptOkatoId = rpt.RptOkatoId,
-                    Type = (short) rpt.Type,
+                    Type = rpt.Type,
                     NExpDispFasil = rpt.NExpDispFasil,
                     NExpBadDispFasil = rpt.NExpBadDispFasil,
                     SExpDispFasil = rpt.SExpDispFasil,

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Windows;
 using CaltaVia;
 using FenbeZa.BusinessLayer.ApplicationFacade;
-using FenbeZa.BusinessLayer.LogicAccess;
-using FenbeZa.BusinessLayer.UserInterface;
 using PelveRel.Model.Shared;
 using DevExpress.Xpf.LayoutControl;
 

@@ -191,7 +191,7 @@ namespace PelveRel.ViewModel.RptWaste
             CurrentFact.ProductType = byte.Parse(param.ToString());
 
             // Only packaging rows (type 1) get a computed lower coefficient.
-            if (CurrentFact.ProductType == 1) CurrentFact.LowerCoeff = TheBusinessLayer.RptGoodsUtilFactLogic.CalcLowerCoeff();
+            if (CurrentFact.ProductType == 1) CurrentFact.LowerCoeff = TheBusinessLayer.RptGoodsUtilFactLogic.CalcLowerCoeff(CurrentFact.RePackRatio);
         }
 
         #endregion
@@ -351,7 +351,7 @@ namespace PelveRel.ViewModel.RptWaste
         {
             // A report with no id is first saved through the main window's report frame, so it
             // gets an id; an existing report is saved here. AutoCreateFacts then needs that id.
-            if (string.IsNullOrEmpty(Model.Id)) ((ViewModelFrmMain)Application.Current.MainWindow.DataContext).InnerReportFrame.ViewModel.save();
+            if (string.IsNullOrEmpty(Model.Id)) ((ViewModelFrmMain)Application.Current.MainWindow.DataContext).InnerReportFrame.ViewModel.save(null);
             else Save();
 
             TheBusinessLayer.RptGoodsUtilLogic.AutoCreateFacts(Model.Id);
