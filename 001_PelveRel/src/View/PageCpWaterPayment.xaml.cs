@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using PelveRel.Model.DocumentCtrlEdit;
 using PelveRel.Model.Shared.Calculate;
 using PelveRel.ViewModel.CpWaterPayment;
-using PelveRel.ViewModel.DocumentCtrl;
 using DevExpress.Xpf.Core;
 
 namespace PelveRel.View

@@ -73,7 +73,7 @@ namespace PelveRel.Model.DocumentCtrlEdit
         }
 
         /// <summary>
-        /// Предупреждение, не мешающее сохранению: лимит не указан, при сохранении берется норматив образования отхода.
+        /// Предупреждение, не мешающее сохранению: лимит размещения не указан.
         /// null - предупреждения нет (или строка не проходит IsValid, тогда сообщает IsValid).
         /// </summary>
         public string GetInValidErrorContinue
@@ -82,7 +82,7 @@ namespace PelveRel.Model.DocumentCtrlEdit
             {
                 if (!IsValid() || LimitSY.HasValue)
                     return null;
-                return "Лимит размещения не указан, будет принят норматив образования отхода.";
+                return "Лимит размещения отхода не указан.";
             }
         }
 

@@ -147,7 +147,7 @@ namespace PelveRel.Model.RptWaste
                     Descr = f.OkpdId == null ? f.Tnvd.Name : f.Okpd.Name,
                     _PackMaterialId = f.PackMaterialId,
                     _GroupId = f.GroupId,
-                    _UnitMeasureId = f.UnitMeasureId,
+                    UnitMeasureId = f.UnitMeasureId,
                     ProductType = f.ProductType,
                     GoodsValue = f.GoodsValue,
                     PackValue = f.PackValue,

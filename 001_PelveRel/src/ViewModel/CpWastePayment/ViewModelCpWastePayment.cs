@@ -171,7 +171,7 @@ namespace PelveRel.ViewModel.CpWastePayment
             var finder = new FindWastePollutionModel { SearchMode = SearchMode.Single, ExistPollution = null };
             finder.FKKOType = (byte)(CommonHelper.IsFKKO2002(Model.Year, Model.RptPeriod) ? 1 : 0);
             finder.Reload();
-            var page = new FindPageWastePollution(new ViewModelFindPollution(finder) { PollutionType = (int)PelveRel.View.Finder.PollutionViewFindType.WasteDocCtrl }) { Owner = Application.Current.MainWindow };
+            var page = new FindPageWastePollution(new ViewModelFindPollution(finder) { PollutionType = 3 }) { Owner = Application.Current.MainWindow };
             if (page.ShowDialog() != true) return;
             var line = finder.CurrentLine;
             var pol = new Pollutant { Class = (byte?)FenbeZa.BusinessLayer.Common.GetWasteClass(line.CodeStr), PolName = line.Name };

@@ -3,10 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using PelveRel.Model.CObjectEdit;
+using PelveRel.Model.DocumentCtrlEdit;
 using PelveRel.Model.PooEdit;
 using PelveRel.Model.ReestrTree;
 using PelveRel.View;
 using PelveRel.Utils;
+using PelveRel.ViewModel.DocumentCtrl;
 using DalsaZo;
 using DevExpress.Xpf.Core;
 using FenbeZa.BusinessLayer.ApplicationFacade;
@@ -46,6 +48,9 @@ namespace PelveRel.ViewModel.ReestrTree
             AddObjTerr = new RelayCommand(addObjTerr);
             AddObjOut = new RelayCommand(addObjOut);
             AddObjWaste = new RelayCommand(addObjWaste);
+            AddDoc20074 = new RelayCommand(p => addDocument("20074", ValbeFen.DocumentCtrlEjection));
+            AddDoc20075 = new RelayCommand(p => addDocument("20075", ValbeFen.DocumentCtrlThrow));
+            AddDoc20107 = new RelayCommand(p => addDocument("20107", ValbeFen.DocumentCtrlLimit));
             Delete = new RelayCommand(delete, canDelete);
             Copy = new RelayCommand(copy, canCopy);
             BeforeSelectObject = new RelayCommand(beforeSelectObject);
@@ -108,6 +113,25 @@ namespace PelveRel.ViewModel.ReestrTree
         private PagePon viewPon { get { if (_viewPon == null) { _viewPon = new PagePon(); _viewPon.DataContext = _viewPon.ViewModel; } return _viewPon; } }
         private PagePooJoin _viewPooJoin;
         private PagePooJoin viewPooJoin { get { return _viewPooJoin ?? (_viewPooJoin = new PagePooJoin()); } }
+        private PageDocumentCtrl20074 _viewDoc20074;
+        private PageDocumentCtrl20074 viewDoc20074 { get { return _viewDoc20074 ?? (_viewDoc20074 = new PageDocumentCtrl20074()); } }
+        private PageDocumentCtrl20075 _viewDoc20075;
+        private PageDocumentCtrl20075 viewDoc20075 { get { return _viewDoc20075 ?? (_viewDoc20075 = new PageDocumentCtrl20075()); } }
+        private PageDocumentCtrl20107 _viewDoc20107;
+        private PageDocumentCtrl20107 viewDoc20107 { get { return _viewDoc20107 ?? (_viewDoc20107 = new PageDocumentCtrl20107()); } }
+        // Страницы простых документов - не UserControlViewBase: модель представления назначается им DataContext (по нему работает сохранение).
+        private PageDocumentCtrl20170 _viewDoc20170;
+        private PageDocumentCtrl20170 viewDoc20170 { get { if (_viewDoc20170 == null) { _viewDoc20170 = new PageDocumentCtrl20170(); _viewDoc20170.DataContext = _viewDoc20170.ViewModel; } return _viewDoc20170; } }
+        private PageDocumentCtrl20084 _viewDoc20084;
+        private PageDocumentCtrl20084 viewDoc20084 { get { if (_viewDoc20084 == null) { _viewDoc20084 = new PageDocumentCtrl20084(); _viewDoc20084.DataContext = _viewDoc20084.ViewModel; } return _viewDoc20084; } }
+        private PageDocumentCtrl20085 _viewDoc20085;
+        private PageDocumentCtrl20085 viewDoc20085 { get { if (_viewDoc20085 == null) { _viewDoc20085 = new PageDocumentCtrl20085(); _viewDoc20085.DataContext = _viewDoc20085.ViewModel; } return _viewDoc20085; } }
+        private PageDocumentCtrl20191 _viewDoc20191;
+        private PageDocumentCtrl20191 viewDoc20191 { get { if (_viewDoc20191 == null) { _viewDoc20191 = new PageDocumentCtrl20191(); _viewDoc20191.DataContext = _viewDoc20191.ViewModel; } return _viewDoc20191; } }
+        private PageDocumentCtrl20192 _viewDoc20192;
+        private PageDocumentCtrl20192 viewDoc20192 { get { if (_viewDoc20192 == null) { _viewDoc20192 = new PageDocumentCtrl20192(); _viewDoc20192.DataContext = _viewDoc20192.ViewModel; } return _viewDoc20192; } }
+        private PageDocumentCtrlJoin _viewDocJoin;
+        private PageDocumentCtrlJoin viewDocJoin { get { if (_viewDocJoin == null) { _viewDocJoin = new PageDocumentCtrlJoin(); _viewDocJoin.DataContext = _viewDocJoin.ViewModel; } return _viewDocJoin; } }
         #endregion
 
         private void initTreeView(object param)
@@ -186,6 +210,32 @@ namespace PelveRel.ViewModel.ReestrTree
                         Model.SelectedObject.TypeInTree != TypeInReestrTree.PonAll, Model.SelectedObject.TypeInTree != TypeInReestrTree.PooAll);
                     ShowPage(viewPooJoin);
                     break;
+                case TypeInReestrTree.DocumentCtrl20074:
+                case TypeInReestrTree.DocumentCtrl20075:
+                case TypeInReestrTree.DocumentCtrl20107:
+                case TypeInReestrTree.DocumentCtrl20170:
+                case TypeInReestrTree.DocumentCtrl20084:
+                case TypeInReestrTree.DocumentCtrl20085:
+                case TypeInReestrTree.DocumentCtrl20191:
+                case TypeInReestrTree.DocumentCtrl20192:
+                    ShowPage(LoadDocument(DocumentType(Model.SelectedObject.TypeInTree), d => d.GetData(Model.SelectedObject.Id, null, null)));
+                    break;
+                case TypeInReestrTree.DocumentCtrlAll:
+                case TypeInReestrTree.DocumentCtrlEjection:
+                case TypeInReestrTree.DocumentCtrlThrow:
+                case TypeInReestrTree.DocumentCtrlLimit:
+                case TypeInReestrTree.DocumentCtrlLicWaste:
+                case TypeInReestrTree.DocumentCtrlAgrWaste:
+                case TypeInReestrTree.DocumentCtrlActWaste:
+                case TypeInReestrTree.DocumentCtrlActUtil:
+                case TypeInReestrTree.DocumentCtrlGee:
+                    // Группа документов: список документов организации данного типа (все - для общей группы);
+                    // группы идут в том же порядке, что и типы их документов.
+                    var group = Model.SelectedObject.TypeInTree;
+                    viewDocJoin.ViewModel.Model = new DocumentCtrlJoinModel(group == TypeInReestrTree.DocumentCtrlAll ? null
+                        : DocumentType(TypeInReestrTree.DocumentCtrl20074 + (group - TypeInReestrTree.DocumentCtrlEjection)), Model.SelectedObject.RootOrg);
+                    ShowPage(viewDocJoin);
+                    break;
             }
 
             if (InnerFrame != null)
@@ -262,6 +312,54 @@ namespace PelveRel.ViewModel.ReestrTree
         }
 
         /// <summary>
+        /// Тип документа (IC_TYPE) узла документа: числовой суффикс имени типа узла.
+        /// </summary>
+        private static string DocumentType(TypeInReestrTree type)
+        {
+            return type.ToString().Substring("DocumentCtrl".Length);
+        }
+
+        /// <summary>
+        /// Модель представления страницы документа данного типа; page - сама страница.
+        /// </summary>
+        private IViewModelDocumentBase DocumentViewModel(string icType, out UserControl page)
+        {
+            switch (icType)
+            {
+                case "20074": page = viewDoc20074; return viewDoc20074.ViewModel;
+                case "20075": page = viewDoc20075; return viewDoc20075.ViewModel;
+                case "20107": page = viewDoc20107; return viewDoc20107.ViewModel;
+                case "20170": page = viewDoc20170; return viewDoc20170.ViewModel;
+                case "20084": page = viewDoc20084; return viewDoc20084.ViewModel;
+                case "20085": page = viewDoc20085; return viewDoc20085.ViewModel;
+                case "20191": page = viewDoc20191; return viewDoc20191.ViewModel;
+                default: page = viewDoc20192; return viewDoc20192.ViewModel;
+            }
+        }
+
+        /// <summary>
+        /// На страницу документа данного типа ставится новая модель документа, данные в нее загружает load; возвращает страницу.
+        /// </summary>
+        private UserControl LoadDocument(string icType, System.Action<DocumentCtrlModel> load)
+        {
+            UserControl page;
+            var document = new DocumentCtrlModel();
+            load(document);
+            DocumentViewModel(icType, out page).Model = document;
+            return page;
+        }
+
+        /// <summary>
+        /// Новый документ организации выбранного элемента; в дерево он попадает при сохранении.
+        /// </summary>
+        private void addDocument(string icType, string note)
+        {
+            UserControl page;
+            DocumentViewModel(icType, out page);
+            AddObject(page, orgId => LoadDocument(icType, d => d.GetData(null, icType, orgId)), note);
+        }
+
+        /// <summary>
         /// Удаляется организация, объект, источник выбросов или документ; группы не удаляются.
         /// </summary>
         private bool canDelete(object param)
@@ -313,7 +411,8 @@ namespace PelveRel.ViewModel.ReestrTree
         /// </summary>
         private bool canCopy(object param)
         {
-            return Model.SelectedObject != null && (Model.SelectedObject.TypeInTree == TypeInReestrTree.Poo || Model.SelectedObject.TypeInTree == TypeInReestrTree.Cobject1);
+            return Model.SelectedObject != null && (Model.SelectedObject.TypeInTree == TypeInReestrTree.Poo || Model.SelectedObject.TypeInTree == TypeInReestrTree.Cobject1
+                || Model.SelectedObject.TypeInTree >= TypeInReestrTree.DocumentCtrl20074 && Model.SelectedObject.TypeInTree <= TypeInReestrTree.DocumentCtrl20107);
         }
 
         private void copy(object param)
@@ -333,6 +432,15 @@ namespace PelveRel.ViewModel.ReestrTree
                     viewObjTerritory.ViewModel.Model = territory;
                     Model.SelectedNote = ValbeFen.CobjectTerritory;
                     ShowPage(viewObjTerritory);
+                    ValbeFen.SetActionType(1, Model);
+                    return;
+                }
+                if (Model.SelectedObject.TypeInTree != TypeInReestrTree.Poo)
+                {
+                    // Копия разрешения (2.007.4, 2.007.5, 2.010.7): новый документ с данными источника, его строки записываются при сохранении копии.
+                    var icType = DocumentType(Model.SelectedObject.TypeInTree);
+                    var sourceId = Model.SelectedObject.Id;
+                    ShowPage(LoadDocument(icType, d => d.CopyData(sourceId, icType)));
                     ValbeFen.SetActionType(1, Model);
                     return;
                 }
@@ -392,6 +500,30 @@ namespace PelveRel.ViewModel.ReestrTree
                         break;
                     case "PagePon":
                         resId = SaveObject(viewPon.ViewModel.Model, viewPon.ViewModel.Save, TypeInReestrTree.Pon);
+                        break;
+                    case "PageDocumentCtrl20074":
+                        resId = SaveObject(viewDoc20074.ViewModel.Model, viewDoc20074.ViewModel.Save, TypeInReestrTree.DocumentCtrl20074);
+                        break;
+                    case "PageDocumentCtrl20075":
+                        resId = SaveObject(viewDoc20075.ViewModel.Model, viewDoc20075.ViewModel.Save, TypeInReestrTree.DocumentCtrl20075);
+                        break;
+                    case "PageDocumentCtrl20107":
+                        resId = SaveObject(viewDoc20107.ViewModel.Model, viewDoc20107.ViewModel.Save, TypeInReestrTree.DocumentCtrl20107);
+                        break;
+                    case "PageDocumentCtrl20170":
+                        resId = SaveObject(viewDoc20170.ViewModel.Model, viewDoc20170.ViewModel.Save, TypeInReestrTree.DocumentCtrl20170);
+                        break;
+                    case "PageDocumentCtrl20084":
+                        resId = SaveObject(viewDoc20084.ViewModel.Model, viewDoc20084.ViewModel.Save, TypeInReestrTree.DocumentCtrl20084);
+                        break;
+                    case "PageDocumentCtrl20085":
+                        resId = SaveObject(viewDoc20085.ViewModel.Model, viewDoc20085.ViewModel.Save, TypeInReestrTree.DocumentCtrl20085);
+                        break;
+                    case "PageDocumentCtrl20191":
+                        resId = SaveObject(viewDoc20191.ViewModel.Model, viewDoc20191.ViewModel.Save, TypeInReestrTree.DocumentCtrl20191);
+                        break;
+                    case "PageDocumentCtrl20192":
+                        resId = SaveObject(viewDoc20192.ViewModel.Model, viewDoc20192.ViewModel.Save, TypeInReestrTree.DocumentCtrl20192);
                         break;
                     default:
                         resId = Model.SelectedObject.TypeInTree.ToString();
