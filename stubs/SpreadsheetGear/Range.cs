@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using NSheet = NPOI.SS.UserModel.ISheet;
-using NBook = NPOI.SS.UserModel.IWorkbook;
 
 namespace SpreadsheetGear
 {
@@ -19,31 +18,26 @@ namespace SpreadsheetGear
         IRange this[int row, int column] { get; }
         IRange this[int row1, int column1, int row2, int column2] { get; }
         object Value { get; set; }
-        string Formula { get; set; }
-        string FormulaR1C1 { get; set; }
+        string Formula { set; }
         IRange EntireRow { get; }
         IRange Rows { get; }
         IWorksheet Worksheet { get; }
         int Row { get; }
-        int Column { get; }
         int ColumnCount { get; }
         IBorders Borders { get; }
         IFont Font { get; }
-        string NumberFormat { get; set; }
-        bool WrapText { get; set; }
-        HAlign HorizontalAlignment { get; set; }
-        VAlign VerticalAlignment { get; set; }
-        double RowHeight { get; set; }
+        string NumberFormat { set; }
+        bool WrapText { set; }
+        HAlign HorizontalAlignment { set; }
+        VAlign VerticalAlignment { set; }
+        double RowHeight { set; }
         void Insert();
         void Insert(InsertShiftDirection shift);
         void Delete();
         void Merge();
         void AutoFit();
         void Copy(IRange destination);
-        void FillDown();
-        void AutoFill(IRange destination, AutoFillType type);
         ICharacters GetCharacters(int start, int length);
-        void Activate();
     }
 
     public interface IBorders
@@ -53,16 +47,16 @@ namespace SpreadsheetGear
 
     public interface IBorder
     {
-        LineStyle LineStyle { get; set; }
-        BorderWeight Weight { get; set; }
+        LineStyle LineStyle { set; }
+        BorderWeight Weight { set; }
     }
 
     public interface IFont
     {
-        string Name { get; set; }
-        double Size { get; set; }
-        bool Bold { get; set; }
-        UnderlineStyle Underline { get; set; }
+        string Name { set; }
+        double Size { set; }
+        bool Bold { set; }
+        UnderlineStyle Underline { set; }
     }
 
     public interface ICharacters
@@ -76,15 +70,12 @@ namespace SpreadsheetGear
         internal readonly int R1, C1, R2, C2;
         // Whole rows ("5:7", EntireRow): formatting touches only the cells the rows hold.
         private readonly bool wholeRows;
-        // Further areas of an address such as "C15:C17,D15:D17".
-        private readonly List<Range> areas = new List<Range>();
 
         internal Range(Worksheet ws, int r1, int c1, int r2, int c2, bool wholeRows = false)
         {
             Ws = ws;
             R1 = r1; C1 = c1; R2 = r2; C2 = c2;
             this.wholeRows = wholeRows;
-            areas.Add(this);
         }
 
         private NSheet Sheet { get { return Ws.Sheet; } }
@@ -96,23 +87,13 @@ namespace SpreadsheetGear
         {
             get
             {
-                Range first = null;
-                foreach (var part in address.Split(','))
-                {
-                    Range area;
-                    var rows = Regex.Match(part.Trim(), @"^\$?(\d+):\$?(\d+)$");
-                    if (rows.Success)
-                        area = new Range(Ws, R1 + int.Parse(rows.Groups[1].Value) - 1, 0, R1 + int.Parse(rows.Groups[2].Value) - 1, Ws.MaxColumn, true);
-                    else
-                    {
-                        var ends = part.Trim().Split(':');
-                        var a = new CellReference(ends[0]);
-                        var b = new CellReference(ends[ends.Length - 1]);
-                        area = new Range(Ws, R1 + a.Row, C1 + a.Col, R1 + b.Row, C1 + b.Col);
-                    }
-                    if (first == null) first = area; else first.areas.Add(area);
-                }
-                return first;
+                var rows = Regex.Match(address, @"^\$?(\d+):\$?(\d+)$");
+                if (rows.Success)
+                    return new Range(Ws, R1 + int.Parse(rows.Groups[1].Value) - 1, 0, R1 + int.Parse(rows.Groups[2].Value) - 1, Ws.MaxColumn, true);
+                var ends = address.Split(':');
+                var a = new CellReference(ends[0]);
+                var b = new CellReference(ends[ends.Length - 1]);
+                return new Range(Ws, R1 + a.Row, C1 + a.Col, R1 + b.Row, C1 + b.Col);
             }
         }
 
@@ -130,7 +111,6 @@ namespace SpreadsheetGear
         public IRange Rows { get { return this; } }
         public IWorksheet Worksheet { get { return Ws; } }
         public int Row { get { return R1; } }
-        public int Column { get { return C1; } }
         public int ColumnCount { get { return C2 - C1 + 1; } }
         public IBorders Borders { get { return this; } }
         public IBorder this[BordersIndex index] { get { return new Border(this, index); } }
@@ -167,15 +147,6 @@ namespace SpreadsheetGear
         private void SetStyle(string property, object value)
         {
             foreach (var cell in FormatCells()) CellUtil.SetCellStyleProperty(cell, property, value);
-        }
-
-        private ICellStyle FirstStyle
-        {
-            get
-            {
-                var cell = FindCell(R1, C1);
-                return cell == null ? Book.GetCellStyleAt(0) : cell.CellStyle;
-            }
         }
 
         #region values and formulas
@@ -241,64 +212,8 @@ namespace SpreadsheetGear
 
         public string Formula
         {
-            get
-            {
-                var cell = FindCell(R1, C1);
-                if (cell != null && cell.CellType == CellType.Formula) return "=" + cell.CellFormula;
-                return Convert.ToString(GetValue(cell), CultureInfo.CurrentCulture) ?? "";
-            }
-            set
-            {
-                foreach (var cell in FormatCells())
-                {
-                    if (value.StartsWith("="))
-                        cell.SetCellFormula(ToCommaSeparated(value.Substring(1)));
-                    else
-                    {
-                        // Text that is not a formula is taken as typed: a number if it reads as one.
-                        double d;
-                        if (double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out d)) SetValue(cell, d);
-                        else SetValue(cell, value);
-                    }
-                }
-            }
-        }
-
-        private string ToCommaSeparated(string formula)
-        {
-            string sep = Ws.Workbook.Set.ListSeparator;
-            if (sep == ",") return formula;
-            var parts = formula.Split('"');
-            for (int i = 0; i < parts.Length; i += 2) parts[i] = parts[i].Replace(sep, ",");
-            return string.Join("\"", parts);
-        }
-
-        private static readonly Regex r1c1 = new Regex(@"R(\[-?\d+\]|\d+)?C(\[-?\d+\]|\d+)?(?![A-Za-z0-9_(])");
-
-        public string FormulaR1C1
-        {
-            get { return Formula; }
-            set
-            {
-                // R1C1 references (absolute RnCm, relative R[n]C[m]) are turned into A1 ones for
-                // the cell at the top left.
-                var parts = value.Split('"');
-                for (int i = 0; i < parts.Length; i += 2)
-                    parts[i] = r1c1.Replace(parts[i], m =>
-                    {
-                        string row = Part(m.Groups[1].Value, R1), col = Part(m.Groups[2].Value, C1);
-                        return (col.StartsWith("$") ? "$" + CellReference.ConvertNumToColString(int.Parse(col.Substring(1))) : CellReference.ConvertNumToColString(int.Parse(col)))
-                            + (row.StartsWith("$") ? "$" + (int.Parse(row.Substring(1)) + 1) : (int.Parse(row) + 1).ToString());
-                    });
-                Formula = string.Join("\"", parts);
-            }
-        }
-
-        private static string Part(string s, int here)
-        {
-            if (s == "") return here.ToString();
-            if (s.StartsWith("[")) return (here + int.Parse(s.Trim('[', ']'))).ToString();
-            return "$" + (int.Parse(s) - 1);
+            // The code gives only formulas, "=..."; NPOI takes them without the "=".
+            set { foreach (var cell in FormatCells()) cell.SetCellFormula(value.Substring(1)); }
         }
 
         #endregion
@@ -312,7 +227,7 @@ namespace SpreadsheetGear
 
         public void Insert(InsertShiftDirection shift)
         {
-            if (!wholeRows || shift != InsertShiftDirection.Down)
+            if (!wholeRows)
                 throw new NotSupportedException("The stand-in inserts whole rows only.");
             int at = R1, n = R2 - R1 + 1;
             var regions = TakeMergedRegions();
@@ -369,11 +284,6 @@ namespace SpreadsheetGear
 
         public double RowHeight
         {
-            get
-            {
-                var row = Sheet.GetRow(R1);
-                return row == null ? Sheet.DefaultRowHeightInPoints : row.HeightInPoints;
-            }
             set
             {
                 for (int r = R1; r <= R2; r++)
@@ -421,11 +331,6 @@ namespace SpreadsheetGear
 
         public void Merge()
         {
-            foreach (var area in areas) area.MergeArea();
-        }
-
-        private void MergeArea()
-        {
             if (R1 == R2 && C1 == C2) return;
             // Merged areas that overlap this one are taken into it, as Excel does.
             var box = new CellRangeAddress(R1, R2, C1, LastCol);
@@ -448,31 +353,24 @@ namespace SpreadsheetGear
 
         public string NumberFormat
         {
-            get { return FirstStyle.GetDataFormatString(); }
             set { SetStyle(CellUtil.DATA_FORMAT, Book.CreateDataFormat().GetFormat(value)); }
         }
 
         public bool WrapText
         {
-            get { return FirstStyle.WrapText; }
             set { SetStyle(CellUtil.WRAP_TEXT, value); }
         }
 
+        // HAlign and VAlign name NPOI's alignments of the same name.
         public HAlign HorizontalAlignment
         {
-            get { return (HAlign)Array.IndexOf(hAligns, FirstStyle.Alignment); }
-            set { SetStyle(CellUtil.ALIGNMENT, hAligns[(int)value]); }
+            set { SetStyle(CellUtil.ALIGNMENT, Enum.Parse(typeof(NPOI.SS.UserModel.HorizontalAlignment), value.ToString())); }
         }
-
-        private static readonly HorizontalAlignment[] hAligns = { NPOI.SS.UserModel.HorizontalAlignment.General, NPOI.SS.UserModel.HorizontalAlignment.Left, NPOI.SS.UserModel.HorizontalAlignment.Center, NPOI.SS.UserModel.HorizontalAlignment.Right };
 
         public VAlign VerticalAlignment
         {
-            get { return (VAlign)Array.IndexOf(vAligns, FirstStyle.VerticalAlignment); }
-            set { SetStyle(CellUtil.VERTICAL_ALIGNMENT, vAligns[(int)value]); }
+            set { SetStyle(CellUtil.VERTICAL_ALIGNMENT, Enum.Parse(typeof(NPOI.SS.UserModel.VerticalAlignment), value.ToString())); }
         }
-
-        private static readonly VerticalAlignment[] vAligns = { NPOI.SS.UserModel.VerticalAlignment.Top, NPOI.SS.UserModel.VerticalAlignment.Center, NPOI.SS.UserModel.VerticalAlignment.Bottom };
 
         internal void SetBorder(BordersIndex index, BorderStyle style)
         {
@@ -497,18 +395,6 @@ namespace SpreadsheetGear
             }
         }
 
-        internal BorderStyle GetBorder(BordersIndex index)
-        {
-            var s = FirstStyle;
-            switch (index)
-            {
-                case BordersIndex.EdgeTop: return s.BorderTop;
-                case BordersIndex.EdgeLeft: return s.BorderLeft;
-                case BordersIndex.EdgeRight: case BordersIndex.InsideVertical: return s.BorderRight;
-                default: return s.BorderBottom;
-            }
-        }
-
         #endregion
 
         #region copying
@@ -517,9 +403,6 @@ namespace SpreadsheetGear
         {
             var d = (Range)destination;
             int rows = R2 - R1 + 1, cols = LastCol - C1 + 1;
-            // A destination that is a multiple of the source in size gets the source repeated.
-            int dRows = d.R2 - d.R1 + 1, dCols = d.LastCol - d.C1 + 1;
-            int tilesDown = dRows % rows == 0 ? dRows / rows : 1, tilesAcross = dCols % cols == 0 ? dCols / cols : 1;
             // The source is taken into a scratch sheet first, so that overlapping areas copy right.
             var scratchBook = Book is NPOI.HSSF.UserModel.HSSFWorkbook ? (NPOI.SS.UserModel.IWorkbook)new NPOI.HSSF.UserModel.HSSFWorkbook() : new NPOI.XSSF.UserModel.XSSFWorkbook();
             var scratch = scratchBook.CreateSheet();
@@ -528,62 +411,27 @@ namespace SpreadsheetGear
                 for (int c = 0; c < cols; c++)
                 {
                     var sc = FindCell(R1 + r, C1 + c);
-                    if (sc != null) SheetCopier.CopyCell(sc, scratch.CreateRow(r).GetCell(c) ?? scratch.GetRow(r).CreateCell(c), toScratch, 0, 0);
+                    if (sc != null) SheetCopier.CopyCell(sc, (scratch.GetRow(r) ?? scratch.CreateRow(r)).CreateCell(c), toScratch, 0, 0);
                 }
             var back = new SheetCopier.StyleMap(scratchBook, d.Book);
             var merged = Sheet.MergedRegions.Where(g => g.FirstRow >= R1 && g.LastRow <= R2 && g.FirstColumn >= C1 && g.LastColumn <= LastCol).ToList();
-            for (int tr = 0; tr < tilesDown; tr++)
-                for (int tc = 0; tc < tilesAcross; tc++)
+            int top = d.R1, left = d.C1;
+            for (int r = 0; r < rows; r++)
+                for (int c = 0; c < cols; c++)
                 {
-                    int top = d.R1 + tr * rows, left = d.C1 + tc * cols;
-                    for (int r = 0; r < rows; r++)
-                        for (int c = 0; c < cols; c++)
-                        {
-                            var row = scratch.GetRow(r);
-                            var sc = row == null ? null : row.GetCell(c);
-                            if (sc != null)
-                                SheetCopier.CopyCell(sc, d.Cell(top + r, left + c), back, top - R1, left - C1);
-                            else
-                            {
-                                var old = d.FindCell(top + r, left + c);
-                                if (old != null) old.Row.RemoveCell(old);
-                            }
-                        }
-                    foreach (var g in merged)
-                        new Range(d.Ws, g.FirstRow - R1 + top, g.FirstColumn - C1 + left, g.LastRow - R1 + top, g.LastColumn - C1 + left).MergeArea();
+                    var row = scratch.GetRow(r);
+                    var sc = row == null ? null : row.GetCell(c);
+                    if (sc != null)
+                        SheetCopier.CopyCell(sc, d.Cell(top + r, left + c), back, top - R1, left - C1);
+                    else
+                    {
+                        var old = d.FindCell(top + r, left + c);
+                        if (old != null) old.Row.RemoveCell(old);
+                    }
                 }
+            foreach (var g in merged)
+                new Range(d.Ws, g.FirstRow - R1 + top, g.FirstColumn - C1 + left, g.LastRow - R1 + top, g.LastColumn - C1 + left).Merge();
             scratchBook.Close();
-        }
-
-        public void FillDown()
-        {
-            // The first row is carried into the rows below it.
-            if (R2 > R1) new Range(Ws, R1, C1, R1, C2).Copy(new Range(Ws, R1 + 1, C1, R2, C2));
-        }
-
-        public void AutoFill(IRange destination, AutoFillType type)
-        {
-            // LinearTrend: the numbers of the source go on in a straight line (fitted by least
-            // squares, step 1 from a single number) through the rest of the destination.
-            var d = (Range)destination;
-            int n = R2 - R1 + 1;
-            for (int c = d.C1; c <= d.LastCol; c++)
-            {
-                var ys = Enumerable.Range(0, n).Select(i => GetValue(FindCell(R1 + i, c))).ToList();
-                if (!ys.All(y => y is double)) continue;
-                var v = ys.Cast<double>().ToList();
-                double mx = (n - 1) / 2.0, my = v.Average();
-                double sxx = Enumerable.Range(0, n).Sum(i => (i - mx) * (i - mx));
-                double b = n == 1 ? 1 : Enumerable.Range(0, n).Sum(i => (i - mx) * (v[i] - my)) / sxx;
-                double a = my - b * mx;
-                var style = FindCell(R2, c).CellStyle;
-                for (int i = n; i <= d.R2 - d.R1; i++)
-                {
-                    var cell = d.Cell(d.R1 + i, c);
-                    cell.CellStyle = style;
-                    SetValue(cell, a + b * i);
-                }
-            }
         }
 
         #endregion
@@ -591,11 +439,6 @@ namespace SpreadsheetGear
         public ICharacters GetCharacters(int start, int length)
         {
             return new Characters(new Font(this, start, length));
-        }
-
-        public void Activate()
-        {
-            Sheet.ActiveCell = new CellAddress(R1, C1);
         }
 
         /// <summary>
@@ -641,10 +484,10 @@ namespace SpreadsheetGear
             public bool Bold;
             public FontUnderlineType Underline;
         }
-
-        internal NPOI.SS.UserModel.IFont FirstFont { get { return Book.GetFontAt(FirstStyle.FontIndex); } }
     }
 
+    // A continuous line is drawn thin, as SpreadsheetGear's default weight; BorderWeight names NPOI's
+    // border style of the same name.
     internal class Border : IBorder
     {
         private readonly Range range;
@@ -658,27 +501,12 @@ namespace SpreadsheetGear
 
         public LineStyle LineStyle
         {
-            get { return range.GetBorder(index) == BorderStyle.None ? LineStyle.None : LineStyle.Continuous; }
-            set { range.SetBorder(index, value == LineStyle.None ? BorderStyle.None : BorderStyle.Thin); }
+            set { range.SetBorder(index, BorderStyle.Thin); }
         }
 
         public BorderWeight Weight
         {
-            get
-            {
-                switch (range.GetBorder(index))
-                {
-                    case BorderStyle.Hair: return BorderWeight.Hairline;
-                    case BorderStyle.Medium: return BorderWeight.Medium;
-                    case BorderStyle.Thick: return BorderWeight.Thick;
-                    default: return BorderWeight.Thin;
-                }
-            }
-            set
-            {
-                range.SetBorder(index, value == BorderWeight.Hairline ? BorderStyle.Hair : value == BorderWeight.Medium ? BorderStyle.Medium
-                    : value == BorderWeight.Thick ? BorderStyle.Thick : BorderStyle.Thin);
-            }
+            set { range.SetBorder(index, (BorderStyle)Enum.Parse(typeof(BorderStyle), value.ToString())); }
         }
     }
 
@@ -696,26 +524,23 @@ namespace SpreadsheetGear
 
         public string Name
         {
-            get { return range.FirstFont.FontName; }
             set { range.ChangeFont(start, length, f => f.Name = value); }
         }
 
         public double Size
         {
-            get { return range.FirstFont.FontHeightInPoints; }
             set { range.ChangeFont(start, length, f => f.Points = value); }
         }
 
         public bool Bold
         {
-            get { return range.FirstFont.IsBold; }
             set { range.ChangeFont(start, length, f => f.Bold = value); }
         }
 
+        // UnderlineStyle names NPOI's underline of the same name.
         public UnderlineStyle Underline
         {
-            get { return range.FirstFont.Underline == FontUnderlineType.None ? UnderlineStyle.None : UnderlineStyle.Single; }
-            set { range.ChangeFont(start, length, f => f.Underline = value == UnderlineStyle.None ? FontUnderlineType.None : FontUnderlineType.Single); }
+            set { range.ChangeFont(start, length, f => f.Underline = (FontUnderlineType)Enum.Parse(typeof(FontUnderlineType), value.ToString())); }
         }
     }
 

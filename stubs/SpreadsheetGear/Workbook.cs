@@ -10,12 +10,7 @@ namespace SpreadsheetGear
     public interface IWorkbook
     {
         IWorksheets Worksheets { get; }
-        IWorksheet ActiveSheet { get; }
-        ErrorCells ErrorCells { get; set; }
         void SaveAs(string fileName, FileFormat fileFormat);
-        byte[] SaveToMemory(FileFormat fileFormat);
-        void AddWorkbookStylesFromMemory(byte[] buffer);
-        void Close();
     }
 
     public interface IWorksheets
@@ -26,7 +21,7 @@ namespace SpreadsheetGear
 
     public interface ISheet
     {
-        string Name { get; set; }
+        string Name { set; }
         void Select();
         void CopyAfter(ISheet sheet);
     }
@@ -39,27 +34,18 @@ namespace SpreadsheetGear
 
     internal class Workbook : IWorkbook, IWorksheets
     {
-        internal readonly WorkbookSet Set;
-        internal NPOI.SS.UserModel.IWorkbook Book;
+        internal readonly NPOI.SS.UserModel.IWorkbook Book;
 
-        internal Workbook(WorkbookSet set, NPOI.SS.UserModel.IWorkbook book)
+        internal Workbook(NPOI.SS.UserModel.IWorkbook book)
         {
-            Set = set;
             Book = book;
         }
 
         public IWorksheets Worksheets { get { return this; } }
         public int Count { get { return Book.NumberOfSheets; } }
         public IWorksheet this[int index] { get { return new Worksheet(this, Book.GetSheetAt(index)); } }
-        public IWorksheet ActiveSheet { get { return this[Book.ActiveSheetIndex]; } }
-        public ErrorCells ErrorCells { get; set; }
 
         public void SaveAs(string fileName, FileFormat fileFormat)
-        {
-            File.WriteAllBytes(fileName, SaveToMemory(fileFormat));
-        }
-
-        public byte[] SaveToMemory(FileFormat fileFormat)
         {
             NPOI.SS.UserModel.IWorkbook book = Book;
             // The format asked for decides the file kind; a workbook of the other kind is copied
@@ -79,23 +65,8 @@ namespace SpreadsheetGear
             using (var ms = new MemoryStream())
             {
                 book.Write(ms, true);
-                return ms.ToArray();
+                File.WriteAllBytes(fileName, ms.ToArray());
             }
-        }
-
-        public void AddWorkbookStylesFromMemory(byte[] buffer)
-        {
-            // Named styles are not carried by NPOI; the cell styles of the given workbook are
-            // added so that they can be found by Range formatting.
-            var source = WorkbookFactory.Create(new MemoryStream(buffer));
-            var map = new SheetCopier.StyleMap(source, Book);
-            for (int i = 0; i < source.NumCellStyles; i++)
-                map.Get(source.GetCellStyleAt(i));
-        }
-
-        public void Close()
-        {
-            Book.Close();
         }
     }
 
@@ -119,7 +90,6 @@ namespace SpreadsheetGear
 
         public string Name
         {
-            get { return Sheet.SheetName; }
             set { Workbook.Book.SetSheetName(Index, value); }
         }
 

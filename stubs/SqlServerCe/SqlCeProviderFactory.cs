@@ -1,7 +1,6 @@
 // Stand-in for SQL Server Compact 4.0's SqlCeProviderFactory (System.Data.SqlServerCe), registered in
 // DbProviderFactories under "System.Data.SqlServerCe.4.0"; its connections and commands wrap System.Data.SQLite.
 using System.Data.Common;
-using System.Data.SQLite;
 
 namespace System.Data.SqlServerCe
 {
@@ -11,6 +10,5 @@ namespace System.Data.SqlServerCe
 
 		public override DbConnection CreateConnection() { return new SqlCeConnection(); }
 		public override DbCommand CreateCommand() { return new SqlCeCommand(); }
-		public override DbParameter CreateParameter() { return new SQLiteParameter(); }
 	}
 }
