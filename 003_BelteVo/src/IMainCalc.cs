@@ -184,7 +184,7 @@ namespace BelteVo
 
     void ClearApgPolluterOrgs();
 
-    double GetCfPa(DateTime CalcPeriodBegin, string ObjectId);
+    double GetCfPa(DateTime CalcPeriodBegin, string ObjectId = null);
 
     double GetCfUa(DateTime CalcPeriodBegin, string ObjectId, string CpmOkatoCode);
 
@@ -199,9 +199,9 @@ namespace BelteVo
 
     double GetCfWf(bool indSpec, bool indZone, DateTime beginDate, int FRof);
 
-    double GetCfEsWs(DateTime beginDate, string okatoId, string cpTotalOkatoId);
+    double GetCfEsWs(DateTime beginDate, string okatoId, string cpTotalOkatoId = null);
 
-    double GetCfEsEm(DateTime beginDate, string okatoId, string cpTotalOkatoId);
+    double GetCfEsEm(DateTime beginDate, string okatoId, string cpTotalOkatoId = null);
 
     double GetWasteFactCfFb(DateTime beginDate, string wastePayId, byte wsType, byte indType, byte wpTKO);
 

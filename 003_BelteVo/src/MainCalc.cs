@@ -694,7 +694,7 @@ namespace BelteVo
                 // Takes the newest watershed row for the root OKATO regardless of beginDate. Null
                 // rows in the table are skipped.
                 WatershedCoeffEntity wc = WaterCoefficients.Where(t => t != null).Where(
-                    t => t.WatershedId == okatoId).OrderByDescending(t => t.Date).FirstOrDefault();
+                    t => t.OkatoId == okatoId).OrderByDescending(t => t.Date).FirstOrDefault();
                 // With no row for the watershed the coefficient is 1; otherwise PayAqua is rounded
                 // to two places, for example 1.137 becomes 1.14.
                 return wc == null ? 1 : Math.Round(wc.PayAqua, 2);

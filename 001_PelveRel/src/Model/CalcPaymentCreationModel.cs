@@ -63,8 +63,6 @@ namespace PelveRel.Model
             };
             check(!string.IsNullOrEmpty(OrganizationId), "OrganizationId", "Организация - обязательное поле.");
             check(!string.IsNullOrEmpty(RpnId), "RpnId", "Орган Росприроднадзора - обязательное поле.");
-            check(Year != null, "Year", "Год - обязательное поле.");
-            check(Period != null, "Period", "Период - обязательное поле.");
             return result;
         }
     }

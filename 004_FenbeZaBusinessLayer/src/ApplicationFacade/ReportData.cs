@@ -299,10 +299,6 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         }
     }
     /// <summary>
-    /// Permit or supporting document attached to a report row, together with the dates and limits
-    /// derived from it for the period calculation.
-    /// </summary>
-    /// <summary>
     /// Вещество, по которому в документе установлен норматив выброса.
     /// </summary>
     public class ReportStatEmiss
@@ -310,6 +306,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         public string OrgPollutantId { get; set; }
     }
 
+    /// <summary>
+    /// Permit or supporting document attached to a report row, together with the dates and limits
+    /// derived from it for the period calculation.
+    /// </summary>
     public class ReportDocumentData: ICpFactDocumentData
     {
         public string Id { get; set; }
@@ -417,10 +417,6 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
         public bool IsNeed { get; set; }
 
         /// <summary>
-        /// Creates the four helper lists so callers can add to them without a null check;
-        /// ListRptTechWasteDoc is not created.
-        /// </summary>
-        /// <summary>
         /// Строка документа для расчета факта: реквизиты и сроки действия документа.
         /// </summary>
         public static readonly System.Linq.Expressions.Expression<Func<CaltaVia.DocEntity, ReportDocumentData>> FromDoc = d => new ReportDocumentData
@@ -437,6 +433,10 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
             IsReCalc = d.IsReCalc
         };
 
+        /// <summary>
+        /// Creates the four helper lists so callers can add to them without a null check;
+        /// ListRptTechWasteDoc is not created.
+        /// </summary>
         public ReportDocumentData()
         {
             EmissId = new List<string>();

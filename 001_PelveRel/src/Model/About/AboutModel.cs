@@ -1,20 +1,9 @@
-using DalsaZo;
-
 namespace PelveRel.Model.About
 {
     /// <summary>
-    /// Модель окна "О программе" (PageAbout): версии программы и базы данных.
+    /// Модель окна "О программе" (PageAbout).
     /// </summary>
     public class AboutModel
     {
-        public string Version
-        {
-            get { return "Версия программы: " + CommonHelper.ClientVersion; }
-        }
-
-        public string DBVersion
-        {
-            get { return "Версия базы данных: " + CommonHelper.DBVersion; }
-        }
     }
 }

@@ -211,7 +211,6 @@ namespace PelveRel.Model.CalcPaymentEdit
                     ErrorInfoBuilder.AddInfo(info, new ErrorInfo { ErrorType = ErrorType.Critical, ErrorText = text });
             };
             check(!string.IsNullOrEmpty(RPNId), "RPNId", "Орган Росприроднадзора - обязательное поле.");
-            check(RptPeriod != 0, "RptPeriod", "Отчетный период - обязательное поле.");
             check(!string.IsNullOrEmpty(FName), "FName", "Полное наименование - обязательное поле.");
             check(!string.IsNullOrEmpty(AddrStr), "AddrStr", "Адрес - обязательное поле.");
             return result;

@@ -161,8 +161,8 @@ namespace PelveRel.Model.CpTotalOkatoEdit
             TheBusinessLayer.GeneralLogic.CLLoadOkato(OkatoId);
             var calc = Common.CLMain.GetMainCalc();
             var begin = TheBusinessLayer.CalculateLogic.GetCpBeginDate(CalcPaymentId, true);
-            CfEsEm = Convert.ToDecimal(calc.GetCfEsEm(begin, OkatoId, null));
-            CfEsWs = Convert.ToDecimal(calc.GetCfEsWs(begin, OkatoId, null));
+            CfEsEm = Convert.ToDecimal(calc.GetCfEsEm(begin, OkatoId));
+            CfEsWs = Convert.ToDecimal(calc.GetCfEsWs(begin, OkatoId));
         }
 
         public override bool IsValid(ErrorInfo info = null, string propertyName = null)

@@ -23,8 +23,6 @@ namespace PelveRel.Model.Shared
     {
         public List<CpStatObjEmissRowModel> Data { get; set; }
 
-        public string Note { get; set; }
-
         public void GetDataTree(List<CObjectSharedRowModel> cobjects, List<DocumentCtrlSharedRowModel> documents)
         {
             Data = TheBusinessLayer.CpStatObjEmissLogic.GetCpStatObjEmisses(t => t.Select(a => new CpStatObjEmissRowModel

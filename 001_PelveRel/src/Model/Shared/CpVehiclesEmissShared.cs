@@ -22,8 +22,6 @@ namespace PelveRel.Model.Shared
     {
         public List<CpVehiclesEmissRowModel> Data { get; set; }
 
-        public string Note { get; set; }
-
         public void GetDataTree()
         {
             Data = TheBusinessLayer.CpVehiclesEmissLogic.GetCpVehiclesEmisses(t => t.Select(a => new CpVehiclesEmissRowModel

@@ -53,63 +53,6 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             });
         }
 
-        /// <summary>
-        /// Добавить загрязнители к документам объединяемого стат объекта
-        /// </summary>
-        /// <param name="docs">документы</param>
-        /// <param name="cobjectTerrId">выбранный территориальный стат объект</param>
-        /// <param name="cobjId">новый стат объект</param>
-        /// <param name="FRof"> Выбор типа загрязнителей </param>
-        /// <param name="organizationId">организация</param>
-        private void AddOrgPollutions(List<ICpFactDocumentData> docs, string cobjectTerrId, string cobjId, int? FRof,
-            string organizationId)
-        {
-            MainContext mainContext = new MainContext();
-            // Ids are appended to each document's existing list. Distinct only removes repeats
-            // within one query, so calling this twice repeats the ids.
-            docs.ForEach(doc =>
-            {
-                // Mode 1 keeps pollutants that have a limit year for the new object. Mode 2 keeps
-                // pollutants that have a transfer limit year for the new object and the given
-                // organization. Any other value, null included, keeps only pollutants with neither
-                // kind of limit year.
-                if (FRof == 1)
-                {
-                    // A pollutant belongs to the document in either of two ways: directly through
-                    // DocId, or through a document-object link that points to the chosen
-                    // territorial object.
-                    doc.OrgPollutionId.AddRange(mainContext.WastePollutants
-                        .Where(emissPol => (emissPol.DocObj != null && emissPol.DocObj.DocId == doc.Id && emissPol.DocObj.CObjectId == cobjectTerrId
-                                            || emissPol.DocId == doc.Id)
-                                           && emissPol.WasteLimitYears.Where(d => d.CObjectId == cobjId).Any())
-                        .Select(emissPol => emissPol.OrgPollutantId)
-                        .Distinct()
-                        .ToList());
-                }
-                else if (FRof == 2)
-                {
-                    doc.OrgPollutionId.AddRange(mainContext.WastePollutants
-                        .Where(emissPol => (emissPol.DocObj != null && emissPol.DocObj.DocId == doc.Id && emissPol.DocObj.CObjectId == cobjectTerrId
-                                            || emissPol.DocId == doc.Id)
-                                           && emissPol.WasteTrLimitYears.Where(d => d.CObjectId == cobjId && d.OrganizationId == organizationId).Any())
-                        .Select(emissPol => emissPol.OrgPollutantId)
-                        .Distinct()
-                        .ToList());
-                }
-                else
-                {
-                    doc.OrgPollutionId.AddRange(mainContext.WastePollutants
-                        .Where(emissPol => (emissPol.DocObj != null && emissPol.DocObj.DocId == doc.Id && emissPol.DocObj.CObjectId == cobjectTerrId
-                                            || emissPol.DocId == doc.Id)
-                                           && !emissPol.WasteLimitYears.Any()
-                                           && !emissPol.WasteTrLimitYears.Any())
-                        .Select(emissPol => emissPol.OrgPollutantId)
-                        .Distinct()
-                        .ToList());
-                }
-            });
-        }
-
         private IQueryable<ReportDocumentData> ApplyReCalcFilter(IQueryable<DocEntity> docs, ICpStatObjEmissFactData factData)
         {
             var isManual = factData.IsManual;

@@ -209,8 +209,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                         // VSS takes the first non-zero annual VSS limit found for this pollutant
                         // among the matching permits. If none is set, it falls back to 0.
+                        var docObjIds = listFactDoc.Select(d => d.DocObjId).ToList();
                         var vs = (from limit in mainContext.WaterLimits
-                                  where listFactDoc.Select(d => d.DocObjId).Contains(limit.DocObjId) &&
+                                  where docObjIds.Contains(limit.DocObjId) &&
                                         limit.OrgPollutantId == orgPolId && limit.PermVSSY.HasValue && limit.PermVSSY != 0
                                   select limit.PermVSSY).Cast<decimal?>().FirstOrDefault() ?? 0;
 

@@ -73,8 +73,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     {
                         // ставки от ресурсов
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(cobjectOkato.Id);
-                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, cobjectOkato.Id, null));
-                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, cobjectOkato.Id, null));
+                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, cobjectOkato.Id));
+                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, cobjectOkato.Id));
 
                         string cpTotalOkatoId = CreateCpTotalOkato(calcPaymentId, cobjectOkato, bccPlata, CfEsEm, CfEsWs, dataContext);
                         CLLoadTotalOkato(cpTotalOkatoId, true);
@@ -154,14 +154,14 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     if (dataContext.Docs.Where(d => d.OrganizationId == org.Id).Any() && listCfEsRootOkato.Contains(rootCpEsOkato))
                     {
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(entityOkato.Id);
-                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, entityOkato.Id, null));
-                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, entityOkato.Id, null));
+                        decimal CfEsEm = Convert.ToDecimal(MainCalcData.GetCfEsEm(calcPeriod.Begin, entityOkato.Id));
+                        decimal CfEsWs = Convert.ToDecimal(MainCalcData.GetCfEsWs(calcPeriod.Begin, entityOkato.Id));
 
                         string cpTotalOkatoId = CreateCpTotalOkato(calcPaymentId, entityOkato, bccPlata, CfEsEm, CfEsWs, dataContext);
                         CLLoadTotalOkato(cpTotalOkatoId, true);
 
                         List<ICpFactDocumentData> listDoc = GetDocuments20074ByOrganization(org.Id, calcPeriod.Begin, calcPeriod.End);
-                        decimal CfPa = Convert.ToDecimal(MainCalcData.GetCfPa(calcPeriod.Begin, null));
+                        decimal CfPa = Convert.ToDecimal(MainCalcData.GetCfPa(calcPeriod.Begin));
                         if (listDoc.Any())
                         {
                             decimal CfUa = Convert.ToDecimal(MainCalcData.GetCfUa(calcPeriod.Begin, null, entityOkato.Code));

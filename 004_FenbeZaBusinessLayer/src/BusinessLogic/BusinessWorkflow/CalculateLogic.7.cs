@@ -63,12 +63,12 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         // Loads the territory before the coefficients for it are read below.
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(orgOkato.Id);//загрузить для иерархии
 
-                        var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, orgOkato.Id, null));
-                        var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, orgOkato.Id, null));
+                        var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, orgOkato.Id));
+                        var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, orgOkato.Id));
                         // Organization-level payment: the waste coefficient is taken without a
                         // site, unlike the site loops, which pass the site id.
                         var cfWf = Convert.ToDecimal(mainCalc.GetCfWf(false, false, calcPeriod.Begin, 0));
-                        var cfPa = Convert.ToDecimal(mainCalc.GetCfPa(calcPeriod.Begin, null));
+                        var cfPa = Convert.ToDecimal(mainCalc.GetCfPa(calcPeriod.Begin));
 
                         string cpTotalOkatoId = CreateCpTotalOkato(
                             calcPaymentId, orgOkato, bcc, cfEsEm, cfEsWs, mainContext);
@@ -120,8 +120,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     TheBusinessLayer.CalculateLogic.CLLoadCObject(cObject.Id);//загрузить CObject для иерархии
                     TheBusinessLayer.GeneralLogic.CLLoadOkato(cObject.Okato.Id);
 
-                    var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, cObject.Okato.Id, null));
-                    var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, cObject.Okato.Id, null));
+                    var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, cObject.Okato.Id));
+                    var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, cObject.Okato.Id));
                     var cfWf = Convert.ToDecimal(mainCalc.GetCfWf(cObject.Id, calcPeriod.Begin, 1));
                     var cfPa = Convert.ToDecimal(mainCalc.GetCfPa(calcPeriod.Begin, cObject.Id));
 
@@ -174,8 +174,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     TheBusinessLayer.CalculateLogic.CLLoadCObject(cObject.Id);//загрузить CObject для иерархии
                     TheBusinessLayer.GeneralLogic.CLLoadOkato(cObject.Okato.Id);
 
-                    var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, cObject.Okato.Id, null));
-                    var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, cObject.Okato.Id, null));
+                    var cfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(calcPeriod.Begin, cObject.Okato.Id));
+                    var cfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(calcPeriod.Begin, cObject.Okato.Id));
                     var cfWf = Convert.ToDecimal(mainCalc.GetCfWf(cObject.Id, calcPeriod.Begin, 2));
                     var cfPa = Convert.ToDecimal(mainCalc.GetCfPa(calcPeriod.Begin, cObject.Id));
 

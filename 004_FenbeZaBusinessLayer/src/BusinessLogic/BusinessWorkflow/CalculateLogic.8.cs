@@ -41,8 +41,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         // The territory is loaded before GetCfEsEm and GetCfEsWs are called for
                         // it.
                         TheBusinessLayer.GeneralLogic.CLLoadOkato(okato.OkatoId);
-                        okato.CfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(clbegin, okato.OkatoId, null));
-                        okato.CfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(clbegin, okato.OkatoId, null));
+                        okato.CfEsEm = Convert.ToDecimal(mainCalc.GetCfEsEm(clbegin, okato.OkatoId));
+                        okato.CfEsWs = Convert.ToDecimal(mainCalc.GetCfEsWs(clbegin, okato.OkatoId));
                     }
                     //запоминаем значения для поиска
                     if (isClosing)
