@@ -3,7 +3,6 @@
 namespace DevExpress.Data.Async { internal static class Placeholder { } }
 namespace DevExpress.Mvvm { internal static class Placeholder { } }
 namespace DevExpress.Mvvm.Native { internal static class Placeholder { } }
-namespace DevExpress.Mvvm.UI { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Core.Native { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Core.ServerMode { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Editors.Settings { internal static class Placeholder { } }
