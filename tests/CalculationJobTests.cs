@@ -43,31 +43,7 @@ namespace PelveRel.Tests
 
 			public Register()
 			{
-				string file, dir = Path.Combine(Path.GetTempPath(), "CalculationJobTests"), cwd = Environment.CurrentDirectory;
-				using (var context = new MainContext()) file = context.Database.Connection.DataSource;
-				Directory.CreateDirectory(Path.GetDirectoryName(file));
-				File.Delete(file);
-				Directory.CreateDirectory(dir);
-				Directory.CreateDirectory(CommonHelper.DesktopPath);
-				File.Copy(typeof(TheBusinessLayer).Assembly.Location, Path.Combine(dir, "PelveRel.exe"), true);
-				var saved = CommonHelper.DBVersion;
-				InitializerEventArgs result = null;
-				var done = new ManualResetEvent(false);
-				Environment.CurrentDirectory = dir;
-				try
-				{
-					using (IInitializer initializer = TheBusinessLayer.InitializationWorkflow.CreateInitializer())
-					{
-						initializer.Completed += (s, a) => { result = a; done.Set(); };
-						initializer.Initialize(true);
-						done.WaitOne(TimeSpan.FromMinutes(5));
-					}
-				}
-				finally
-				{
-					Environment.CurrentDirectory = cwd;
-					CommonHelper.DBVersion = saved;
-				}
+				var result = FenbeZaTests.CreateDatabase(Path.Combine(Path.GetTempPath(), "CalculationJobTests"));
 				if (!string.IsNullOrEmpty(result?.ErrorInfo)) throw new Exception(result.ErrorInfo);
 				// Вкладка расчетов (ViewModelFrmMain.SelectedTabIndex = 1) в только что запущенной программе.
 				Common.CLMain = null;

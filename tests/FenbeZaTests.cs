@@ -104,10 +104,9 @@ namespace PelveRel.Tests
 		// схему в пустом .sdf из App.config и загружает все справочники PelveRelRes; версия БД берется из
 		// PelveRel.exe в текущей папке и в конце помечается действующей. Initialize(true) передает ошибку
 		// в ErrorInfo, а не бросает ее в потоке пула.
-		[Fact]
-		public void NewDatabase_CreatedByInitializer()
+		internal static InitializerEventArgs CreateDatabase(string dir)
 		{
-			string file, dir = Path.Combine(Path.GetTempPath(), "FenbeZaTests.NewDatabase"), cwd = Environment.CurrentDirectory;
+			string file, cwd = Environment.CurrentDirectory;
 			using (var context = new MainContext()) file = context.Database.Connection.DataSource;
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.Delete(file);
@@ -132,6 +131,13 @@ namespace PelveRel.Tests
 				Environment.CurrentDirectory = cwd;
 				CommonHelper.DBVersion = saved;
 			}
+			return result;
+		}
+
+		[Fact]
+		public void NewDatabase_CreatedByInitializer()
+		{
+			var result = CreateDatabase(Path.Combine(Path.GetTempPath(), "FenbeZaTests.NewDatabase"));
 			Assert.True(string.IsNullOrEmpty(result.ErrorInfo), result.ErrorInfo);
 			Assert.Equal("Завершено", result.Stage);
 			using (var context = new MainContext())

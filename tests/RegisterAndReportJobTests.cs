@@ -28,29 +28,8 @@ namespace PelveRel.Tests
 		{
 			public Database()
 			{
-				string dir = Path.Combine(Path.GetTempPath(), "RegisterAndReportJobTests"), cwd = Environment.CurrentDirectory;
-				string file;
-				using (var context = new MainContext()) file = context.Database.Connection.DataSource;
-				Directory.CreateDirectory(Path.GetDirectoryName(file));
-				File.Delete(file);
-				Directory.CreateDirectory(dir);
 				if (Directory.Exists(ExportRoot)) Directory.Delete(ExportRoot, true);
-				Directory.CreateDirectory(CommonHelper.DesktopPath);
-				// Версию новой БД Initializer берет из PelveRel.exe в текущей папке.
-				File.Copy(typeof(TheBusinessLayer).Assembly.Location, Path.Combine(dir, "PelveRel.exe"), true);
-				var done = new ManualResetEvent(false);
-				InitializerEventArgs result = null;
-				Environment.CurrentDirectory = dir;
-				try
-				{
-					using (IInitializer initializer = TheBusinessLayer.InitializationWorkflow.CreateInitializer())
-					{
-						initializer.Completed += (s, a) => { result = a; done.Set(); };
-						initializer.Initialize(true);
-						done.WaitOne(TimeSpan.FromMinutes(5));
-					}
-				}
-				finally { Environment.CurrentDirectory = cwd; }
+				var result = FenbeZaTests.CreateDatabase(Path.Combine(Path.GetTempPath(), "RegisterAndReportJobTests"));
 				if (!string.IsNullOrEmpty(result?.ErrorInfo)) throw new Exception(result.ErrorInfo);
 			}
 		}
