@@ -1,4 +1,4 @@
-// Plain stand-in for DevExpress (localizer bases and string ids); builds only, no DevExpress behaviour.
+// Stand-in for DevExpress (localizer bases and string ids): the program's localizers fill these tables; the stand-in's controls use WPF's own texts.
 using System.Collections.Generic;
 
 namespace DevExpress.Utils.Localization

@@ -5,7 +5,6 @@ namespace DevExpress.Mvvm { internal static class Placeholder { } }
 namespace DevExpress.Mvvm.Native { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Core.Native { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Core.ServerMode { internal static class Placeholder { } }
-namespace DevExpress.Xpf.Editors.Settings { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Layout.Core { internal static class Placeholder { } }
 namespace DevExpress.Xpf.Printing { internal static class Placeholder { } }
 namespace DevExpress.XtraReports.UI { internal static class Placeholder { } }
