@@ -41,7 +41,14 @@ namespace DevExpress.Xpf.Grid
 		public string FieldName { get; set; }
 		public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 		public DataGridLength Width { get; set; } = DataGridLength.Auto;
-		public int VisibleIndex { get; set; }
+		int visibleIndex;
+		public int VisibleIndex
+		{
+			get { return visibleIndex; }
+			set { visibleIndex = value; if (Owner != null && Owner.DataGrid.Columns.Contains(DataGridColumn) && value < Owner.DataGrid.Columns.Count) DataGridColumn.DisplayIndex = value; }
+		}
+		internal DataGridColumn DataGridColumn { get; private set; }
+		internal GridControl Owner { get; set; }
 		public bool ReadOnly { get; set; }
 		public DefaultBoolean AllowEditing { get; set; }
 		public BaseEditSettings EditSettings
@@ -83,7 +90,7 @@ namespace DevExpress.Xpf.Grid
 			BindingOperations.SetBinding(column, DataGridColumn.HeaderProperty, new Binding("Header") { Source = this, TargetNullValue = FieldName });
 			column.Width = Width;
 			column.IsReadOnly = readOnly;
-			return column;
+			return DataGridColumn = column;
 		}
 	}
 
@@ -210,7 +217,7 @@ namespace DevExpress.Xpf.Grid
 		void BuildColumns()
 		{
 			DataGrid.Columns.Clear();
-			foreach (var column in columns.OrderBy(c => c.VisibleIndex)) DataGrid.Columns.Add(column.CreateDataGridColumn());
+			foreach (var column in columns.OrderBy(c => c.VisibleIndex)) { column.Owner = this; DataGrid.Columns.Add(column.CreateDataGridColumn()); }
 		}
 
 		internal void UpdateSummary()
@@ -323,7 +330,7 @@ namespace DevExpress.Xpf.Grid
 			Grid.UpdateSummary();
 		}
 
-		GridColumn ColumnOf(DataGridColumn column) { int i = DataGrid.Columns.IndexOf(column); return i >= 0 && i < Grid.Columns.Count ? Grid.Columns.OrderBy(c => c.VisibleIndex).ElementAt(i) : null; }
+		GridColumn ColumnOf(DataGridColumn column) { return Grid.Columns.FirstOrDefault(c => c.DataGridColumn == column); }
 
 		void OnBeginningEdit(object sender, DataGridBeginningEditEventArgs e)
 		{

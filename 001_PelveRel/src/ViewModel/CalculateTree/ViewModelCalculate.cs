@@ -328,6 +328,7 @@ namespace PelveRel.ViewModel.CalculateTree
             Save = new RelayCommand(save, canSave);
             Cancel = new RelayCommand(cancel, canCancel);
             SelectObject = new RelayCommand(selectObject);
+            InitTreeView = new RelayCommand(p => this.Model.GetDataForTree());
             ExportXML = new RelayCommand(exportXML);
             ExportXLS = new RelayCommand(exportXLS);
             LinkRPN = new RelayCommand(linkRPN);

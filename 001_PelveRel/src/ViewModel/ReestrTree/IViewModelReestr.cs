@@ -65,6 +65,23 @@ namespace PelveRel.ViewModel.ReestrTree
         /// </summary>
         ICommand AddDoc20107 { get; }
         /// <summary>
+        /// Команды добавления документов по отходам: лицензии, договора о передаче отходов, акта приема-передачи,
+        /// акта самостоятельной утилизации и заключения ГЭЭ
+        /// </summary>
+        ICommand AddDoc20170 { get; }
+        ICommand AddDoc20084 { get; }
+        ICommand AddDoc20085 { get; }
+        ICommand AddDoc20191 { get; }
+        ICommand AddDoc20192 { get; }
+        /// <summary>
+        /// Команда добавления источника выбросов, подлежащего государственному учету и нормированию (ПОО)
+        /// </summary>
+        ICommand AddPoo { get; }
+        /// <summary>
+        /// Команда добавления источника выбросов, не подлежащего государственному учету и нормированию (ПОН)
+        /// </summary>
+        ICommand AddPon { get; }
+        /// <summary>
         /// Команда удаления строки в дереве реестра
         /// </summary>
         ICommand Delete { get; }

@@ -51,6 +51,13 @@ namespace PelveRel.ViewModel.ReestrTree
             AddDoc20074 = new RelayCommand(p => addDocument("20074", ValbeFen.DocumentCtrlEjection));
             AddDoc20075 = new RelayCommand(p => addDocument("20075", ValbeFen.DocumentCtrlThrow));
             AddDoc20107 = new RelayCommand(p => addDocument("20107", ValbeFen.DocumentCtrlLimit));
+            AddDoc20170 = new RelayCommand(p => addDocument("20170", ValbeFen.DocumentCtrlLicWaste));
+            AddDoc20084 = new RelayCommand(p => addDocument("20084", ValbeFen.DocumentCtrlAgrWaste));
+            AddDoc20085 = new RelayCommand(p => addDocument("20085", ValbeFen.DocumentCtrlActWaste));
+            AddDoc20191 = new RelayCommand(p => addDocument("20191", ValbeFen.DocumentCtrlActUtil));
+            AddDoc20192 = new RelayCommand(p => addDocument("20192", ValbeFen.DocumentCtrlGee));
+            AddPoo = new RelayCommand(addPoo);
+            AddPon = new RelayCommand(addPon);
             Delete = new RelayCommand(delete, canDelete);
             Copy = new RelayCommand(copy, canCopy);
             BeforeSelectObject = new RelayCommand(beforeSelectObject);
@@ -87,6 +94,13 @@ namespace PelveRel.ViewModel.ReestrTree
         public ICommand AddDoc20074 { get; private set; }
         public ICommand AddDoc20075 { get; private set; }
         public ICommand AddDoc20107 { get; private set; }
+        public ICommand AddDoc20170 { get; private set; }
+        public ICommand AddDoc20084 { get; private set; }
+        public ICommand AddDoc20085 { get; private set; }
+        public ICommand AddDoc20191 { get; private set; }
+        public ICommand AddDoc20192 { get; private set; }
+        public ICommand AddPoo { get; private set; }
+        public ICommand AddPon { get; private set; }
         public ICommand Delete { get; private set; }
         public ICommand Copy { get; private set; }
         public ICommand BeforeSelectObject { get; private set; }
@@ -312,6 +326,25 @@ namespace PelveRel.ViewModel.ReestrTree
         }
 
         /// <summary>
+        /// Новый источник выбросов организации выбранного элемента; в дерево он попадает при сохранении.
+        /// </summary>
+        private void addPoo(object param)
+        {
+            AddObject(viewPoo, orgId =>
+            {
+                viewPoo.ViewModel.Model = new PooModel { OrgId = orgId };
+                viewPoo.ViewModel.RaisePropertyChanged("Type");
+                viewPoo.ViewModel.RaisePropertyChanged("IsMovable");
+                viewPoo.ViewModel.RaisePropertyChanged("IsNotMovable");
+            }, ValbeFen.Poo);
+        }
+
+        private void addPon(object param)
+        {
+            AddObject(viewPon, orgId => viewPon.ViewModel.Model.CreateNew(orgId), ValbeFen.Pon);
+        }
+
+        /// <summary>
         /// Тип документа (IC_TYPE) узла документа: числовой суффикс имени типа узла.
         /// </summary>
         private static string DocumentType(TypeInReestrTree type)
@@ -480,6 +513,10 @@ namespace PelveRel.ViewModel.ReestrTree
                             {
                                 Model.GetDataForTree();
                                 Model.SelectNode(TypeInReestrTree.Organization, resId);
+                                // Новая организация появляется и в деревьях расчетов и отчетов; с первой из них показываются их вкладки.
+                                PelveRel.ViewModel.CalculateTree.ViewModelCalculate.CalculateInstance.InitTreeView.Execute(null);
+                                PelveRel.ViewModel.ReportTree.ViewModelReport.ReportInstance.InitTreeView.Execute(null);
+                                ((ViewModelFrmMain)Application.Current.MainWindow.DataContext).RaisePropertyChanged("IsOtherTabVisible");
                             }
                         }
                         break;

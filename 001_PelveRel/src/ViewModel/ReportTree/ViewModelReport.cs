@@ -41,6 +41,7 @@ namespace PelveRel.ViewModel.ReportTree
         {
             this.Model = model;
             SelectObject = new RelayCommand(selectObject);
+            InitTreeView = new RelayCommand(p => this.Model.GetDataForTree());
             AddRptTechWaste = new RelayCommand(addRptTechWaste, canAddRpt);
             AddRpt2TP = new RelayCommand(addRpt2TP, canAddRpt);
             AddRpt2TPRecult = new RelayCommand(addRpt2TPRecult, canAddRpt);

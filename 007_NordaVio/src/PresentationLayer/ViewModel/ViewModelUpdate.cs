@@ -49,6 +49,9 @@ namespace NordaVio.PresentationLayer.ViewModel
 				{
 					Model.IsCompletedUpdate = true;
 					Model.OnPropertyChanged("IsCompletedUpdate");
+					// The window has no title-bar close button: its Close button is enabled once the update ends.
+					Model.IsButtonsEnabled = true;
+					Model.OnPropertyChanged("IsButtonsEnabled");
 				}
 				else
 				{
