@@ -112,7 +112,7 @@ namespace DevExpress.Xpf.Grid
 		public const int NewItemRowHandle = int.MinValue + 1;
 
 		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(GridControl),
-			new PropertyMetadata(null, (d, e) => { var g = (GridControl)d; g.DataGrid.ItemsSource = (IEnumerable)e.NewValue; g.ApplyFilter(); }));
+			new PropertyMetadata(null, (d, e) => ((GridControl)d).OnItemsSourceChanged((IEnumerable)e.NewValue)));
 		public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(GridControl),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((GridControl)d).CurrentItem = e.NewValue));
 		public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register("CurrentItem", typeof(object), typeof(GridControl),
@@ -189,10 +189,30 @@ namespace DevExpress.Xpf.Grid
 			return row;
 		}
 
+		/// <summary>As the grid focuses its first row, a new list or filter makes its first row current unless it shows the current one.</summary>
+		void OnItemsSourceChanged(IEnumerable items)
+		{
+			DataGrid.ItemsSource = items;
+			ApplyFilter();
+			FocusFirstRowIfLost();
+		}
+
+		void FocusFirstRowIfLost()
+		{
+			if (CurrentItem == null || !DataGrid.Items.Contains(CurrentItem))
+				CurrentItem = DataGrid.Items.Cast<object>().FirstOrDefault(i => i != CollectionView.NewItemPlaceholder);
+		}
+
 		void OnCurrentItemChanged(object oldItem, object newItem)
 		{
 			SelectedItem = newItem;
 			if (DataGrid.SelectedItem != newItem) { DataGrid.SelectedItem = newItem; if (newItem != null) DataGrid.ScrollIntoView(newItem); }
+			// The bound current item is written back before the handlers read it.
+			foreach (var property in new[] { CurrentItemProperty, SelectedItemProperty })
+			{
+				var binding = GetBindingExpression(property);
+				if (binding != null && binding.ParentBinding.Mode != BindingMode.OneWay && binding.ParentBinding.Mode != BindingMode.OneTime) binding.UpdateSource();
+			}
 			if (CurrentItemChanged != null) CurrentItemChanged(this, new CurrentItemChangedEventArgs { OldItem = oldItem, NewItem = newItem });
 		}
 
@@ -211,7 +231,9 @@ namespace DevExpress.Xpf.Grid
 			var editable = (IEditableCollectionView)DataGrid.Items;
 			if (editable.IsAddingNew || editable.IsEditingItem) DataGrid.CommitEdit(DataGridEditingUnit.Row, true);
 			FilterPending = editable.IsAddingNew || editable.IsEditingItem;
-			if (!FilterPending) DataGrid.Items.Filter = filter;
+			if (FilterPending) return;
+			DataGrid.Items.Filter = filter;
+			FocusFirstRowIfLost();
 		}
 
 		void BuildColumns()
