@@ -44,9 +44,15 @@ namespace PelveRel.ViewModel.DocumentCtrl
         /// </summary>
         public ICommand InitDocCobject { get; private set; }
 
+        /// <summary>
+        /// Команда удаления вложенного файла документа
+        /// </summary>
+        public ICommand DelAttach { get; private set; }
+
         public ViewModelDocumentBase()
         {
             InitDocCobject = new RelayCommand(initDocCobject);
+            DelAttach = new RelayCommand(delAttach);
         }
 
         private void initDocCobject(object param)
