@@ -1,3 +1,5 @@
+using DalsaZo;
+
 namespace PelveRel.Model.About
 {
     /// <summary>
@@ -5,5 +7,16 @@ namespace PelveRel.Model.About
     /// </summary>
     public class AboutModel
     {
+        /// <summary>Название программы, как в заголовке главного окна</summary>
+        public string ProgramName
+        {
+            get { return "Модуль природопользователя"; }
+        }
+
+        /// <summary>Версия, которую сообщает программа (задается при запуске)</summary>
+        public string Version
+        {
+            get { return CommonHelper.ClientVersion; }
+        }
     }
 }
