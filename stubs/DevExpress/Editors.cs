@@ -105,6 +105,24 @@ namespace DevExpress.Xpf.Editors
 		}
 	}
 
+	/// <summary>Password box: EditValue carries the password, which is not shown.</summary>
+	public class PasswordBoxEdit : TextEdit
+	{
+		protected override FrameworkElement CreateEditCore()
+		{
+			var box = new PasswordBox();
+			box.PasswordChanged += (s, e) => SetCurrentValue(EditValueProperty, box.Password);
+			return box;
+		}
+
+		protected override void OnEditValueChanged(object oldValue, object newValue)
+		{
+			var box = (PasswordBox)EditCore;
+			if (box.Password != (newValue as string ?? string.Empty)) box.Password = newValue as string ?? string.Empty;
+			base.OnEditValueChanged(oldValue, newValue);
+		}
+	}
+
 	public class DateEdit : TextEdit
 	{
 		protected override FrameworkElement CreateEditCore()
