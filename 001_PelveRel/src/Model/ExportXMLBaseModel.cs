@@ -136,7 +136,7 @@ namespace PelveRel.Model
             var logic = (IExportXMLLogic)sender;
             var browser = new WebBrowser();
             browser.NavigateToString(e.Stage);
-            new frmExportPreview { Content = browser, Title = Title, Owner = Application.Current.MainWindow }.ShowDialog();
+            new frmExportPreview { DataContext = browser, Title = Title, Owner = Application.Current.MainWindow }.ShowDialog();
             if (DXMessageBox.Show("Подписать и выгрузить данные?", Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                 logic.Cancel();
             logic.Resume();
