@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using FenbeZa.BusinessLayer.ApplicationFacade;
+using PelveRel.Model.Shared;
 
 namespace PelveRel.Model.RptWaste
 {
@@ -37,6 +39,18 @@ namespace PelveRel.Model.RptWaste
                     _ListDoc = value;
                     RaisePropertyChanged("ListDoc");
                 }
+            }
+        }
+
+        /// <summary>Документы организации (лимиты на размещение отходов, 20107) для выбора разрешения в отчете</summary>
+        [Cancel]
+        public List<DocumentCtrlSharedRowModel> ListDocuments
+        {
+            get
+            {
+                var docs = new DocumentCtrlShared();
+                docs.GetData(OrganizationId, "20107");
+                return docs.Data;
             }
         }
 
