@@ -699,10 +699,17 @@ namespace PelveRel.Model.RptWaste
 			TrRh = f.TrRh;
 			TrSt = f.TrSt;
 			TrBu = f.TrBu;
+			TrFacts = f.TrFacts;
 			// The assignments above set IsChanged through RaisePropertyChanged, so the flag is
 			// cleared last to make a new copy start unchanged.
 			IsChanged = false;
 		}
+
+		/// <summary>
+		/// Перемещения отхода (передачи принимающим организациям)
+		/// </summary>
+		[Cancel]
+		public System.Collections.ObjectModel.ObservableCollection<RptMSPTrFactModel> TrFacts { get; private set; } = new System.Collections.ObjectModel.ObservableCollection<RptMSPTrFactModel>();
 
 		/// <summary>
 		/// Получить данные о перемещении
@@ -733,6 +740,13 @@ namespace PelveRel.Model.RptWaste
 			// The total is always rebuilt from the four parts. Example: Use 7, Rh 0, St 2, Bu 1
 			// give TrTotal 10.
 			TrTotal =  TrUse.GetValueOrDefault() + TrRh.GetValueOrDefault() + TrSt.GetValueOrDefault() + TrBu.GetValueOrDefault();
+
+			// Строки перемещений для таблицы; организация ставится после ссылки на отход, по которой
+			// она находит договор.
+			TrFacts = new System.Collections.ObjectModel.ObservableCollection<RptMSPTrFactModel>(
+				TheBusinessLayer.RptMSPTrFactLogic.GetRptMSPTrFacts(Id, q => q.Select(f => new { f.Id, f.Type, f.Total, f.Apr, f.WApr, f.RptMspTrOrgId }))
+				.Select(f => new RptMSPTrFactModel { Id = f.Id, RptMspWasteFactId = Id, Type = f.Type, Total = f.Total, Apr = f.Apr, WApr = f.WApr, RptMspTrOrgId = f.RptMspTrOrgId, IsChanged = false }));
+			RaisePropertyChanged("TrFacts");
 
 			// Setting the transfer fields marks the row as changed, so the flag is cleared
 			// afterwards; loaded totals alone do not count as an edit.

@@ -48,6 +48,25 @@ namespace PelveRel.Model.RptWaste
             }
         }
 
+        private ObservableCollection<RptMSPTrOrgModel> _TrOrgs;
+
+        /// <summary>Принимающие организации отчета (читаются при первом обращении)</summary>
+        [Cancel]
+        public ObservableCollection<RptMSPTrOrgModel> TrOrgs
+        {
+            get
+            {
+                if (_TrOrgs == null)
+                    _TrOrgs = new ObservableCollection<RptMSPTrOrgModel>(string.IsNullOrEmpty(Id) ? Enumerable.Empty<RptMSPTrOrgModel>()
+                        : TheBusinessLayer.RptMSPTrOrgLogic.GetRptMSPTrOrgs(Id, q => q.Select(o => new RptMSPTrOrgModel
+                        {
+                            Id = o.Id, RptMSPWasteId = o.RptMspWasteId, FName = o.FName, Inn = o.Inn, Location = o.Location,
+                            OkatoId = o.OkatoId, OrgId = o.OrganizationId, DocId = o.DocId
+                        })));
+                return _TrOrgs;
+            }
+        }
+
         public static RptMSPModel GetData(string Id)
         {
             var model = TheBusinessLayer.RptMSPLogic.GetRptMSP(Id, rpt =>
@@ -107,5 +126,20 @@ namespace PelveRel.Model.RptWaste
                 f.GetTrFactsData();
             Facts = new ObservableCollection<RptMSPFactModel>(facts.OrderBy(t => t.NoneFKKOName));
         }
+    }
+
+    /// <summary>
+    /// Принимающая организация отчета МСП (строка таблицы передачи отходов).
+    /// </summary>
+    public class RptMSPTrOrgModel : ModelBase, IRptMSPTrOrgData
+    {
+        public string Id { get; set; }
+        public string RptMSPWasteId { get; set; }
+        public string FName { get; set; }
+        public string Inn { get; set; }
+        public string Location { get; set; }
+        public string OkatoId { get; set; }
+        public string OrgId { get; set; }
+        public string DocId { get; set; }
     }
 }

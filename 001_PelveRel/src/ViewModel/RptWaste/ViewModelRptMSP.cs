@@ -28,6 +28,7 @@ namespace PelveRel.ViewModel.RptWaste
             this.Model = model;
             AutoCreateFacts = new RelayCommand(autoCreateFacts);
             DeleteFact = new RelayCommand(deleteFact, canDeleteFact);
+            EditFact = new RelayCommand(editFact);
         }
 
         public override RptMSPModel Model
@@ -82,6 +83,7 @@ namespace PelveRel.ViewModel.RptWaste
 
         public ICommand AutoCreateFacts { get; private set; }
         public ICommand DeleteFact { get; private set; }
+        public ICommand EditFact { get; private set; }
 
         public string Save()
         {
