@@ -29,6 +29,8 @@ namespace PelveRel.ViewModel.RptWaste
             AutoCreateFacts = new RelayCommand(autoCreateFacts);
             DeleteFact = new RelayCommand(deleteFact, canDeleteFact);
             EditFact = new RelayCommand(editFact);
+            DeleteTrOrg = new RelayCommand(deleteTrOrg, p => !IsReadOnly && CurrentTrOrg != null && !string.IsNullOrEmpty(CurrentTrOrg.Id));
+            DeleteTrFact = new RelayCommand(deleteTrFact, p => !IsReadOnly && CurrentTrFact != null && !string.IsNullOrEmpty(CurrentTrFact.Id));
         }
 
         public override RptMSPModel Model
@@ -84,6 +86,12 @@ namespace PelveRel.ViewModel.RptWaste
         public ICommand AutoCreateFacts { get; private set; }
         public ICommand DeleteFact { get; private set; }
         public ICommand EditFact { get; private set; }
+
+        /// <summary>Текущая принимающая организация и текущая передача (строки таблиц страницы)</summary>
+        public RptMSPTrOrgModel CurrentTrOrg { get; set; }
+        public RptMSPTrFactModel CurrentTrFact { get; set; }
+        public ICommand DeleteTrOrg { get; private set; }
+        public ICommand DeleteTrFact { get; private set; }
 
         public string Save()
         {
@@ -178,6 +186,35 @@ namespace PelveRel.ViewModel.RptWaste
             {
                 Model.RefreshFacts();
                 Model.IsChanged = false;
+            }
+        }
+
+        private void deleteTrOrg(object param)
+        {
+            try
+            {
+                TheBusinessLayer.RptMSPTrOrgLogic.Delete(CurrentTrOrg.Id);
+                Model.TrOrgs.Remove(CurrentTrOrg);
+            }
+            catch (Exception ex)
+            {
+                ValbeFen.GetInvalidDeleteWithNoteMessageBox("организацию", ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Удаляет передачу и пересчитывает итоги передачи текущего отхода.
+        /// </summary>
+        private void deleteTrFact(object param)
+        {
+            try
+            {
+                TheBusinessLayer.RptMSPTrFactLogic.Delete(CurrentTrFact.Id);
+                CurrentFact.GetTrFactsData();
+            }
+            catch (Exception ex)
+            {
+                ValbeFen.GetInvalidDeleteWithNoteMessageBox("передачу", ex.Message);
             }
         }
 
