@@ -395,7 +395,9 @@ namespace DevExpress.Xpf.Grid
 		{
 			if (e.EditAction != DataGridEditAction.Commit) return;
 			var validation = new GridRowValidationEventArgs { Row = e.Row.Item, RowHandle = DataGrid.Items.IndexOf(e.Row.Item), IsValid = true };
-			if (ValidateRow != null) ValidateRow(this, validation);
+			// As DevExpress does, an exception thrown by a ValidateRow handler marks the row invalid with its message.
+			try { if (ValidateRow != null) ValidateRow(this, validation); }
+			catch (Exception ex) { validation.IsValid = false; validation.ErrorContent = ex.Message; }
 			if (validation.IsValid) { if (Grid.FilterPending) Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(Grid.ApplyFilter)); return; }
 			e.Cancel = true;
 			var error = new InvalidRowExceptionEventArgs { Row = e.Row.Item, RowHandle = validation.RowHandle, WindowCaption = "Ошибка",
