@@ -218,5 +218,13 @@ namespace PelveRel.View
             ViewModel.BeforeTableFocused();            
         }
 
+        /// <summary>
+        /// Кнопка "Удалить вложение" вкладки вложений.
+        /// </summary>
+        private void attachDelete_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
+        {
+            ViewModel.delAttach(null);
+        }
+
     }
 }
