@@ -122,6 +122,49 @@ namespace PelveRel.Model.CObjectEdit
             }
         }
 
+        /// <summary>
+        /// ОКАТО для выбора OkatoId.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<Shared.OkatoRowModel> ListOkato
+        {
+            get { return Shared.OkatoModel.Data; }
+        }
+
+        private System.Collections.Generic.IEnumerable<Shared.WatershedRowModel> _listWatershed;
+        /// <summary>
+        /// Бассейны для выбора WatershedId; загружаются при первом чтении.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<Shared.WatershedRowModel> ListWatershed
+        {
+            get
+            {
+                if (_listWatershed == null)
+                {
+                    var watersheds = new Shared.WatershedModel();
+                    watersheds.GetData();
+                    _listWatershed = watersheds.Data;
+                }
+                return _listWatershed;
+            }
+        }
+
+        private Shared.CObjectShared _listTerritory;
+        /// <summary>
+        /// Производственные территории организации для выбора территории объекта (ParentId); загружаются при первом чтении.
+        /// </summary>
+        public Shared.CObjectShared ListTerritory
+        {
+            get
+            {
+                if (_listTerritory == null)
+                {
+                    _listTerritory = new Shared.CObjectShared();
+                    _listTerritory.GetDataTerritoryByOrg(OrganizationId);
+                }
+                return _listTerritory;
+            }
+        }
+
         public void RefreshTechUse()
         {
             _listTechUse = string.IsNullOrEmpty(Id)
