@@ -155,6 +155,11 @@ namespace PelveRel.Model.CObjectEdit
         {
             get { return OROTypeShared.Data; }
         }
+        /// <summary>
+        /// Территориальные органы Росприроднадзора для выбора органа, выдавшего лицензию (LICRPNId).
+        /// </summary>
+        public List<RPNAgencyRowModel> ListRPNAgency { get { return RPNAgencyModel.Data; } }
+
         public List<UnitMeasureRowModel> ListUnitMeasures
         {
             get { return UnitMeasureModel.Data; }
