@@ -66,6 +66,34 @@ namespace PelveRel.Model.PooEdit
         private decimal? _CO2Emiss;
         public decimal? CO2Emiss { get { return _CO2Emiss; } set { if (_CO2Emiss != value) { _CO2Emiss = value; RaisePropertyChanged("CO2Emiss"); } } }
 
+        /// <summary>
+        /// Справочники для выбора ОКАТО, ОКВЭД, газоочистки и топлива.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<Shared.OkatoRowModel> ListOkato { get { return Shared.OkatoModel.Data; } }
+        public ObservableCollection<Shared.OkvedRowModel> ListOkved { get { return Shared.OkvedModel.Data; } }
+        public System.Collections.Generic.IEnumerable<Shared.RowModelBase> ListGasClean
+        {
+            get { return TheBusinessLayer.GeneralLogic.GetGasClean(t => t.Select(a => new Shared.RowModelBase { Id = a.Id, Code = a.Type, Name = a.Descr })); }
+        }
+        public System.Collections.Generic.IEnumerable<Shared.RowModelBase> ListFuel { get { return FuelModel.Data; } }
+
+        private Shared.OrgAeroPollutantShared _listOrgAeroPollutant;
+        /// <summary>
+        /// ЗВ атмосферного воздуха организации для выбора в выбросах ПОО; загружаются при первом чтении.
+        /// </summary>
+        public Shared.OrgAeroPollutantShared ListOrgAeroPollutant
+        {
+            get
+            {
+                if (_listOrgAeroPollutant == null)
+                {
+                    _listOrgAeroPollutant = new Shared.OrgAeroPollutantShared();
+                    _listOrgAeroPollutant.GetDataInEmiss(OrgId);
+                }
+                return _listOrgAeroPollutant;
+            }
+        }
+
         private ObservableCollection<PooFuelModel> _listFuels;
         /// <summary>
         /// Расход топлива ПОО; загружается при первом чтении.
