@@ -218,6 +218,31 @@ namespace PelveRel.View
             ViewModel.BeforeTableFocused();            
         }
 
+        #region Признаки "индивидуальный предприниматель" и "обособленное подразделение"
+
+        private void chbFindivid_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e)
+        {
+            ChangeFlag(chbFindivid, ViewModel.ChangeFindivid);
+        }
+
+        private void chbSepDivision_EditValueChanged(object sender, DevExpress.Xpf.Editors.EditValueChangedEventArgs e)
+        {
+            ChangeFlag(chbSepDivision, ViewModel.ChangeSepDivision);
+        }
+
+        /// <summary>
+        /// Команда чистит зависящие от признака поля, поэтому выполняется, только когда признак меняет
+        /// пользователь (фокус в поле), а не при загрузке организации; признак сначала пишется в модель.
+        /// </summary>
+        private static void ChangeFlag(DevExpress.Xpf.Editors.CheckEdit edit, ICommand command)
+        {
+            if (!edit.IsKeyboardFocusWithin) return;
+            edit.GetBindingExpression(DevExpress.Xpf.Editors.BaseEdit.EditValueProperty).UpdateSource();
+            command.Execute(null);
+        }
+
+        #endregion
+
         /// <summary>
         /// Кнопка "Удалить вложение" вкладки вложений.
         /// </summary>
