@@ -177,8 +177,10 @@ namespace PelveRel.Model.PooEdit
             CO2Emiss = a.CO2Emiss;
             _listFuels = null;
             _listEmisses = null;
+            _listOrgAeroPollutant = null;
             RaisePropertyChanged("ListFuels");
             RaisePropertyChanged("ListEmisses");
+            RaisePropertyChanged("ListOrgAeroPollutant");
             RefreshCObjects();
             IsChanged = false;
         }
