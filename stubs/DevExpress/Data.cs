@@ -2,7 +2,7 @@
 // the criteria the code builds test a row's field values, as GridControl.FilterCriteria applies them.
 namespace DevExpress.Data
 {
-	public enum SummaryItemType { Count }
+	public enum SummaryItemType { Count, Sum }
 }
 
 namespace DevExpress.Data.Filtering

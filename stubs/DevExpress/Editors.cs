@@ -137,17 +137,20 @@ namespace DevExpress.Xpf.Editors
 			new PropertyMetadata(null, (d, e) => ((ComboBox)((LookUpEditBase)d).EditCore).SelectedValuePath = (string)e.NewValue));
 		public static readonly DependencyProperty IsTextEditableProperty = DependencyProperty.Register("IsTextEditable", typeof(bool), typeof(LookUpEditBase),
 			new PropertyMetadata(true, (d, e) => ((ComboBox)((LookUpEditBase)d).EditCore).IsEditable = (bool)e.NewValue));
+		public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(LookUpEditBase));
 
 		public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
 		public string DisplayMember { get { return (string)GetValue(DisplayMemberProperty); } set { SetValue(DisplayMemberProperty, value); } }
 		public string ValueMember { get { return (string)GetValue(ValueMemberProperty); } set { SetValue(ValueMemberProperty, value); } }
 		public bool IsTextEditable { get { return (bool)GetValue(IsTextEditableProperty); } set { SetValue(IsTextEditableProperty, value); } }
+		public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
 
 		protected override FrameworkElement CreateEditCore()
 		{
 			var combo = new ComboBox { IsEditable = true };
 			combo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ItemsSource") { Source = this });
 			BindToThis(combo, Selector.SelectedValueProperty, "EditValue", null, UpdateSourceTrigger.PropertyChanged);
+			combo.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedItem") { Source = this, Mode = BindingMode.OneWayToSource });
 			return combo;
 		}
 	}

@@ -218,8 +218,10 @@ namespace DevExpress.Xpf.Grid
 			bool show = view != null && view.ShowTotalSummary && totalSummary.Count > 0;
 			summaryText.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
 			if (!show) return;
-			int count = DataGrid.Items.Cast<object>().Count(i => i != CollectionView.NewItemPlaceholder);
-			summaryText.Text = string.Join("   ", totalSummary.Select(s => string.Format(string.IsNullOrEmpty(s.DisplayFormat) ? "Количество: {0}" : s.DisplayFormat, count)));
+			var rows = DataGrid.Items.Cast<object>().Where(i => i != CollectionView.NewItemPlaceholder).ToList();
+			summaryText.Text = string.Join("   ", totalSummary.Select(s => s.SummaryType == SummaryItemType.Sum
+				? string.Format(string.IsNullOrEmpty(s.DisplayFormat) ? s.FieldName + ": {0}" : s.DisplayFormat, rows.Sum(r => Convert.ToDecimal(GetFieldValue(r, s.FieldName) ?? 0m)))
+				: string.Format(string.IsNullOrEmpty(s.DisplayFormat) ? "Количество: {0}" : s.DisplayFormat, rows.Count)));
 		}
 
 		void ChangeLogicalChildren(NotifyCollectionChangedEventArgs e)
