@@ -41,7 +41,14 @@ namespace DevExpress.Xpf.Grid
 		public string FieldName { get; set; }
 		public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 		public DataGridLength Width { get; set; } = DataGridLength.Auto;
-		public int VisibleIndex { get; set; }
+		int visibleIndex;
+		public int VisibleIndex
+		{
+			get { return visibleIndex; }
+			set { visibleIndex = value; if (Owner != null && Owner.DataGrid.Columns.Contains(DataGridColumn) && value < Owner.DataGrid.Columns.Count) DataGridColumn.DisplayIndex = value; }
+		}
+		internal DataGridColumn DataGridColumn { get; private set; }
+		internal GridControl Owner { get; set; }
 		public bool ReadOnly { get; set; }
 		public DefaultBoolean AllowEditing { get; set; }
 		public BaseEditSettings EditSettings
@@ -83,7 +90,7 @@ namespace DevExpress.Xpf.Grid
 			BindingOperations.SetBinding(column, DataGridColumn.HeaderProperty, new Binding("Header") { Source = this, TargetNullValue = FieldName });
 			column.Width = Width;
 			column.IsReadOnly = readOnly;
-			return column;
+			return DataGridColumn = column;
 		}
 	}
 
@@ -105,7 +112,7 @@ namespace DevExpress.Xpf.Grid
 		public const int NewItemRowHandle = int.MinValue + 1;
 
 		public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(GridControl),
-			new PropertyMetadata(null, (d, e) => { var g = (GridControl)d; g.DataGrid.ItemsSource = (IEnumerable)e.NewValue; g.ApplyFilter(); }));
+			new PropertyMetadata(null, (d, e) => ((GridControl)d).OnItemsSourceChanged((IEnumerable)e.NewValue)));
 		public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(GridControl),
 			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((GridControl)d).CurrentItem = e.NewValue));
 		public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register("CurrentItem", typeof(object), typeof(GridControl),
@@ -182,10 +189,30 @@ namespace DevExpress.Xpf.Grid
 			return row;
 		}
 
+		/// <summary>As the grid focuses its first row, a new list or filter makes its first row current unless it shows the current one.</summary>
+		void OnItemsSourceChanged(IEnumerable items)
+		{
+			DataGrid.ItemsSource = items;
+			ApplyFilter();
+			FocusFirstRowIfLost();
+		}
+
+		void FocusFirstRowIfLost()
+		{
+			if (CurrentItem == null || !DataGrid.Items.Contains(CurrentItem))
+				CurrentItem = DataGrid.Items.Cast<object>().FirstOrDefault(i => i != CollectionView.NewItemPlaceholder);
+		}
+
 		void OnCurrentItemChanged(object oldItem, object newItem)
 		{
 			SelectedItem = newItem;
 			if (DataGrid.SelectedItem != newItem) { DataGrid.SelectedItem = newItem; if (newItem != null) DataGrid.ScrollIntoView(newItem); }
+			// The bound current item is written back before the handlers read it.
+			foreach (var property in new[] { CurrentItemProperty, SelectedItemProperty })
+			{
+				var binding = GetBindingExpression(property);
+				if (binding != null && binding.ParentBinding.Mode != BindingMode.OneWay && binding.ParentBinding.Mode != BindingMode.OneTime) binding.UpdateSource();
+			}
 			if (CurrentItemChanged != null) CurrentItemChanged(this, new CurrentItemChangedEventArgs { OldItem = oldItem, NewItem = newItem });
 		}
 
@@ -204,13 +231,15 @@ namespace DevExpress.Xpf.Grid
 			var editable = (IEditableCollectionView)DataGrid.Items;
 			if (editable.IsAddingNew || editable.IsEditingItem) DataGrid.CommitEdit(DataGridEditingUnit.Row, true);
 			FilterPending = editable.IsAddingNew || editable.IsEditingItem;
-			if (!FilterPending) DataGrid.Items.Filter = filter;
+			if (FilterPending) return;
+			DataGrid.Items.Filter = filter;
+			FocusFirstRowIfLost();
 		}
 
 		void BuildColumns()
 		{
 			DataGrid.Columns.Clear();
-			foreach (var column in columns.OrderBy(c => c.VisibleIndex)) DataGrid.Columns.Add(column.CreateDataGridColumn());
+			foreach (var column in columns.OrderBy(c => c.VisibleIndex)) { column.Owner = this; DataGrid.Columns.Add(column.CreateDataGridColumn()); }
 		}
 
 		internal void UpdateSummary()
@@ -325,7 +354,7 @@ namespace DevExpress.Xpf.Grid
 			Grid.UpdateSummary();
 		}
 
-		GridColumn ColumnOf(DataGridColumn column) { int i = DataGrid.Columns.IndexOf(column); return i >= 0 && i < Grid.Columns.Count ? Grid.Columns.OrderBy(c => c.VisibleIndex).ElementAt(i) : null; }
+		GridColumn ColumnOf(DataGridColumn column) { return Grid.Columns.FirstOrDefault(c => c.DataGridColumn == column); }
 
 		void OnBeginningEdit(object sender, DataGridBeginningEditEventArgs e)
 		{
