@@ -397,7 +397,9 @@ namespace DevExpress.Xpf.Grid
 		{
 			if (e.EditAction != DataGridEditAction.Commit) return;
 			var validation = new GridRowValidationEventArgs { Row = e.Row.Item, RowHandle = DataGrid.Items.IndexOf(e.Row.Item), IsValid = true };
-			if (ValidateRow != null) ValidateRow(this, validation);
+			// An exception thrown by a ValidateRow handler rejects the row with its message as the error text.
+			try { if (ValidateRow != null) ValidateRow(this, validation); }
+			catch (Exception ex) { validation.IsValid = false; validation.ErrorContent = ex.Message; }
 			if (validation.IsValid) { if (Grid.FilterPending) Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(Grid.ApplyFilter)); return; }
 			e.Cancel = true;
 			var error = new InvalidRowExceptionEventArgs { Row = e.Row.Item, RowHandle = validation.RowHandle, WindowCaption = "Ошибка",
