@@ -143,6 +143,30 @@ namespace PelveRel.Tests
 			Assert.Equal(new[] { "Полигон" }, ws.GetWasteObjectsByOrg(orgId, q => q.Select(o => o.Name)));
 		}
 
+		// Удаление из реестра: объект размещения отходов с фактом, затем организация с территорией, цехом
+		// и выпуском с фактами; таблицы подтипов объекта удаляются вместе с ним.
+		[Fact]
+		public void Register_DeletesObjectAndOrganizationWithShopOutletLandfill()
+		{
+			var orgId = NewOrg("6901000018");
+			var terr = NewObject<ICObjectData>(orgId, 1, "Площадка");
+			var shop = NewObject<IEmissObjectData>(orgId, 4, "Труба 1", o => o.ParentId = terr);
+			var outlet = NewObject<IWaterObjectData>(orgId, 2, "Выпуск 1", o => o.ParentId = terr);
+			var landfill = NewObject<IWasteObjectData>(orgId, 3, "Полигон");
+			var landfill2 = NewObject<IWasteObjectData>(orgId, 3, "Полигон 2");
+			TheBusinessLayer.EmissObjectLogic.CreateOrUpdateFact(null, shop, AeroPollutant(orgId), 1.5m, 0.02m);
+			TheBusinessLayer.WaterObjectLogic.CreateOrUpdateFact(null, outlet, TheBusinessLayer.OrganizationLogic.CreateOrUpdateAquaOrgPollutant(orgId, new Pollutant { PolId = "AQUA_1", PolName = "Взвешенные вещества", Class = 4 }), 3.25m);
+			var waste = Waste(orgId);
+			TheBusinessLayer.WasteObjectLogic.CreateOrUpdateFact(null, landfill, waste, 12.5m);
+			TheBusinessLayer.WasteObjectLogic.CreateOrUpdateFact(null, landfill2, waste, 1m);
+			TheBusinessLayer.CObjectLogic.Delete(landfill2);
+			Assert.Equal(new[] { "Полигон" }, TheBusinessLayer.WasteObjectLogic.GetWasteObjectsByOrg(orgId, q => q.Select(o => o.Name)));
+			TheBusinessLayer.OrganizationLogic.Delete(orgId);
+			using (var context = new MainContext())
+				Assert.False(context.CObjects.Any(o => o.OrganizationId == orgId) || context.EmissObjects.Any(o => o.Id == shop) || context.WaterObjects.Any(o => o.Id == outlet)
+					|| context.WasteObjects.Any(o => o.Id == landfill) || context.ORegWasteFacts.Any(f => f.WasteObjectId == landfill));
+		}
+
 		// 9. Источники выбросов: ПОО с топливом и выбросом, ПОН; ПОО копируется в источник выбросов реестра.
 		[Fact]
 		public void EmissionSources_SaveAndCopyToEmissionObject()

@@ -262,7 +262,7 @@ namespace PelveRel.Utils {
                 WebProxy proxy = new WebProxy(Properties.Settings.Default.ProxyServer, Properties.Settings.Default.ProxyPort) {
                     Credentials = (String.IsNullOrEmpty(Properties.Settings.Default.ProxyUser) || String.IsNullOrEmpty(Properties.Settings.Default.ProxyPass))
                                     ? CredentialCache.DefaultCredentials
-                                    : new NetworkCredential(Properties.Settings.Default.ProxyUser, Properties.Settings.Default.ProxyPass)
+                                    : new NetworkCredential(Properties.Settings.Default.ProxyUser, UnProtect(Properties.Settings.Default.ProxyPass))
                 };
                 return proxy;
             } catch (Exception ex) {

@@ -158,7 +158,7 @@ namespace PelveRel.ViewModel.CpWastePayment
             if (IsChanged || Model.Id == null) ViewModelCalculate.CalculateInstance.save(null);
             if (Model.Id == null) return;
             var oldFacts = Model.ListCpWasteFact.Data.Cast<ICpWasteFact>().ToList();
-            TheBusinessLayer.CalculateLogic.GetWasteFact(Model, oldFacts.Any() ? oldFacts : null);
+            TheBusinessLayer.CalculateLogic.GetWasteFact(Model, oldFacts.Any() || Model.WspTko != 0 ? oldFacts : null);
             Model.RefreshFacts();
             Model.RefreshDocuments();
         }
