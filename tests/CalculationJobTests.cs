@@ -56,7 +56,9 @@ namespace PelveRel.Tests
 				var terr = Data<ICObjectData>(o => { o.Name = "Промплощадка"; o.Location = "г. Тверь, ул. Заводская, 2"; o.Type = 1; o.UrbanAir = true; o.OrganizationId = OrgId; o.OkatoId = Tver; o.Code = "28016900001П"; });
 				TheBusinessLayer.CObjectLogic.CreateOrUpdate(terr);
 				TerrId = terr.Id;
-				NoxId = TheBusinessLayer.OrganizationLogic.CreateOrUpdateAeroOrgPollutant(OrgId, new Pollutant { PolId = "AERO_301", Pol344Id = "A344_1", Pol913Id = "A2016_5", Date = new DateTime(2003, 6, 12), Class = 3, PolName = "Азота диоксид" });
+				// Вещество выбрано из справочника (FindPagePollution): дата норматива - дата 344-го приказа.
+				var nox = TheBusinessLayer.GeneralLogic.GetAeroPollution344Pay(t => t.Where(p => p.Id == "AERO_301")).Single();
+				NoxId = TheBusinessLayer.OrganizationLogic.CreateOrUpdateAeroOrgPollutant(OrgId, new Pollutant { PolId = nox.Id, Pol344Id = nox.Id344, Pol913Id = nox.Id913, Date = nox.MapBeginDate, Class = nox.Class, PolName = nox.Name });
 				// Разрешение 20074: документ, объект документа, вещество объекта.
 				var permit = Data<IDocumentCtrlData>(d => { d.IcType = "20074"; d.Number = "В-1"; d.Date = new DateTime(2016, 12, 20); d.BeginDate = new DateTime(2017, 1, 1); d.EndDate = new DateTime(2025, 12, 31); d.OrganizationId = OrgId; d.IsReCalc = true; });
 				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdate(permit);
@@ -79,9 +81,9 @@ namespace PelveRel.Tests
 				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWaterLimit(Data<IWaterLimitData>(l => { l.LineNum = 1; l.OrgPolId = SuspId; l.DocObjId = docOutlet.Id; l.PermPDSY = 2m; l.PermVSSY = 3m; }));
 
 				// Отход I класса (лампы) и документ об утверждении нормативов образования отходов на
-				// промплощадке на 2016 год (ставки платы за отходы в справочнике - 2016 года): норматив 2 т.
+				// промплощадке на 2019 год: норматив 2 т.
 				LampsId = TheBusinessLayer.OrganizationLogic.CreateOrUpdateWaste(OrgId, null, new Pollutant { PolId = "W2014_2", PolCodeStr = "47110101521", Class = 1, PolName = "Лампы ртутные" });
-				var limits = Data<IDocumentCtrlData>(d => { d.IcType = "20107"; d.Number = "Н-1"; d.Date = new DateTime(2015, 12, 20); d.BeginDate = new DateTime(2016, 1, 1); d.EndDate = new DateTime(2016, 12, 31); d.OrganizationId = OrgId; d.IsReCalc = true; });
+				var limits = Data<IDocumentCtrlData>(d => { d.IcType = "20107"; d.Number = "Н-1"; d.Date = new DateTime(2018, 12, 20); d.BeginDate = new DateTime(2019, 1, 1); d.EndDate = new DateTime(2019, 12, 31); d.OrganizationId = OrgId; d.IsReCalc = true; });
 				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdate(limits);
 				LimitDocId = limits.Id;
 				var docWaste = Data<IDocumentCObjectData>(d => { d.DocId = LimitDocId; d.ObjId = TerrId; });
@@ -184,7 +186,7 @@ namespace PelveRel.Tests
 		[Fact]
 		public void CorrectiveAndCopiedCalculation()
 		{
-			var srcId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2019, 5);
+			var srcId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2020, 5);
 			EnterStatMass(srcId, r.TerrId, 13m); // 10*138,8*2,28 + 3*694*2,28
 
 			string corr1, corr2, copy;
@@ -195,8 +197,8 @@ namespace PelveRel.Tests
 			using (var context = new MainContext())
 			{
 				Func<string, object[]> head = id => { var c = context.CalcPayments.Find(id); return new object[] { c.RptYear, c.RptPeriod, c.TypeDoc, c.NumbCorRpt }; };
-				Assert.Equal(new object[] { (short)2019, (byte)5, (byte)2, (byte?)1 }, head(corr1));
-				Assert.Equal(new object[] { (short)2019, (byte)5, (byte)2, (byte?)2 }, head(corr2));
+				Assert.Equal(new object[] { (short)2020, (byte)5, (byte)2, (byte?)1 }, head(corr1));
+				Assert.Equal(new object[] { (short)2020, (byte)5, (byte)2, (byte?)2 }, head(corr2));
 				Assert.Equal(new object[] { (short)2020, (byte)1, (byte)1, (byte?)null }, head(copy));
 				var facts = new List<string>();
 				foreach (var id in new[] { srcId, corr1, corr2, copy })
@@ -357,13 +359,13 @@ namespace PelveRel.Tests
 			Assert.Equal(new[] { 2575.06m, 6437.64m, 402352.5m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
 		}
 
-		// 22. Размещение отходов (addCpWastePayment(0)): раздел по промплощадке без объекта размещения,
-		// виды отходов заполняются по нормативам документа, введено образование 3 т ламп - 2 т в
-		// пределах норматива (4643,7 руб/т), 1 т сверх (x5 и сезонный x5); коэффициент района 1,6.
+		// 22. Размещение отходов (addCpWastePayment(0)) за 2019 год: раздел по промплощадке без объекта
+		// размещения, виды отходов заполняются по нормативам документа, введено образование 3 т ламп - 2 т
+		// в пределах норматива (ставка 2019 года 4643,7 руб/т), 1 т сверх (x5 и сезонный x5); район 1,6.
 		[Fact]
 		public void WasteSection_FormingSplitsByNorm()
 		{
-			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = 2016; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
+			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = 2019; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdate(cp);
 			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; t.CfEsEm = 1.9m; t.CfEsWs = 1.6m; });
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
@@ -371,7 +373,7 @@ namespace PelveRel.Tests
 			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(total.Id, false);
 			var section = new CpWastePaymentData { CpTotalOkatoId = total.Id, LineNum = TheBusinessLayer.CpWastePaymentLogic.GetNextLineNumberInCpWastePayment(total.Id), CObjectTerrId = r.TerrId, OrgSname = "Ромашка", CfPa = 1m, CfWf = 1m, CfEsWs = 1.6m };
 			TheBusinessLayer.CpWastePaymentLogic.CreateOrUpdate(section);
-			TheBusinessLayer.CpWastePaymentLogic.UpdateLics(section.Id, 2016, 5);
+			TheBusinessLayer.CpWastePaymentLogic.UpdateLics(section.Id, 2019, 5);
 			TheBusinessLayer.CpWastePaymentLogic.CLLoadCalc(section.Id, true);
 			// Заполнить по документам, затем строка отхода с введенным образованием.
 			TheBusinessLayer.CalculateLogic.GetWasteFact(section, null);

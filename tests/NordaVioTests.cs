@@ -46,23 +46,7 @@ namespace PelveRel.Tests
 				context.SaveChanges();
 			}
 
-			// Как App.App_Startup перед окном обновления.
-			CommonHelper.IsCE = false; // резервная копия и сжатие собирают пути через '\' (Windows)
-			CommonHelper.DBVersion = Common.GetCurrentVersionCE();
-			Assert.Equal(new Version(4, 9), CommonHelper.DBVersion);
-			Common.DropMigrationHistoryCE();
-			Directory.CreateDirectory(CommonHelper.DesktopPath);
-
-			var updater = new UpdaterLogic();
-			InitializerEventArgs result = null;
-			var done = new ManualResetEvent(false);
-			updater.Completed += (s, a) => { result = a; done.Set(); };
-			updater.Update(CommonHelper.DBVersion, Path.GetDirectoryName(dbFile));
-
-			Assert.True(done.WaitOne(TimeSpan.FromMinutes(5)));
-			Assert.True(result.Successful, result.ErrorInfo);
-			Assert.Equal(new Version(5, 1), Common.GetCurrentVersionCE());
-			Assert.Equal(new Version(5, 1), CommonHelper.DBVersion);
+			Upgrade(new Version(4, 9));
 			using (var context = new MainContext())
 			{
 				Assert.Equal(new DateTime(2019, 1, 1), context.Okatos.Find("OLD_28628").End);
@@ -70,9 +54,54 @@ namespace PelveRel.Tests
 				Assert.Null(context.Okatos.Find("OLD_46701").OktmoCode);
 				Assert.Equal("Минприроды Ингушетии", context.RPNAgencys.Find("A5373A100508413F8986A776DE9B5530").SName);
 			}
-			var log = File.ReadAllLines(CommonHelper.DesktopPath + "RaldarenPNVDBUpdate.log");
-			Assert.Equal(new[] { "4.9 -> 5.0", "5.0 -> 5.1" }, log.Where(l => l.Contains(" -> ")).ToArray());
-			Assert.Equal("Обновление базы данных завершено", log.Last());
+			Assert.Equal(new[] { "4.9 -> 5.0", "5.0 -> 5.1" }, Log().Where(l => l.Contains(" -> ")).ToArray());
 		}
+
+		// БД версии 4.0 со справочниками PelveRelRes (как их грузит Initializer): шаги 4.0 -> 5.1 находят
+		// строки, под которые добавляют свои (ТН ВЭД группы 15, ОКАТО Калининградской и Московской
+		// областей, экономический район 12, орган РПН по Ингушетии).
+		[Fact]
+		public void Update_Database40_BecomesVersion51()
+		{
+			var created = FenbeZaTests.CreateDatabase(Path.Combine(Path.GetTempPath(), "NordaVioTests"));
+			Assert.True(string.IsNullOrEmpty(created.ErrorInfo), created.ErrorInfo);
+			using (var context = new MainContext())
+				context.Database.ExecuteSqlCommand("UPDATE VERSION SET Release = 4, Build = 0");
+
+			Upgrade(new Version(4, 0));
+			using (var context = new MainContext())
+			{
+				Assert.Equal(new object[] { "fb2cad2b31dc4b8788400511e5b0f392", (short)15 }, new object[] { context.Tnvds.Find("9B805969E30444E7813D763C0786C228").ParentId, context.Tnvds.Find("9B805969E30444E7813D763C0786C228").GroupId });
+				Assert.Equal("Калининградский", context.Okatos.Find("E791B18CDA4F40949C0811F535E58348").EconomicRegion.Name);
+				Assert.Equal(new DateTime(2019, 1, 1), context.Okatos.Find("ATE_28228").End);
+				Assert.Equal("Минприроды Ингушетии", context.RPNAgencys.Find("A5373A100508413F8986A776DE9B5530").SName);
+			}
+			Assert.Equal(11, Log().Count(l => l.Contains(" -> ")));
+		}
+
+		// Как App.App_Startup перед окном обновления и окно обновления (ViewModelUpdate): версия БД,
+		// история миграций, UpdaterLogic.Update; обновление завершено, версия 5.1.
+		static void Upgrade(Version from)
+		{
+			CommonHelper.IsCE = false; // резервная копия и сжатие собирают пути через '\' (Windows)
+			CommonHelper.DBVersion = Common.GetCurrentVersionCE();
+			Assert.Equal(from, CommonHelper.DBVersion);
+			Common.DropMigrationHistoryCE();
+			Directory.CreateDirectory(CommonHelper.DesktopPath);
+
+			var updater = new UpdaterLogic();
+			InitializerEventArgs result = null;
+			var done = new ManualResetEvent(false);
+			updater.Completed += (s, a) => { result = a; done.Set(); };
+			updater.Update(CommonHelper.DBVersion, Path.GetDirectoryName(Common.ConnectionString.Split('=')[1].Trim()));
+
+			Assert.True(done.WaitOne(TimeSpan.FromMinutes(5)));
+			Assert.True(result.Successful, result.ErrorInfo);
+			Assert.Equal(new Version(5, 1), Common.GetCurrentVersionCE());
+			Assert.Equal(new Version(5, 1), CommonHelper.DBVersion);
+			Assert.Equal("Обновление базы данных завершено", Log().Last());
+		}
+
+		static string[] Log() => File.ReadAllLines(CommonHelper.DesktopPath + "RaldarenPNVDBUpdate.log");
 	}
 }
