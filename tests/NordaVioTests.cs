@@ -71,7 +71,8 @@ namespace PelveRel.Tests
 			Upgrade(new Version(4, 0));
 			using (var context = new MainContext())
 			{
-				Assert.Equal(new object[] { "fb2cad2b31dc4b8788400511e5b0f392", (short)15 }, new object[] { context.Tnvds.Find("9B805969E30444E7813D763C0786C228").ParentId, context.Tnvds.Find("9B805969E30444E7813D763C0786C228").GroupId });
+				var tyres = context.Tnvds.Find("9B805969E30444E7813D763C0786C228");
+				Assert.Equal(new object[] { "fb2cad2b31dc4b8788400511e5b0f392", (short)15 }, new object[] { tyres.ParentId, tyres.GroupId });
 				Assert.Equal("Калининградский", context.Okatos.Find("E791B18CDA4F40949C0811F535E58348").EconomicRegion.Name);
 				Assert.Equal(new DateTime(2019, 1, 1), context.Okatos.Find("ATE_28228").End);
 				Assert.Equal("Минприроды Ингушетии", context.RPNAgencys.Find("A5373A100508413F8986A776DE9B5530").SName);
