@@ -5,6 +5,7 @@
 // keys, foreign keys with the model's cascade rules; like SQL CE's, no indexes: the model's foreign-key index
 // names are the ones that FenbeZa's Initializer creates itself), telling whether it exists, deleting it, and the
 // migration SQL generator (SqlCeMigrationSqlGenerator), supplied through the provider's dependency resolver.
+// SQLite's provider writes no APPLY: the queries' applies are made joins first (ApplyToJoin).
 // SQLite keeps decimal columns as 8-byte floats: 15 significant digits come back as they were stored.
 using System.Collections.Generic;
 using System.Data.Common;
@@ -36,7 +37,7 @@ namespace System.Data.Entity.SqlServerCompact
 
 		protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
 		{
-			return new CommandDefinition(sqlite.CreateCommandDefinition(providerManifest, commandTree));
+			return new CommandDefinition(sqlite.CreateCommandDefinition(providerManifest, ApplyToJoin.Rewrite(commandTree)));
 		}
 
 		// SQL CE 4.0's token; the manifest for it is SQLite's.
