@@ -12,10 +12,14 @@
 // SQLite can't change a table's columns or constraints in place: the table's stored CREATE TABLE is
 // rewritten (PRAGMA writable_schema, as SQLite's ALTER TABLE documentation gives for such changes); the
 // rows already there are not checked against it, and a primary key can be neither dropped nor added.
-// SQLite's unique indexes let several NULLs through where SQL CE's let one.
+// SQL CE's unique indexes take NULLs as equal, SQLite's as distinct: a unique index is made over IFNULL(c, X'')
+// for each column c (a blob, which no text or number equals); SQLite names such an index in its message.
+// SQLite's "FOREIGN KEY constraint failed" names no key: the statement is run again with the keys deferred,
+// PRAGMA foreign_key_check finds the broken key, and the message names it as SQL CE's does.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace System.Data.SqlServerCe
@@ -77,7 +81,7 @@ namespace System.Data.SqlServerCe
 				return 0;
 			}
 			Inner.CommandText = generated ? text : Rewrite(text);
-			return Inner.ExecuteNonQuery();
+			return Run(Inner.ExecuteNonQuery);
 		}
 
 		public override object ExecuteScalar()
@@ -91,7 +95,9 @@ namespace System.Data.SqlServerCe
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
 			Inner.CommandText = generated ? text : Rewrite(text);
-			return new SqlCeDataReader(Inner.ExecuteReader(behavior));
+			var reader = new SqlCeDataReader(Run(() => Inner.ExecuteReader(behavior)));
+			if (connection != null) connection.Opened(reader);
+			return reader;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -100,15 +106,81 @@ namespace System.Data.SqlServerCe
 			base.Dispose(disposing);
 		}
 
+		T Run<T>(Func<T> execute)
+		{
+			try
+			{
+				return execute();
+			}
+			catch (SQLiteException e) when (e.ResultCode == SQLiteErrorCode.Constraint && e.Message.Contains("FOREIGN KEY"))
+			{
+				string name = ForeignKey();
+				if (name == null) throw;
+				throw new SQLiteException(e.ResultCode, "FOREIGN KEY constraint failed [ Foreign key constraint name = " + name + " ]");
+			}
+		}
+
+		// The foreign key that the statement breaks: run again in a savepoint with the keys deferred, the rows
+		// it leaves without a parent are looked up, and all is rolled back.
+		string ForeignKey()
+		{
+			Scalar("SAVEPOINT ForeignKey");
+			try
+			{
+				HashSet<string> before = Violations();
+				Scalar("PRAGMA defer_foreign_keys = ON");
+				Inner.ExecuteNonQuery();
+				foreach (string violation in Violations())
+					if (!before.Contains(violation))
+					{
+						string[] v = violation.Split('|');
+						var columns = new List<string>();
+						using (var command = new SQLiteCommand("PRAGMA foreign_key_list([" + v[0] + "])", Inner.Connection))
+						using (SQLiteDataReader reader = command.ExecuteReader())
+							while (reader.Read())
+								if (reader["id"].ToString() == v[2]) columns.Add(reader["from"].ToString());
+						string sql = (string)Scalar("SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @p0", v[0]);
+						foreach (string item in Split(sql.Substring(sql.IndexOf('(') + 1, sql.LastIndexOf(')') - sql.IndexOf('(') - 1)))
+						{
+							Match m = Regex.Match(item, @"^CONSTRAINT\s+[\[""`]?([\w.]+)[\]""`]?\s+FOREIGN\s+KEY\s*\(([^)]*)\)\s*REFERENCES\s+[\[""`]?(\w+)", RegexOptions.IgnoreCase);
+							if (m.Success && m.Groups[3].Value.Equals(v[1], StringComparison.OrdinalIgnoreCase) && m.Groups[2].Value.Replace("[", "").Replace("]", "").Split(',').Select(c => c.Trim()).SequenceEqual(columns, StringComparer.OrdinalIgnoreCase))
+								return m.Groups[1].Value;
+						}
+					}
+				return null;
+			}
+			finally
+			{
+				Scalar("ROLLBACK TO ForeignKey");
+				Scalar("RELEASE ForeignKey");
+				Scalar("PRAGMA defer_foreign_keys = OFF");
+			}
+		}
+
+		// Rows without their parent: "table|parent|key id|rowid".
+		HashSet<string> Violations()
+		{
+			var rows = new HashSet<string>();
+			using (var command = new SQLiteCommand("PRAGMA foreign_key_check", Inner.Connection))
+			using (SQLiteDataReader reader = command.ExecuteReader())
+				while (reader.Read()) rows.Add(reader["table"] + "|" + reader["parent"] + "|" + reader["fkid"] + "|" + reader["rowid"]);
+			return rows;
+		}
+
 		static string Rewrite(string sql)
 		{
 			Match m = addUnique.Match(sql);
-			if (m.Success) return "CREATE UNIQUE INDEX [" + m.Groups[1].Value + "." + m.Groups[2].Value + "] ON [" + m.Groups[1].Value + "] " + m.Groups[3].Value;
+			if (m.Success) return "CREATE UNIQUE INDEX [" + m.Groups[1].Value + "." + m.Groups[2].Value + "] ON [" + m.Groups[1].Value + "] " + NullsEqual(m.Groups[3].Value);
 			m = createIndex.Match(sql);
-			if (m.Success) return "CREATE " + m.Groups[1].Value + "INDEX [" + m.Groups[3].Value + "." + m.Groups[2].Value + "] ON [" + m.Groups[3].Value + "] " + m.Groups[4].Value;
+			if (m.Success) return "CREATE " + m.Groups[1].Value + "INDEX [" + m.Groups[3].Value + "." + m.Groups[2].Value + "] ON [" + m.Groups[3].Value + "] " + (m.Groups[1].Success ? NullsEqual(m.Groups[4].Value) : m.Groups[4].Value);
 			m = dropIndex.Match(sql);
 			if (m.Success) return "DROP INDEX [" + m.Groups[1].Value + "." + m.Groups[2].Value + "]";
 			return len.Replace(sql, "length(");
+		}
+
+		static string NullsEqual(string columns)
+		{
+			return "(" + String.Join(", ", Split(columns.Substring(1, columns.Length - 2)).Select(c => Regex.Replace(c, @"^[\[""`]?(\w+)[\]""`]?", "IFNULL([$1], X'')"))) + ")";
 		}
 
 		void AlterTable(GroupCollection g)

@@ -1,5 +1,7 @@
 // Stand-in for SQL Server Compact 4.0's SqlCeConnection and SqlCeTransaction (System.Data.SqlServerCe):
 // wraps System.Data.SQLite's sealed classes. The .sdf file that "Data Source" names is an SQLite database.
+// Closing the connection ends the readers opened on it, as SQL CE's does: SQLite keeps the file locked while one is open.
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SQLite;
 
@@ -8,6 +10,7 @@ namespace System.Data.SqlServerCe
 	public sealed class SqlCeConnection : DbConnection
 	{
 		internal readonly SQLiteConnection Inner = new SQLiteConnection();
+		readonly List<SqlCeDataReader> readers = new List<SqlCeDataReader>();
 		string connectionString;
 
 		public SqlCeConnection() { Inner.StateChange += (s, e) => OnStateChange(e); }
@@ -38,7 +41,23 @@ namespace System.Data.SqlServerCe
 		public override string ServerVersion { get { return Inner.ServerVersion; } }
 		public override ConnectionState State { get { return Inner.State; } }
 		public override void Open() { Inner.Open(); }
-		public override void Close() { Inner.Close(); }
+		public override void Close()
+		{
+			EndReaders();
+			Inner.Close();
+		}
+
+		internal void Opened(SqlCeDataReader reader)
+		{
+			readers.RemoveAll(r => r.IsClosed);
+			readers.Add(reader);
+		}
+
+		void EndReaders()
+		{
+			foreach (SqlCeDataReader reader in readers) reader.Close();
+			readers.Clear();
+		}
 		public override void ChangeDatabase(string databaseName) { Inner.ChangeDatabase(databaseName); }
 		protected override DbProviderFactory DbProviderFactory { get { return SqlCeProviderFactory.Instance; } }
 
@@ -51,7 +70,11 @@ namespace System.Data.SqlServerCe
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing) Inner.Dispose();
+			if (disposing)
+			{
+				EndReaders();
+				Inner.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 	}
