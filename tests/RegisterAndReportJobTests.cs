@@ -485,7 +485,7 @@ namespace PelveRel.Tests
 			Assert.Equal("А-1|1500", claim.SelectSingleNode("ORG_INFO/DOC_INVEST/ACT_NO")?.InnerText + "|" + claim.SelectSingleNode("ORG_INFO/DOC_INVEST/CALC_SUMM")?.InnerText);
 		}
 
-		static XmlDocument Load(string file)
+		internal static XmlDocument Load(string file)
 		{
 			var doc = new XmlDocument { PreserveWhitespace = true };
 			doc.Load(file);
@@ -493,7 +493,7 @@ namespace PelveRel.Tests
 		}
 
 		// Сертификат пользователя для подписи; сертификаты УЦ и Росприроднадзора ставятся, как их ставит RennoRio.
-		static X509Certificate2 UserCertificate()
+		internal static X509Certificate2 UserCertificate()
 		{
 			new CryptoTests();
 			string dir = Dir + Path.DirectorySeparatorChar;
@@ -502,7 +502,7 @@ namespace PelveRel.Tests
 		}
 
 		// Расшифровка выгруженного файла закрытым ключом Росприроднадзора.
-		static XmlDocument Decrypt(string file)
+		internal static XmlDocument Decrypt(string file)
 		{
 			Assert.EndsWith(".xms", file);
 			var doc = Load(file);
@@ -517,7 +517,7 @@ namespace PelveRel.Tests
 
 		// Выгрузка, как ее ведет ExportXMLBaseModel.ExportBase: подписка на события, Export, на просмотре (ход 99)
 		// - Resume; возвращает путь выгруженного файла.
-		static string Export(byte type, string expId, string rpnId, X509Certificate2 cert, List<string> attachedFiles = null)
+		internal static string Export(byte type, string expId, string rpnId, X509Certificate2 cert, List<string> attachedFiles = null)
 		{
 			string dir = Path.Combine(ExportRoot, Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 			Directory.CreateDirectory(dir);
@@ -549,7 +549,7 @@ namespace PelveRel.Tests
 		}
 
 		// Строка экрана: мок интерфейса данных, свойства которого хранят значения.
-		static T Data<T>(Action<T> fill) where T : class
+		internal static T Data<T>(Action<T> fill) where T : class
 		{
 			var row = new Mock<T>().SetupAllProperties().Object;
 			fill(row);
@@ -558,14 +558,14 @@ namespace PelveRel.Tests
 
 		static IOrganizationData OrgData(string inn) => Data<IOrganizationData>(o => { o.Fname = "ООО Ромашка " + inn; o.Sname = "Ромашка " + inn; o.Inn = inn; o.Kpp = "690101001"; o.Ogrn = "1026900000000"; o.OkatoJurId = Tver; o.AddjIndex = "170000"; o.AddrJur = "Тверь"; o.AddjStreet = "Советская, 1"; });
 
-		static string NewOrg(string inn = "6901000001")
+		internal static string NewOrg(string inn = "6901000001")
 		{
 			var org = OrgData(inn);
 			TheBusinessLayer.OrganizationLogic.CreateOrUpdate(org);
 			return org.Id;
 		}
 
-		static string NewObject<T>(string orgId, byte type, string name, Action<T> fill = null) where T : class, ICObjectBaseData
+		internal static string NewObject<T>(string orgId, byte type, string name, Action<T> fill = null) where T : class, ICObjectBaseData
 		{
 			var obj = Data<T>(o => { o.OrganizationId = orgId; o.Type = type; o.Name = name; o.Location = "Тверь, " + name; o.OkatoId = Tver; o.Exploitation = 1; fill?.Invoke(o); });
 			if (obj is IEmissObjectData) TheBusinessLayer.EmissObjectLogic.CreateOrUpdate((IEmissObjectData)obj);
@@ -575,33 +575,33 @@ namespace PelveRel.Tests
 			return obj.Id;
 		}
 
-		static string AeroPollutant(string orgId)
+		internal static string AeroPollutant(string orgId)
 		{
 			var pol = TheBusinessLayer.GeneralLogic.GetAeroPollution344Pay(t => t.Where(p => p.Id == "AERO_301")).Single();
 			return TheBusinessLayer.OrganizationLogic.CreateOrUpdateAeroOrgPollutant(orgId, new Pollutant { PolId = pol.Id, Pol344Id = pol.Id344, Pol913Id = pol.Id913, Date = pol.MapBeginDate, Class = pol.Class, PolName = pol.Name });
 		}
 
-		static string Waste(string orgId, string code = "73310001724")
+		internal static string Waste(string orgId, string code = "73310001724")
 		{
 			var waste = TheBusinessLayer.GeneralLogic.GetWaste(code, w => w);
 			return TheBusinessLayer.OrganizationLogic.CreateOrUpdateWaste(orgId, null, new Pollutant { PolId = waste.Id, PolCodeStr = waste.Code, PolName = waste.Name, Class = FenbeZa.BusinessLayer.Common.GetWasteClass(waste.Code) });
 		}
 
-		static string NewDoc(string orgId, string icType, string number, Action<IDocumentCtrlData> fill = null)
+		internal static string NewDoc(string orgId, string icType, string number, Action<IDocumentCtrlData> fill = null)
 		{
 			var doc = Data<IDocumentCtrlData>(d => { d.OrganizationId = orgId; d.IcType = icType; d.Number = number; d.Date = new DateTime(2019, 12, 1); d.BeginDate = new DateTime(2020, 1, 1); d.EndDate = new DateTime(2026, 12, 31); fill?.Invoke(d); });
 			TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdate(doc);
 			return doc.Id;
 		}
 
-		static IDocumentCObjectData DocObj(string docId, string objId) => Data<IDocumentCObjectData>(d => { d.DocId = docId; d.ObjId = objId; d.DateBeginWO = new DateTime(2020, 1, 1); d.DateEndWO = new DateTime(2026, 12, 31); });
+		internal static IDocumentCObjectData DocObj(string docId, string objId) => Data<IDocumentCObjectData>(d => { d.DocId = docId; d.ObjId = objId; d.DateBeginWO = new DateTime(2020, 1, 1); d.DateEndWO = new DateTime(2026, 12, 31); });
 
 		// Новый отчет заполняется реквизитами организации (RptModelBase.CopyParentAttr).
-		static T Report<T>(string orgId, byte type, short year, Action<T> fill = null) where T : class, IRptBase => Data<T>(r => { r.OrganizationId = orgId; r.Type = type; r.DocYear = year; r.RpnId = Rpn; r.Rosprir = "Управление"; r.FName = "ООО Ромашка"; r.SName = "Ромашка"; r.Inn = "6901000001"; r.Kpp = "690101001"; r.AddrStr = "170000, Тверь, Советская, 1"; r.OkatoId = Tver; r.RptOkatoId = TverRegion; r.DocDate = new DateTime(year + 1, 3, 1); r.CreateDate = new DateTime(year + 1, 3, 1); fill?.Invoke(r); });
+		internal static T Report<T>(string orgId, byte type, short year, Action<T> fill = null) where T : class, IRptBase => Data<T>(r => { r.OrganizationId = orgId; r.Type = type; r.DocYear = year; r.RpnId = Rpn; r.Rosprir = "Управление"; r.FName = "ООО Ромашка"; r.SName = "Ромашка"; r.Inn = "6901000001"; r.Kpp = "690101001"; r.AddrStr = "170000, Тверь, Советская, 1"; r.OkatoId = Tver; r.RptOkatoId = TverRegion; r.DocDate = new DateTime(year + 1, 3, 1); r.CreateDate = new DateTime(year + 1, 3, 1); fill?.Invoke(r); });
 
 		// Закрытый годовой расчет платы, созданный страницей расчетов: плата за размещение отхода и передача
 		// части отхода другой организации (FRof 2).
-		static string ClosedCalc(string orgId, string orgPolId, string recOrgId)
+		internal static string ClosedCalc(string orgId, string orgPolId, string recOrgId)
 		{
 			string k = orgId.Substring(0, 30);
 			using (var context = new MainContext())

@@ -90,6 +90,35 @@ namespace PelveRel.Tests
 				context.SaveChanges();
 			}
 			Assert.Equal(expected, NordaVio.Common.GetCurrentVersionCE()?.ToString());
+			// Закрытое подключение чтения версии не держит БД: запись после него проходит.
+			using (var context = new MainContext())
+			{
+				context.Version.Add(new VersionEntity { Release = 5, Build = 1 });
+				context.SaveChanges();
+			}
+		}
+
+		// Программа узнает нарушенный внешний ключ по его имени в сообщении (PelveRelDbException): ЗВ, на которое
+		// ссылается корректировка суммы расчета, не удаляется, и сообщение называет ключ.
+		[Fact]
+		public void DeleteReferencedRow_MessageNamesTheForeignKey()
+		{
+			NewDatabase();
+			AddOrganization();
+			using (var context = new MainContext())
+			{
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", OrganizationId = "org", Kind = 1, NoneFKKOName = "Азота диоксид" });
+				context.CpSumCorrects.Add(new CpSumCorrectEntity { Id = "corr", CalcPaymentId = "calc", OrgPollutantId = "pol", WSType = 1 });
+				context.SaveChanges();
+			}
+			using (var context = new MainContext())
+			{
+				context.OrgPollutants.Remove(context.OrgPollutants.Find("pol"));
+				var error = Assert.Throws<DbUpdateException>(() => context.SaveChanges());
+				Assert.Contains("CpSumCorrectEntity_OrgPollutant", error.InnerException.InnerException.Message);
+			}
+			using (var context = new MainContext())
+				Assert.NotNull(context.CpSumCorrects.Find("corr"));
 		}
 	}
 }
