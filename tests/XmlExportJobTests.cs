@@ -1,5 +1,7 @@
 using System;
 using System.Data.Entity.Infrastructure;
+using System.Linq;
+using CaltaVia;
 using DalsaZo;
 using DalsaZo.ApplicationFacade;
 using FenbeZa.BusinessLayer.ApplicationFacade;
@@ -10,7 +12,8 @@ namespace PelveRel.Tests
 {
 	/// <summary>
 	/// Выгрузка в XML расчета, отчета и реестра (запросы с Include, которые EF строит через APPLY) и повтор ЗВ,
-	/// который программа узнает по имени нарушенного уникального ключа.
+	/// который программа узнает по имени нарушенного уникального ключа, и удаление ЗВ, которое есть в разрешении
+	/// (по имени внешнего ключа).
 	/// </summary>
 	public class XmlExportJobTests : IClassFixture<RegisterAndReportJobTests.Database>
 	{
@@ -67,6 +70,20 @@ namespace PelveRel.Tests
 			AeroPollutant(orgId);
 			var error = Assert.Throws<DbUpdateException>(() => AeroPollutant(orgId));
 			Assert.Equal("Уже есть ЗВ с таким кодом и наименованием.", error.Message);
+		}
+
+		// 5. ЗВ, которое есть в разрешении на выброс, не удаляется из карточки: сообщение называет разрешение.
+		[Fact]
+		public void DeletePollutantUsedByPermit_NamesThePermit()
+		{
+			var orgId = NewOrg("6901000237");
+			var aero = AeroPollutant(orgId);
+			var docId = NewDoc(orgId, "20074", "Р-237");
+			var emiss = TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateEmissPollution(null, aero, null, docId, 1, 1.2m, 10m, null, null, null, null, null, null);
+			var error = Assert.Throws<Exception>(() => TheBusinessLayer.OrganizationLogic.DeleteAeroPollutant(aero));
+			Assert.StartsWith("Так как имеются ссылки: № Р-237 от 01.12.2019" + Environment.NewLine, error.Message);
+			using (var context = new MainContext())
+				Assert.True(context.EmissPollutants.Any(e => e.Id == emiss && e.OrgPollutantId == aero));
 		}
 	}
 }

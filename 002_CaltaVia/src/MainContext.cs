@@ -163,6 +163,17 @@ namespace CaltaVia
 			modelBuilder.Entity<VolumeMeasureRecord>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
 			modelBuilder.Entity<VolumeTransmitRecord>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
 			modelBuilder.Entity<RateWaterPayOut>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
+
+			// ЗВ организации, которое есть в разрешении, расчете платы или отчете 2-ТП/МСП, не удаляется:
+			// удаление отклоняется по имени ключа, и программа называет документ (PelveRelDbException).
+			modelBuilder.Entity<EmissPollutantEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<WastePollutantEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<WaterLimitEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<CpStatObjEmissFactEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<CpWaterFactEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<CpWasteFactEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<Rpt2TPWasteFactEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
+			modelBuilder.Entity<RptMspWasteFactEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);
 		}
 	}
 }
