@@ -256,8 +256,24 @@ namespace CaltaVia
 		[XmlIgnore]
 		public virtual ICollection<OkvedEntity> Okveds { get; set; }
 
+		[NotMapped]
+		[XmlElement("OKVED")]
+		public virtual List<OkvedEntity> OkvedsXML
+		{
+			get { return Okveds != null ? Okveds.ToList() : null; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[XmlIgnore]
 		public virtual ICollection<ObjCatClassifCriteriaEntity> ObjCatClassifCriteries { get; set; }
+
+		[NotMapped]
+		[XmlElement("OBJCAT_CLASSIF_CRITERIA")]
+		public virtual List<ObjCatClassifCriteriaEntity> ObjCatClassifCriteriesXML
+		{
+			get { return ObjCatClassifCriteries != null ? ObjCatClassifCriteries.ToList() : null; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
 
 		[XmlIgnore]
 		public virtual ICollection<OrgPollutantEntity> OrgPollutants { get; set; }

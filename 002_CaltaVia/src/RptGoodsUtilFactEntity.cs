@@ -19,10 +19,57 @@ namespace CaltaVia
 		[XmlIgnore]
 		public string Id { get; set; }
 
+		/// <summary>
+		/// Коды и наименования ОКПД и ТН ВЭД, единица, группа и материал, как в RPT_CALC_UTIL_FACT;
+		/// пусто без загруженных справочников.
+		/// </summary>
+		[NotMapped]
+		public string OKPD_CODE
+		{
+			get { return Okpd?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string OKPD_NAME
+		{
+			get { return Okpd?.Name; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string TNVD_CODE
+		{
+			get { return Tnvd?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string TNVD_NAME
+		{
+			get { return Tnvd?.Name; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[Required]
 		[Column("PRODUCT_TYPE")]
 		[XmlElement("PRODUCT_TYPE")]
 		public byte ProductType { get; set; }
+
+		[NotMapped]
+		public string EI
+		{
+			get { return UnitMeasure?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public decimal? UTIL_RATIO
+		{
+			get { return Util?.Ratio; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeUTIL_RATIO() { return UTIL_RATIO.HasValue; }
 
 		[Column("GOODS_VALUE")]
 		[XmlElement("GOODS_VALUE")]
@@ -98,6 +145,22 @@ namespace CaltaVia
 		[Column("GUF_NOTE")]
 		[XmlElement("GUF_NOTE")]
 		public string Note { get; set; }
+
+		[NotMapped]
+		public short? GRP_NUM
+		{
+			get { return GrpGoodsPack?.Num; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeGRP_NUM() { return GRP_NUM.HasValue; }
+
+		[NotMapped]
+		public short? PM_CCODE
+		{
+			get { return PackMaterial?.CCode; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializePM_CCODE() { return PM_CCODE.HasValue; }
 
 		[Column("GROUP_ID")]
 		[XmlIgnore]

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace CaltaVia
@@ -22,6 +24,34 @@ namespace CaltaVia
 		[Column("LINE_NUM")]
 		[XmlIgnore]
 		public short LineNum { get; set; }
+
+		/// <summary>
+		/// Код отхода по ФККО; пусто без загруженных OrgPollutant и Waste.
+		/// </summary>
+		[NotMapped]
+		[XmlElement("WST_CODE")]
+		public string WasteCodeXML
+		{
+			get { return OrgPollutant?.Waste?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		[XmlElement("NONE_FKKO_NAME")]
+		public string NoneFKKONameXML
+		{
+			get { return OrgPollutant?.NoneFKKOName; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		[XmlElement("WSTYPE")]
+		public byte? WSTypeXML
+		{
+			get { return OrgPollutant?.WSType; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeWSTypeXML() { return WSTypeXML.HasValue; }
 
 		[Column("WS_NORM_Y")]
 		[XmlElement("WS_NORM_Y")]
@@ -56,10 +86,34 @@ namespace CaltaVia
 		[XmlIgnore]
 		public virtual ICollection<WasteLimitYearEntity> WasteLimitYears { get; set; }
 
+		[NotMapped]
+		[XmlElement("WASTE_LIMIT_YEAR")]
+		public virtual List<WasteLimitYearEntity> WasteLimitYearsXML
+		{
+			get { return WasteLimitYears != null ? WasteLimitYears.ToList() : null; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[XmlIgnore]
 		public virtual ICollection<WasteTrLimitYearEntity> WasteTrLimitYears { get; set; }
 
+		[NotMapped]
+		[XmlElement("WASTE_TRLIMIT_YEAR")]
+		public virtual List<WasteTrLimitYearEntity> WasteTrLimitYearsXML
+		{
+			get { return WasteTrLimitYears != null ? WasteTrLimitYears.ToList() : null; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[XmlIgnore]
 		public virtual ICollection<WasteNormyEntity> WasteNormies { get; set; }
+
+		[NotMapped]
+		[XmlElement("WASTE_NORMY")]
+		public virtual List<WasteNormyEntity> WasteNormiesXML
+		{
+			get { return WasteNormies != null ? WasteNormies.ToList() : null; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
 	}
 }

@@ -463,7 +463,9 @@ namespace PelveRel.ViewModel
         var frmExportXML = new View.frmExportXML();
         // The command parameter must be the text of a byte, the export kind set in the view. A
         // parse error is caught and shown like any other error.
-        frmExportXML.DataContext = new Model.ExportXMLRptExtModel(Byte.Parse(param.ToString()), this.GetCurrentOrgId());
+        byte type = Byte.Parse(param.ToString());
+        // Kinds 2 and 20 export one object: the one selected in the register tree.
+        frmExportXML.DataContext = new Model.ExportXMLRptExtModel(type, type == 2 || type == 20 ? this.InnerReestrFrame.ViewModel.Model.SelectedObject.Id : this.GetCurrentOrgId());
         frmExportXML.Owner = Application.Current.MainWindow;
         frmExportXML.ShowDialog();
       }
