@@ -21,7 +21,7 @@ namespace PelveRel.Tests
 	/// Реестр (организация, объекты, источники, документы), отчеты и выгрузка в XML: вызовы бизнес-слоя
 	/// в том порядке, в каком их делают экраны PelveRel; данные экранов - моки интерфейсов данных.
 	/// </summary>
-	public class RegisterAndReportJobTests : IClassFixture<RegisterAndReportJobTests.Database>
+	public partial class RegisterAndReportJobTests : IClassFixture<RegisterAndReportJobTests.Database>
 	{
 		// Новая БД, как при первом запуске: Initializer создает схему и грузит справочники PelveRelRes.
 		public class Database
