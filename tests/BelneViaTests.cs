@@ -68,6 +68,48 @@ namespace PelveRel.Tests
 			Assert.Equal(7, cell(2, "E17").NumericCellValue);
 			Assert.Equal("марта", cell(2, "K34").StringCellValue);
 		}
+
+		// Декларация о товарах 2018 (ViewModelReport.exportXLS -> ExportGoods2018): строки упаковки встают
+		// под подписью "2. Упаковка" и шапкой своей таблицы, руководитель - в строке подписи "Руководитель".
+		[Fact]
+		public void ExportGoods2018_PackagingRowsBelowTheirCaption()
+		{
+			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
+			Directory.CreateDirectory(Path.GetDirectoryName(db));
+			File.Delete(db);
+			Database.SetInitializer<MainContext>(null);
+			using (var context = new MainContext())
+			{
+				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45000000000", Name = "Москва" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", Manufacturer = true, AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.UnitMeasures.Add(new UnitMeasureEntity { Id = "t", Name = "тонна", Code = "т", OKEI = 168 });
+				context.PackMaterials.Add(new PackMaterialEntity { Id = "pm", Name = "Картон", LCode = "PAP", CCode = 20 });
+				context.GrpGoodsPacks.Add(new GrpGoodsPackEntity { Id = 1, Num = 1, Name = "Изделия текстильные", Begin = new DateTime(2018, 1, 1) });
+				context.GrpGoodsPacks.Add(new GrpGoodsPackEntity { Id = 2, Num = 2, Name = "Упаковка из картона", Begin = new DateTime(2018, 1, 1), IsPack = true });
+				context.RptGoods.Add(new RptGoodsEntity { Id = "rpt", DocYear = 2018, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", RPNId = "rpn", OrganizationId = "org", OkatoId = "okato", Chief = "Иванов И. И." });
+				context.RptGoodsFacts.Add(new RptGoodsFactEntity { Id = "g", RptGoodsId = "rpt", ProductType = 0, GroupId = 1, UnitMeasureId = "t", TotalValue = 5m });
+				context.RptGoodsFacts.Add(new RptGoodsFactEntity { Id = "p", RptGoodsId = "rpt", ProductType = 1, GroupId = 2, UnitMeasureId = "t", PackMaterialId = "pm", TotalValue = 2m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.RptGoods2018.xlsx");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.ExportGoods2018("rpt", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = WorkbookFactory.Create(stream);
+			Func<string, string> cell = address =>
+			{
+				var a = new NPOI.SS.Util.CellReference(address);
+				return wb.GetSheetAt(1).GetRow(a.Row)?.GetCell(a.Col)?.ToString();
+			};
+			// Товары: группа в строке 9, строка в 10; упаковка: подпись, шапка, группа, строка.
+			Assert.Equal("1|5", cell("A10") + "|" + cell("G10"));
+			Assert.Equal("2. Упаковка|№|1|PAP|2", string.Join("|", cell("A16"), cell("A17"), cell("A19"), cell("C19"), cell("G19")));
+			Assert.Equal("Руководитель|Иванов И. И.", cell("A24") + "|" + cell("G24"));
+		}
 			// Расчет платы до 2016 года (ViewModelCalculate.exportXLS -> Export): на странице раздела 1 под
 		// таблицей строки кода ОКАТО: сумма платы за выбросы стационарных объектов (C73), учтенный объем
 		// (C84); строки без записи остаются пустыми.
