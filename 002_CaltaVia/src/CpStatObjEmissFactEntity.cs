@@ -24,6 +24,27 @@ namespace CaltaVia
 		[XmlIgnore]
 		public short LineNum { get; set; }
 
+		/// <summary>
+		/// Код вещества, как в EMISS_POLLUTANT; пусто без загруженного OrgPollutant.
+		/// </summary>
+		[NotMapped]
+		public int? KDZV
+		{
+			get { return OrgPollutant?.AeroPollution?.CodeSpb; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeKDZV() { return KDZV.HasValue; }
+
+		/// <summary>
+		/// Единица измерения, как EI в RPT_CALC_UTIL_FACT; пусто без загруженной UnitMeasure.
+		/// </summary>
+		[NotMapped]
+		public string EI
+		{
+			get { return UnitMeasure?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[Column("PDV")]
 		[XmlElement("PDV")]
 		public decimal? PDV { get; set; }

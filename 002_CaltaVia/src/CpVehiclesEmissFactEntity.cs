@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
@@ -20,6 +21,33 @@ namespace CaltaVia
 		[Column("LINE_NUM")]
 		[XmlIgnore]
 		public short LineNum { get; set; }
+
+		/// <summary>
+		/// Код и наименование топлива, как в POO_FUEL; пусто без загруженного Fuel.
+		/// </summary>
+		[NotMapped]
+		public string FUEL_CODE
+		{
+			get { return Fuel?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string FUEL_NAME
+		{
+			get { return Fuel?.Name; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		/// <summary>
+		/// Единица измерения, как EI в RPT_CALC_UTIL_FACT; пусто без загруженной UnitMeasure.
+		/// </summary>
+		[NotMapped]
+		public string EI
+		{
+			get { return UnitMeasure?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
 
 		[Required]
 		[Column("RASX")]

@@ -24,6 +24,26 @@ namespace CaltaVia
 		[XmlIgnore]
 		public short LineNum { get; set; }
 
+		/// <summary>
+		/// Код ФККО отхода, как в WASTE_POLLUTANT; пусто без загруженного OrgPollutant.
+		/// </summary>
+		[NotMapped]
+		public string WST_CODE
+		{
+			get { return (OrgPollutant?.Waste ?? OrgPollutant?.Waste2002)?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		/// <summary>
+		/// Единица измерения, как EI в RPT_CALC_UTIL_FACT; пусто без загруженной UnitMeasure.
+		/// </summary>
+		[NotMapped]
+		public string EI
+		{
+			get { return UnitMeasure?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
 		[MaxLength(450)]
 		[Column("NONE_FKKO_NAME")]
 		[XmlElement("NONE_FKKO_NAME")]

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
@@ -16,6 +17,23 @@ namespace CaltaVia
 		[Column("FS_ID")]
 		[XmlIgnore]
 		public string Id { get; set; }
+
+		/// <summary>
+		/// Код и наименование топлива, как в POO_FUEL; пусто без загруженного Fuel.
+		/// </summary>
+		[NotMapped]
+		public string FUEL_CODE
+		{
+			get { return Fuel?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string FUEL_NAME
+		{
+			get { return Fuel?.Name; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
 
 		[Column("SULFUR")]
 		[XmlElement("SULFUR")]

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
@@ -16,6 +17,32 @@ namespace CaltaVia
 		[Column("OEF_ID")]
 		[XmlIgnore]
 		public string Id { get; set; }
+
+		/// <summary>
+		/// Код, наименование и тип вещества, как в EMISS_POLLUTANT; пусто без загруженного OrgPollutant.
+		/// </summary>
+		[NotMapped]
+		public int? KDZV
+		{
+			get { return OrgPollutant?.AeroPollution?.CodeSpb; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeKDZV() { return KDZV.HasValue; }
+
+		[NotMapped]
+		public string KZW_REFNAME
+		{
+			get { return OrgPollutant?.NoneFKKOName; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public byte? WTYPE
+		{
+			get { return OrgPollutant?.WType; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeWTYPE() { return WTYPE.HasValue; }
 
 		[Column("OEF_MOG")]
 		[XmlElement("OEF_MOG")]

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
@@ -16,6 +17,31 @@ namespace CaltaVia
 		[Column("OWSF_ID")]
 		[XmlIgnore]
 		public string Id { get; set; }
+
+		/// <summary>
+		/// Код ФККО, наименование и класс отхода, как в WASTE_POLLUTANT; пусто без загруженного OrgPollutant.
+		/// </summary>
+		[NotMapped]
+		public string WST_CODE
+		{
+			get { return (OrgPollutant?.Waste ?? OrgPollutant?.Waste2002)?.Code; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public string NONE_FKKO_NAME
+		{
+			get { return OrgPollutant?.NoneFKKOName; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+
+		[NotMapped]
+		public byte? WSTYPE
+		{
+			get { return OrgPollutant?.WSType; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeWSTYPE() { return WSTYPE.HasValue; }
 
 		[Column("OWSF_RAZM")]
 		[XmlElement("OWSF_RAZM")]

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
@@ -16,6 +17,24 @@ namespace CaltaVia
 		[Column("OWF_ID")]
 		[XmlIgnore]
 		public string Id { get; set; }
+
+		/// <summary>
+		/// Код и наименование вещества, как в WATER_FACT; пусто без загруженного OrgPollutant.
+		/// </summary>
+		[NotMapped]
+		public int? KZW
+		{
+			get { return OrgPollutant?.AquaPollution?.CodeRfi; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
+		public bool ShouldSerializeKZW() { return KZW.HasValue; }
+
+		[NotMapped]
+		public string KZW_REFNAME
+		{
+			get { return OrgPollutant?.NoneFKKOName; }
+			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
+		}
 
 		[Column("OWF_SBG")]
 		[XmlElement("OWF_SBG")]

@@ -26,13 +26,13 @@ namespace CaltaVia
 		public short LineNum { get; set; }
 
 		/// <summary>
-		/// Код отхода по ФККО; пусто без загруженных OrgPollutant и Waste.
+		/// Код отхода по ФККО (или ФККО 2002); пусто без загруженного OrgPollutant.
 		/// </summary>
 		[NotMapped]
 		[XmlElement("WST_CODE")]
 		public string WasteCodeXML
 		{
-			get { return OrgPollutant?.Waste?.Code; }
+			get { return (OrgPollutant?.Waste ?? OrgPollutant?.Waste2002)?.Code; }
 			set { throw new InvalidOperationException("set добавлен только для корректной работы сериалайзера"); }
 		}
 
