@@ -115,6 +115,108 @@ namespace PelveRel.Model.CalcPaymentEdit
         [Cancel]
         public ObservableCollection<ApgExpenseModel> ExpensesOrg { get; private set; }
 
+        CObjectShared listCObjectTerritory;
+        /// <summary>
+        /// Производственные территории организации для выбора объекта в поправках по выбросам и в показателях ПНГ; загружаются при первом чтении.
+        /// </summary>
+        public CObjectShared ListCObjectTerritory
+        {
+            get
+            {
+                if (listCObjectTerritory == null)
+                {
+                    listCObjectTerritory = new CObjectShared();
+                    listCObjectTerritory.GetDataTerritoryByOrg(OrganizationId);
+                }
+                return listCObjectTerritory;
+            }
+        }
+
+        CObjectShared listCObjectNotWaste;
+        /// <summary>
+        /// Объекты организации, кроме объектов размещения отходов, для выбора объекта в поправках по сбросам; загружаются при первом чтении.
+        /// </summary>
+        public CObjectShared ListCObjectNotWaste
+        {
+            get
+            {
+                if (listCObjectNotWaste == null)
+                {
+                    listCObjectNotWaste = new CObjectShared();
+                    listCObjectNotWaste.GetDataNotWasteByOrg(OrganizationId);
+                }
+                return listCObjectNotWaste;
+            }
+        }
+
+        CObjectShared listCObjectWaste;
+        /// <summary>
+        /// Объекты размещения отходов организации для выбора объекта в поправках по отходам; загружаются при первом чтении.
+        /// </summary>
+        public CObjectShared ListCObjectWaste
+        {
+            get
+            {
+                if (listCObjectWaste == null)
+                {
+                    listCObjectWaste = new CObjectShared();
+                    listCObjectWaste.GetDataWasteByOrg(OrganizationId);
+                }
+                return listCObjectWaste;
+            }
+        }
+
+        OrgAeroPollutantShared listOrgAeroPollutant;
+        /// <summary>
+        /// ЗВ атмосферного воздуха организации для выбора в поправках по выбросам; загружаются при первом чтении.
+        /// </summary>
+        public OrgAeroPollutantShared ListOrgAeroPollutant
+        {
+            get
+            {
+                if (listOrgAeroPollutant == null)
+                {
+                    listOrgAeroPollutant = new OrgAeroPollutantShared();
+                    listOrgAeroPollutant.GetDataInEmiss(OrganizationId);
+                }
+                return listOrgAeroPollutant;
+            }
+        }
+
+        OrgAquaPollutantShared listOrgAquaPollutant;
+        /// <summary>
+        /// ЗВ водных объектов организации для выбора в поправках по сбросам; загружаются при первом чтении.
+        /// </summary>
+        public OrgAquaPollutantShared ListOrgAquaPollutant
+        {
+            get
+            {
+                if (listOrgAquaPollutant == null)
+                {
+                    listOrgAquaPollutant = new OrgAquaPollutantShared();
+                    listOrgAquaPollutant.GetDataInEmiss(OrganizationId);
+                }
+                return listOrgAquaPollutant;
+            }
+        }
+
+        OrganizationShared listOrganization;
+        /// <summary>
+        /// Организации для выбора прочего пользователя недр в показателях и затратах ПНГ; загружаются при первом чтении.
+        /// </summary>
+        public OrganizationShared ListOrganization
+        {
+            get
+            {
+                if (listOrganization == null)
+                {
+                    listOrganization = new OrganizationShared();
+                    listOrganization.GetData();
+                }
+                return listOrganization;
+            }
+        }
+
         /// <summary>
         /// Загружает расчет со всеми таблицами.
         /// </summary>
