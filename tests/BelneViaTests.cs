@@ -18,18 +18,25 @@ namespace PelveRel.Tests
 	/// </summary>
 	public class BelneViaTests
 	{
-		// 2-ТП (рекультивация): подписи шаблона дополняются годом, факты по видам нарушений встают в
-		// таблицу D6:K16 (столбец - вид нарушения), итоги по плодородному слою - в раздел 2.
-		[Fact]
-		public void Export2TPRecult_FillsTemplateFromReport()
+		// Пустая БД из модели в файле строки подключения MainContext; контекст открыт на ней.
+		private static MainContext NewDatabase()
 		{
 			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
 			Directory.CreateDirectory(Path.GetDirectoryName(db));
 			File.Delete(db);
 			Database.SetInitializer<MainContext>(null);
-			using (var context = new MainContext())
+			var context = new MainContext();
+			((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
+			return context;
+		}
+
+		// 2-ТП (рекультивация): подписи шаблона дополняются годом, факты по видам нарушений встают в
+		// таблицу D6:K16 (столбец - вид нарушения), итоги по плодородному слою - в раздел 2.
+		[Fact]
+		public void Export2TPRecult_FillsTemplateFromReport()
+		{
+			using (var context = NewDatabase())
 			{
-				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
 				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45000000000", Name = "Москва" });
 				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
 				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", Okpo = "12345678", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
@@ -74,13 +81,8 @@ namespace PelveRel.Tests
 		[Fact]
 		public void ExportGoods2018_PackagingRowsBelowTheirCaption()
 		{
-			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
-			Directory.CreateDirectory(Path.GetDirectoryName(db));
-			File.Delete(db);
-			Database.SetInitializer<MainContext>(null);
-			using (var context = new MainContext())
+			using (var context = NewDatabase())
 			{
-				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
 				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45000000000", Name = "Москва" });
 				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
 				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", Manufacturer = true, AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
@@ -116,13 +118,8 @@ namespace PelveRel.Tests
 		[Fact]
 		public void ExportCP_WritesTerritorySumsBelowPage2()
 		{
-			string db = ConfigurationManager.ConnectionStrings["MainContext"].ConnectionString.Split('=')[1].Trim();
-			Directory.CreateDirectory(Path.GetDirectoryName(db));
-			File.Delete(db);
-			Database.SetInitializer<MainContext>(null);
-			using (var context = new MainContext())
+			using (var context = NewDatabase())
 			{
-				((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
 				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "46000000000", Name = "Московская область" });
 				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
 				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201010016000120", Name = "Плата за выбросы" });
