@@ -2,6 +2,7 @@
 // controls: each editor hosts one WPF control (EditCore) whose value is bound to EditValue.
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
@@ -94,14 +95,20 @@ namespace DevExpress.Xpf.Editors
 		}
 	}
 
-	/// <summary>Numeric editor: the text is read as a decimal.</summary>
+	/// <summary>Numeric editor: the text is read as a decimal and handed back in the bound property's own type (WPF doesn't write a decimal into a byte, short or int).</summary>
 	public class SpinEdit : TextEdit
 	{
 		protected override object ParseText(string text)
 		{
 			if (string.IsNullOrWhiteSpace(text)) return null;
 			decimal value;
-			return decimal.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out value) ? (object)value : text;
+			if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out value)) return text;
+			var binding = GetBindingExpression(EditValueProperty);
+			var property = binding == null || binding.ResolvedSource == null ? null : TypeDescriptor.GetProperties(binding.ResolvedSource)[binding.ResolvedSourcePropertyName];
+			if (property == null || property.PropertyType == typeof(object)) return value;
+			// A value out of the property's range stays text, as text that is no number does.
+			try { return Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType, CultureInfo.CurrentCulture); }
+			catch (OverflowException) { return text; }
 		}
 	}
 
@@ -179,7 +186,7 @@ namespace DevExpress.Xpf.Editors
 	public class CheckEdit : BaseEdit
 	{
 		public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(CheckEdit),
-			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((CheckEdit)d).EditValue = e.NewValue));
+			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => d.SetCurrentValue(EditValueProperty, e.NewValue)));
 		public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(CheckEdit));
 
 		public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
@@ -195,7 +202,7 @@ namespace DevExpress.Xpf.Editors
 
 		protected override void OnEditValueChanged(object oldValue, object newValue)
 		{
-			IsChecked = newValue as bool?;
+			SetCurrentValue(IsCheckedProperty, newValue as bool?);
 			base.OnEditValueChanged(oldValue, newValue);
 		}
 	}

@@ -135,7 +135,7 @@ namespace DevExpress.Xpf.Grid
 			DockPanel.SetDock(summaryText, Dock.Bottom);
 			panel.Children.Add(summaryText);
 			panel.Children.Add(DataGrid);
-			columns.CollectionChanged += (s, e) => { ChangeLogicalChildren(e); BuildColumns(); };
+			columns.CollectionChanged += (s, e) => { ChangeLogicalChildren(e); if (IsInitialized) BuildColumns(); };
 			totalSummary.CollectionChanged += (s, e) => { ChangeLogicalChildren(e); UpdateSummary(); };
 			((INotifyCollectionChanged)DataGrid.Items).CollectionChanged += (s, e) => UpdateSummary();
 			DataGrid.SelectionChanged += (s, e) => { if (DataGrid.SelectedItem != CollectionView.NewItemPlaceholder) CurrentItem = DataGrid.SelectedItem; };
@@ -234,6 +234,13 @@ namespace DevExpress.Xpf.Grid
 			if (FilterPending) return;
 			DataGrid.Items.Filter = filter;
 			FocusFirstRowIfLost();
+		}
+
+		/// <summary>XAML adds each column before setting its FieldName and settings: the columns are built once the grid is initialised.</summary>
+		protected override void OnInitialized(EventArgs e)
+		{
+			BuildColumns();
+			base.OnInitialized(e);
 		}
 
 		void BuildColumns()
@@ -400,7 +407,13 @@ namespace DevExpress.Xpf.Grid
 			// As DevExpress does, an exception thrown by a ValidateRow handler marks the row invalid with its message.
 			try { if (ValidateRow != null) ValidateRow(this, validation); }
 			catch (Exception ex) { validation.IsValid = false; validation.ErrorContent = ex.Message; }
-			if (validation.IsValid) { if (Grid.FilterPending) Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(Grid.ApplyFilter)); return; }
+			if (validation.IsValid)
+			{
+				if (Grid.FilterPending) Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(Grid.ApplyFilter));
+				// The total summary takes the saved (and recalculated) rows once the edit is committed.
+				Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(Grid.UpdateSummary));
+				return;
+			}
 			e.Cancel = true;
 			var error = new InvalidRowExceptionEventArgs { Row = e.Row.Item, RowHandle = validation.RowHandle, WindowCaption = "Ошибка",
 				ErrorText = validation.ErrorContent == null ? null : validation.ErrorContent.ToString(), ExceptionMode = ExceptionMode.DisplayError };
