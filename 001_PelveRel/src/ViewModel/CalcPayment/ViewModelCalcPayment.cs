@@ -392,10 +392,12 @@ namespace PelveRel.ViewModel.CalcPayment
             DXMessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK,
                               MessageBoxImage.Error);
           }
-
-          // Raised even when the user cancels or an exception occurs, so a bound checkbox snaps
-          // back to the real Model.CpmClose value.
-          RaisePropertyChanged("CpmClose");
+          finally
+          {
+            // Raised even when the user cancels, the close is refused or an exception occurs, so a
+            // bound checkbox snaps back to the real Model.CpmClose value.
+            RaisePropertyChanged("CpmClose");
+          }
         }
       }
     }
