@@ -130,6 +130,30 @@ namespace PelveRel.Model.CObjectEdit
             get { return Shared.OkatoModel.Data; }
         }
 
+        /// <summary>
+        /// Признаки эксплуатации (вид перечисления 5) для выбора Exploitation.
+        /// </summary>
+        public System.Collections.Generic.List<Shared.EntypesRowModel> ListExploitation
+        {
+            get { return Shared.EntypesModel.GetData(5); }
+        }
+
+        /// <summary>
+        /// Нормативы образования отходов (вид перечисления 10) для выбора WsIndType.
+        /// </summary>
+        public System.Collections.Generic.List<Shared.EntypesRowModel> ListWsIndType
+        {
+            get { return Shared.EntypesModel.GetData(10); }
+        }
+
+        /// <summary>
+        /// Моря для выбора SeaId.
+        /// </summary>
+        public ObservableCollection<Shared.RowModelBase> ListSea
+        {
+            get { return Shared.SeaModel.Data; }
+        }
+
         private System.Collections.Generic.IEnumerable<Shared.WatershedRowModel> _listWatershed;
         /// <summary>
         /// Бассейны для выбора WatershedId; загружаются при первом чтении.
