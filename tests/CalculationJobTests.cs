@@ -365,23 +365,8 @@ namespace PelveRel.Tests
 		[Fact]
 		public void WasteSection_FormingSplitsByNorm()
 		{
-			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = 2019; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
-			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdate(cp);
-			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; t.CfEsEm = 1.9m; t.CfEsWs = 1.6m; });
-			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
-			// CpWastePaymentModel.GetData (новый раздел) и Save.
-			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(total.Id, false);
-			var section = new CpWastePaymentData { CpTotalOkatoId = total.Id, LineNum = TheBusinessLayer.CpWastePaymentLogic.GetNextLineNumberInCpWastePayment(total.Id), CObjectTerrId = r.TerrId, OrgSname = "Ромашка", CfPa = 1m, CfWf = 1m, CfEsWs = 1.6m };
-			TheBusinessLayer.CpWastePaymentLogic.CreateOrUpdate(section);
-			TheBusinessLayer.CpWastePaymentLogic.UpdateLics(section.Id, 2019, 5);
-			TheBusinessLayer.CpWastePaymentLogic.CLLoadCalc(section.Id, true);
-			// Заполнить по документам, затем строка отхода с введенным образованием.
-			TheBusinessLayer.CalculateLogic.GetWasteFact(section, null);
-			var facts = TheBusinessLayer.CpWasteFactLogic.GetCpWasteFactsFilter(section.Id, q => q.Select(f => new ReportCpWasteFactData
-			{
-				Id = f.Id, LineNum = f.LineNum, OrgPolId = f.OrgPollutantId, WSType = f.WSType, Code = f.WSindType, CalcMode = f.CalcMode, UnitMeasureId = f.UnitMeasureId,
-				NoneFKKOName = f.NoneFKKOName, CpWastePaymentId = f.CpWastePaymentId, CpTotalOkatoId = f.CpWastePayment.CpTotalOkatoId, CobjectTerrId = f.CpWastePayment.CObjectTerrId
-			})).Cast<ICpWasteFact>().ToList();
+			var section = WasteSection(2019);
+			var facts = WasteFacts(section);
 			var fact = facts.Single();
 			Assert.Equal(new object[] { r.LampsId, (byte?)1 }, new object[] { fact.OrgPolId, fact.WSType });
 			fact.Forming = 3m;
@@ -396,7 +381,56 @@ namespace PelveRel.Tests
 				var link = saved.CpWasteFactDocs.Single();
 				Assert.Equal(new object[] { r.LimitDocId, 2m }, new object[] { link.DocId, link.RazmLimit });
 			}
-			Assert.Equal(new[] { 14859.84m, 185748m }, TheBusinessLayer.CalculateLogic.GetSumCpWasteFact(total.Id, null));
+			Assert.Equal(new[] { 14859.84m, 185748m }, TheBusinessLayer.CalculateLogic.GetSumCpWasteFact(section.CpTotalOkatoId, null));
+		}
+
+		// Годовой расчет, добавленный вручную, с итогом по г. Твери и разделом отходов промплощадки
+		// (CpWastePaymentModel.GetData, Save), заполненным по документам ("Заполнить").
+		CpWastePaymentData WasteSection(short year)
+		{
+			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = year; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
+			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdate(cp);
+			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; t.CfEsEm = 1.9m; t.CfEsWs = 1.6m; });
+			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
+			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(total.Id, false);
+			var section = new CpWastePaymentData { CpTotalOkatoId = total.Id, LineNum = TheBusinessLayer.CpWastePaymentLogic.GetNextLineNumberInCpWastePayment(total.Id), CObjectTerrId = r.TerrId, OrgSname = "Ромашка", CfPa = 1m, CfWf = 1m, CfEsWs = 1.6m };
+			TheBusinessLayer.CpWastePaymentLogic.CreateOrUpdate(section);
+			TheBusinessLayer.CpWastePaymentLogic.UpdateLics(section.Id, year, 5);
+			TheBusinessLayer.CpWastePaymentLogic.CLLoadCalc(section.Id, true);
+			TheBusinessLayer.CalculateLogic.GetWasteFact(section, null);
+			return section;
+		}
+
+		// Строки отходов раздела, как их берет CpWastePaymentModel.
+		static List<ICpWasteFact> WasteFacts(CpWastePaymentData section) => TheBusinessLayer.CpWasteFactLogic.GetCpWasteFactsFilter(section.Id, q => q.Select(f => new ReportCpWasteFactData
+		{
+			Id = f.Id, LineNum = f.LineNum, OrgPolId = f.OrgPollutantId, WSType = f.WSType, Code = f.WSindType, CalcMode = f.CalcMode, UnitMeasureId = f.UnitMeasureId,
+			NoneFKKOName = f.NoneFKKOName, CpWastePaymentId = f.CpWastePaymentId, CpTotalOkatoId = f.CpWastePayment.CpTotalOkatoId, CobjectTerrId = f.CpWastePayment.CObjectTerrId
+		})).Cast<ICpWasteFact>().ToList();
+
+		// 22. Размещение отходов за 2026 год по нормативу 20107 от 10.01.2025, срок которого продлен
+		// техническим отчетом (знак 3): заполнение и сохранение раздела дают строке документа примечание
+		// об отчете со знаком отсутствия данных по справочнику.
+		[Fact]
+		public void WasteSection_LimitExtendedByTechReport()
+		{
+			var limits = Data<IDocumentCtrlData>(d => { d.IcType = "20107"; d.Number = "Н-2"; d.Date = new DateTime(2025, 1, 10); d.BeginDate = new DateTime(2026, 1, 1); d.EndDate = new DateTime(2026, 12, 31); d.OrganizationId = r.OrgId; d.IsReCalc = true; });
+			TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdate(limits);
+			var docWaste = Data<IDocumentCObjectData>(d => { d.DocId = limits.Id; d.ObjId = r.TerrId; });
+			TheBusinessLayer.DocumentCObjectLogic.CreateOrUpdateWithWastePollutant(docWaste);
+			TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWastePollution(null, r.LampsId, limits.Id, 1, 2m, docWaste.Id);
+			var rpt = RegisterAndReportJobTests.Report<IRptTechWaste>(r.OrgId, 1, 2025);
+			TheBusinessLayer.RptTechWasteLogic.CreateOrUpdate(rpt);
+			TheBusinessLayer.RptTechWasteLogic.CreateOrUpdateTechWasteDoc(null, rpt.Id, limits.Id, 3, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31));
+
+			var section = WasteSection(2026);
+			var facts = WasteFacts(section);
+			facts.Single().Forming = 1m;
+			TheBusinessLayer.CalculateLogic.CreateOrUpdateWasteFacts(section, facts, facts[0].Id);
+
+			var doc = facts[0].ListDocumentWasteFact.Single();
+			Assert.Equal(limits.Id, doc.Id);
+			Assert.Contains("сведения не заполняются, технологический норматив поставлен на постоянный режим в утвержденном разрешении\nЛимит продлен с ", doc.TechWasteNote);
 		}
 	}
 }
