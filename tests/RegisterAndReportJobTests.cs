@@ -280,8 +280,8 @@ namespace PelveRel.Tests
 				context.SaveChanges();
 			}
 			var aero = TheBusinessLayer.GeneralLogic.GetAeroPollution344Pay(t => t.Select(p => p.Id + "|" + p.Id344 + "|" + p.Id913 + "|" + p.MapBeginDate?.Year));
-			Assert.Equal(new[] { "AERO_301|A344_1|A2016_5|2003", "AERO_337||A2016_38|" }, aero.OrderBy(a => a));
-			Assert.Equal(new[] { "AQUA_1", "AQUA_2" }, TheBusinessLayer.GeneralLogic.GetAquaPollution344Pay(t => t.Select(p => p.Id)).OrderBy(a => a));
+			Assert.Equal(new[] { "AERO_301|A344_1|A2016_5|2003", "AERO_337|A344_2|A2016_38|2003" }, aero.OrderBy(a => a));
+			Assert.Equal(new[] { "AQUA_1|2003", "AQUA_2|2003" }, TheBusinessLayer.GeneralLogic.GetAquaPollution344Pay(t => t.Select(p => p.Id + "|" + p.MapBeginDate?.Year)).OrderBy(a => a));
 			Assert.Equal(new[] { "finder2014" }, TheBusinessLayer.GeneralLogic.GetAllWaste(q => q.Where(w => w.Id.StartsWith("finder")).Select(w => w.Id), 0));
 			Assert.Equal(new[] { "finder2002" }, TheBusinessLayer.GeneralLogic.GetAllWaste(q => q.Where(w => w.Id.StartsWith("finder")).Select(w => w.Id), 1));
 			Assert.Equal(new[] { "W2014_1" }, TheBusinessLayer.GeneralLogic.GetWastesBy2002("W2002_1", t => t.Select(w => w.Id)));
@@ -396,14 +396,16 @@ namespace PelveRel.Tests
 		public void RptGoodsUtil_FillsFromGoodsDeclaration()
 		{
 			var orgId = NewOrg("6901000028");
-			GoodsReport(orgId);
+			var goods = GoodsReport(orgId);
+			// Шины (группа 15) в той же декларации.
+			TheBusinessLayer.RptGoodsFactLogic.CreateOrUpdate(Data<IRptGoodsFactData>(f => { f.RptId = goods; f.ProductType = 0; f.GroupId = 15; f.TnvdId = "fb2cad2b31dc4b8788400511e5b0f392"; f.UnitMeasureId = Ton; f.GoodsValue = 10m; }));
 			var act = NewDoc(orgId, "20191", "А-28");
 			var rpt = Report<IRptBase>(orgId, 16, 2018);
 			TheBusinessLayer.RptGoodsUtilLogic.CreateOrUpdate(rpt);
 			TheBusinessLayer.RptGoodsUtilLogic.AutoCreateFacts(rpt.Id);
 			var facts = TheBusinessLayer.RptGoodsUtilFactLogic.GetRptGoodsUtilFacts(rpt.Id, q => q.OrderBy(f => f.GroupId).Select(f => new { f.Id, f.GroupId, f.UtilId, f.GoodsValue, f.TotalPackValue, f.UtilGoods, f.WasteNNUtilValue })).ToList();
-			Assert.Equal(new[] { "1|UTL_1_2018|100|20|20", "37|UTL_37_2018|40|18|18" }, facts.Select(f => f.GroupId + "|" + f.UtilId + "|" + f.GoodsValue?.ToString("0") + "|" + f.UtilGoods?.ToString("0") + "|" + f.WasteNNUtilValue?.ToString("0")));
-			Assert.Equal(18m, facts[1].TotalPackValue);
+			Assert.Equal(new[] { "1|UTL_1_2018|100|20|20", "15|UTL_15_2018|10|2|2", "37|UTL_37_2018|40|18|18" }, facts.Select(f => f.GroupId + "|" + f.UtilId + "|" + f.GoodsValue?.ToString("0") + "|" + f.UtilGoods?.ToString("0") + "|" + f.WasteNNUtilValue?.ToString("0")));
+			Assert.Equal(18m, facts[2].TotalPackValue);
 			TheBusinessLayer.RptGoodsUtilFactLogic.CreateOrUpdateDoc(facts[0].Id, act, null);
 			Assert.Equal(new[] { "А-28" }, TheBusinessLayer.RptGoodsUtilFactLogic.GetRptGoodsUtilFactDocs(facts[0].Id, q => q.Select(d => d.Number)));
 		}
