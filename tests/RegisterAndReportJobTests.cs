@@ -167,6 +167,23 @@ namespace PelveRel.Tests
 					|| context.WasteObjects.Any(o => o.Id == landfill) || context.ORegWasteFacts.Any(f => f.WasteObjectId == landfill));
 		}
 
+		// 8. ОРО с размещением и вместимостью по годам удаляется из реестра: один сам, другой с организацией.
+		[Fact]
+		public void Landfill_DeletedWithAllocationAndCapacity()
+		{
+			var orgId = NewOrg("6901000028");
+			var landfills = new[] { NewObject<IWasteObjectData>(orgId, 3, "Полигон"), NewObject<IWasteObjectData>(orgId, 3, "Полигон 2") };
+			foreach (var id in landfills)
+			{
+				TheBusinessLayer.WasteObjectLogic.CreateOrUpdateOROAllocation(null, 1000m, 2020, Ton, id);
+				TheBusinessLayer.WasteObjectLogic.CreateOrUpdateOROCapacity(null, 50000m, 2020, Ton, id);
+			}
+			TheBusinessLayer.CObjectLogic.Delete(landfills[0]);
+			TheBusinessLayer.OrganizationLogic.Delete(orgId);
+			using (var context = new MainContext())
+				Assert.False(context.CObjects.Any(o => landfills.Contains(o.Id)) || context.OROAllocations.Any(a => landfills.Contains(a.WasteObjectId)) || context.OROCapacities.Any(c => landfills.Contains(c.WasteObjectId)));
+		}
+
 		// 9. Источники выбросов: ПОО с топливом и выбросом, ПОН; ПОО копируется в источник выбросов реестра.
 		[Fact]
 		public void EmissionSources_SaveAndCopyToEmissionObject()
@@ -206,6 +223,23 @@ namespace PelveRel.Tests
 			Assert.Equal(new[] { 10m }, dc.GetEmissPdvYear(docId, q => q.Select(p => p.EPDVTy.Value)));
 			Assert.Equal(new[] { "Р-10" }, dc.GetDocuments20074ByCobject(terr, new DateTime(2020, 1, 1), new DateTime(2020, 12, 31), q => q.Select(d => d.Number)));
 			Assert.Empty(dc.GetDocuments20074ByCobject(terr, new DateTime(2027, 1, 1), new DateTime(2027, 12, 31), q => q.Select(d => d.Number)));
+		}
+
+		// 10. Разрешение на выброс с ЗВ на объекте удаляется со строками объекта; организация с разрешением
+		// не удаляется (сообщение называет разрешение), без него - удаляется.
+		[Fact]
+		public void EmissionPermit20074_DeletedWithObjectRowsThenOrganization()
+		{
+			var orgId = NewOrg("6901000027");
+			var docId = NewDoc(orgId, "20074", "Р-27");
+			var emiss = TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateEmissPollution(null, AeroPollutant(orgId), null, docId, 1, 1.2m, 10m, null, null, null, null, null, null);
+			TheBusinessLayer.DocumentCObjectLogic.CreateOrUpdateWithEmissPollutant(DocObj(docId, NewObject<ICObjectData>(orgId, 1, "Площадка")));
+			var error = Assert.Throws<Exception>(() => TheBusinessLayer.OrganizationLogic.Delete(orgId));
+			Assert.StartsWith("Так как имеются ссылки: № Р-27 от 01.12.2019" + Environment.NewLine, error.Message);
+			TheBusinessLayer.DocumentCtrlLogic.Delete(docId);
+			TheBusinessLayer.OrganizationLogic.Delete(orgId);
+			using (var context = new MainContext())
+				Assert.False(context.Organizations.Any(o => o.Id == orgId) || context.EmissPollutants.Any(e => e.Id == emiss));
 		}
 
 		// 11. Разрешение на сброс: выпуск в документе со сроком, нормативы сброса по ЗВ.

@@ -164,6 +164,10 @@ namespace CaltaVia
 			modelBuilder.Entity<VolumeTransmitRecord>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
 			modelBuilder.Entity<RateWaterPayOut>().HasRequired(t => t.CpTotalOkato).WithOptional().WillCascadeOnDelete();
 
+			// Выбросы и отходы объекта в разрешении удаляются вместе с ним, как и его нормативы сброса.
+			modelBuilder.Entity<EmissPollutantEntity>().HasOptional(t => t.DocObj).WithMany(t => t.EmissPollutants).HasForeignKey(t => t.DocObjId).WillCascadeOnDelete();
+			modelBuilder.Entity<WastePollutantEntity>().HasOptional(t => t.DocObj).WithMany(t => t.WastePollutants).HasForeignKey(t => t.DocObjId).WillCascadeOnDelete();
+
 			// ЗВ организации, которое есть в разрешении, расчете платы или отчете 2-ТП/МСП, не удаляется:
 			// удаление отклоняется по имени ключа, и программа называет документ (PelveRelDbException).
 			modelBuilder.Entity<EmissPollutantEntity>().HasRequired(t => t.OrgPollutant).WithMany().HasForeignKey(t => t.OrgPollutantId).WillCascadeOnDelete(false);

@@ -792,7 +792,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
         }
 
         /// <summary>
-        /// Recreates fifteen foreign keys with ON DELETE CASCADE so that deleting a parent row also
+        /// Recreates seventeen foreign keys with ON DELETE CASCADE so that deleting a parent row also
         /// deletes its dependent rows. Each constraint must be dropped before it can be re-added
         /// under the same name. Every DROP fails if its constraint does not exist, so the method
         /// cannot run twice in a row unless the constraints are restored in between.
@@ -813,6 +813,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_EMISS_FACT DROP CONSTRAINT ORegEmissFactEntity_EmissObject");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_WATER_FACT DROP CONSTRAINT ORegWaterFactEntity_WaterObject");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_WASTE_FACT DROP CONSTRAINT ORegWasteFactEntity_WasteObject");
+                maincontext.Database.ExecuteSqlCommand("ALTER TABLE ORO_ALLOCATION DROP CONSTRAINT OROAllocationEntity_WasteObject");
+                maincontext.Database.ExecuteSqlCommand("ALTER TABLE ORO_CAPACITY DROP CONSTRAINT OROCapacityEntity_WasteObject");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE EMISS_OBJECT DROP CONSTRAINT EmissObjectEntity_TypeConstraint_From_CObjectEntity_To_EMISS_OBJECT");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE WATER_OBJECT DROP CONSTRAINT WaterObjectEntity_TypeConstraint_From_CObjectEntity_To_WATER_OBJECT");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE WASTE_OBJECT DROP CONSTRAINT WasteObjectEntity_TypeConstraint_From_CObjectEntity_To_WASTE_OBJECT");
@@ -830,6 +832,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_EMISS_FACT ADD CONSTRAINT ORegEmissFactEntity_EmissObject FOREIGN KEY (OBJ_ID) REFERENCES EMISS_OBJECT (OBJ_ID) ON DELETE CASCADE");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_WATER_FACT ADD CONSTRAINT ORegWaterFactEntity_WaterObject FOREIGN KEY (OBJ_ID) REFERENCES WATER_OBJECT (OBJ_ID) ON DELETE CASCADE");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE OREG_WASTE_FACT ADD CONSTRAINT ORegWasteFactEntity_WasteObject FOREIGN KEY (OBJ_ID) REFERENCES WASTE_OBJECT (OBJ_ID) ON DELETE CASCADE");
+                maincontext.Database.ExecuteSqlCommand("ALTER TABLE ORO_ALLOCATION ADD CONSTRAINT OROAllocationEntity_WasteObject FOREIGN KEY (WasteObjectId) REFERENCES WASTE_OBJECT (OBJ_ID) ON DELETE CASCADE");
+                maincontext.Database.ExecuteSqlCommand("ALTER TABLE ORO_CAPACITY ADD CONSTRAINT OROCapacityEntity_WasteObject FOREIGN KEY (WasteObjectId) REFERENCES WASTE_OBJECT (OBJ_ID) ON DELETE CASCADE");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE EMISS_OBJECT ADD CONSTRAINT EmissObjectEntity_TypeConstraint_From_CObjectEntity_To_EMISS_OBJECT FOREIGN KEY (OBJ_ID) REFERENCES COBJECT (OBJ_ID) ON DELETE CASCADE");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE WATER_OBJECT ADD CONSTRAINT WaterObjectEntity_TypeConstraint_From_CObjectEntity_To_WATER_OBJECT FOREIGN KEY (OBJ_ID) REFERENCES COBJECT (OBJ_ID) ON DELETE CASCADE");
                 maincontext.Database.ExecuteSqlCommand("ALTER TABLE WASTE_OBJECT ADD CONSTRAINT WasteObjectEntity_TypeConstraint_From_CObjectEntity_To_WASTE_OBJECT FOREIGN KEY (OBJ_ID) REFERENCES COBJECT (OBJ_ID) ON DELETE CASCADE");
