@@ -139,11 +139,19 @@ namespace PelveRel.Model.CObjectEdit
         }
 
         /// <summary>
-        /// Нормативы образования отходов (вид перечисления 10) для выбора WsIndType.
+        /// Виды отраслей для отходов V класса (вид перечисления 10) для выбора WsIndType.
         /// </summary>
         public System.Collections.Generic.List<Shared.EntypesRowModel> ListWsIndType
         {
             get { return Shared.EntypesModel.GetData(10); }
+        }
+
+        /// <summary>
+        /// Типы площадки (вид перечисления 21, как его читает отчет по территории) для выбора AreaType.
+        /// </summary>
+        public System.Collections.Generic.List<Shared.EntypesRowModel> ListAreaType
+        {
+            get { return Shared.EntypesModel.GetData(21); }
         }
 
         /// <summary>
