@@ -236,11 +236,11 @@ namespace DevExpress.Xpf.Grid
 			FocusFirstRowIfLost();
 		}
 
-		/// <summary>XAML adds each column before setting its FieldName and settings: the columns are built once the grid is initialised.</summary>
-		protected override void OnInitialized(EventArgs e)
+		/// <summary>XAML adds each column before setting its FieldName and settings: the columns are built when XAML ends the grid's initialisation.</summary>
+		public override void EndInit()
 		{
+			base.EndInit();
 			BuildColumns();
-			base.OnInitialized(e);
 		}
 
 		void BuildColumns()

@@ -54,6 +54,12 @@ namespace PelveRel.Model.RptWaste
             }
         }
 
+        /// <summary>Знаки отсутствия данных (вид перечисления 18) для выбора SignConst</summary>
+        public List<EntypesRowModel> ListSignConst
+        {
+            get { return EntypesModel.GetData(18); }
+        }
+
         public static RptTechWasteModel GetData(string Id)
         {
             var model = TheBusinessLayer.RptBaseLogic.GetRpt(Id, rpt => FillBase(new RptTechWasteModel(), rpt));

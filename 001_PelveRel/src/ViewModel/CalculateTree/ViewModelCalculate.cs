@@ -257,6 +257,15 @@ namespace PelveRel.ViewModel.CalculateTree
             }
         }
 
+        public bool IsExportXLSVisible
+        {
+            get
+            {
+                return this.IsEditAllowed(TypeInCalculateTree.None, true)
+                    && this.Model.SelectedObject.TypeInTree != TypeInCalculateTree.Organization;
+            }
+        }
+
         private bool IsEditAllowed(TypeInCalculateTree t, bool ignoreClose = false)
         {
             // The single '|' evaluates both operands; with bools it gives the same result as '||'.
@@ -330,7 +339,7 @@ namespace PelveRel.ViewModel.CalculateTree
             SelectObject = new RelayCommand(selectObject);
             InitTreeView = new RelayCommand(p => this.Model.GetDataForTree());
             ExportXML = new RelayCommand(exportXML);
-            ExportXLS = new RelayCommand(exportXLS);
+            ExportXLS = new RelayCommand(exportXLS, canExportXLS);
             LinkRPN = new RelayCommand(linkRPN);
             BeforeSelectObject = new RelayCommand(beforeSelectObject);
             GoToPage = new RelayCommand(goToPage, canGoToPage);
@@ -1067,6 +1076,11 @@ namespace PelveRel.ViewModel.CalculateTree
             {
                 DXMessageBox.Show(e.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+
+        private bool canExportXLS(object param)
+        {
+            return this.IsExportXLSVisible;
         }
 
         /// <summary>
