@@ -147,5 +147,38 @@ namespace PelveRel.Tests
 			Assert.Equal(7.5, sheet.GetRow(83).GetCell(2).NumericCellValue);
 			Assert.True(sheet.GetRow(86) == null || sheet.GetRow(86).GetCell(2) == null || sheet.GetRow(86).GetCell(2).CellType == CellType.Blank);
 		}
+
+		// Декларация (ViewModelCalculate.exportXLS -> Export, год после 2015): выбросы при сжигании ПНГ и кроме ПНГ
+		// (ApgEmiss 1 и 2), страница присоединения и размещение отходов встают каждая на свой лист с своим именем.
+		[Fact]
+		public void ExportDeclaration_ApgAndWastePagesGetOwnSheets()
+		{
+			using (var context = NewDatabase())
+			{
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "46000000000", OktmoCode = "46000000", Name = "Московская область" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201010016000120", Name = "Плата за выбросы" });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2020, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
+				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total", LineNum = 1, CalcPaymentId = "calc", OkatoId = "okato", BudgetClassCodeId = "kbk" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg1", LineNum = 1, CpTotalOkatoId = "total", ApgEmiss = 1 });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg2", LineNum = 2, CpTotalOkatoId = "total", ApgEmiss = 2 });
+				context.CpWastePayments.Add(new CpWastePaymentEntity { Id = "waste", LineNum = 1, CpTotalOkatoId = "total" });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.Declaration.xls");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.Export("calc", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			var names = new string[wb.NumberOfSheets - 1];
+			for (int i = 1; i < wb.NumberOfSheets; i++) names[i - 1] = wb.GetSheetName(i);
+			Assert.Equal("стр.2 46000000000|пнг. 46000000000-1|пнг.п. 46000000000-2|отх. 46000000000-1|тех.пр. 46000000000-1", string.Join("|", names));
+			// Без первой строки шаблона: код объекта отходов C9 -> C8, подпись присоединения O5 -> O4.
+			Assert.Equal("46000000000", wb.GetSheet("отх. 46000000000-1").GetRow(7).GetCell(2).StringCellValue);
+			Assert.Equal("ТЕХНОЛОГИЧЕСКОЕ ПРИСОЕДИНЕНИЕ", wb.GetSheet("тех.пр. 46000000000-1").GetRow(3).GetCell(14).StringCellValue);
+		}
 }
 }

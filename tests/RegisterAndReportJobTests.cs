@@ -461,6 +461,27 @@ namespace PelveRel.Tests
 			Assert.Equal(new[] { "1|100|20|20|80160", "37|40|18|18|42804" }, facts.Select(f => f.GroupId + "|" + f.GoodsValue?.ToString("0") + "|" + f.GoodsUtilValue?.ToString("0") + "|" + f.WasteNNUtilValue?.ToString("0") + "|" + f.SumEco?.ToString("0")));
 		}
 
+		// 29. Товар в килограммах (единица "53", как на странице отчетов о товарах): сбор - ставка за тонну,
+		// 4008 * 200 кг неутилизированной массы (1000 кг * норматив 0,2) / 1000 = 801,6.
+		[Fact]
+		public void RptCalcUtil_KilogramGoodsRowFeeInTonnes()
+		{
+			var orgId = NewOrg("6901000129");
+			var goods = Report<IRptBase>(orgId, 15, 2018);
+			TheBusinessLayer.RptGoodsLogic.CreateOrUpdate(goods);
+			TheBusinessLayer.RptGoodsFactLogic.CreateOrUpdate(Data<IRptGoodsFactData>(f => { f.RptId = goods.Id; f.ProductType = 0; f.GroupId = 1; f.OkpdId = "OKPD_13_92"; f.UnitMeasureId = "53"; f.GoodsValue = 1000m; }));
+			var util = Report<IRptBase>(orgId, 16, 2018);
+			TheBusinessLayer.RptGoodsUtilLogic.CreateOrUpdate(util);
+			TheBusinessLayer.RptGoodsUtilLogic.AutoCreateFacts(util.Id);
+			var rpt = Report<IRptCalcUtil>(orgId, 14, 2018);
+			TheBusinessLayer.RptCalcUtilLogic.CreateOrUpdate(rpt);
+			TheBusinessLayer.RptCalcUtilLogic.AutoCreateFacts(rpt.Id);
+			var fact = TheBusinessLayer.RptCalcUtilFactLogic.GetRptCalcUtilFacts(rpt.Id, q => q.Select(f => new { f.UnitMeasure.Name, f.WasteNNUtilValue, f.SumEco })).Single();
+			Assert.Equal("кг", fact.Name);
+			Assert.Equal(200m, fact.WasteNNUtilValue);
+			Assert.Equal(801.6m, fact.SumEco);
+		}
+
 		// 30. Копия отчета на другой год: такой же отчет на целевой год ищется до копирования; копия - открытая,
 		// без регистрационного номера, со строками и ОКВЭД исходного отчета.
 		[Fact]

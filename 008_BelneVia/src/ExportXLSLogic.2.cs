@@ -23,8 +23,9 @@ namespace BelneVia
             // Indexed by the APG emission type to pick the detail template; type 1 loads
             // page31.xls and type 2 loads page32.xls; index 3 is the water page, page5.xls.
             string[] epn = new string[] { "3", "31", "32", "5" };
-            // Sheet name prefixes, indexed by the APG emission type in the same way as epn.
-            string[] wsn = new string[] { "атм.с. ", "пнг. ", "пнг.п. ", "вод. " };
+            // Sheet name prefixes, indexed by the APG emission type in the same way as epn;
+            // index 4 names the waste pages and index 5 the APG-connection pages.
+            string[] wsn = new string[] { "атм.с. ", "пнг. ", "пнг.п. ", "вод. ", "отх. ", "тех.пр. " };
             var ResAssembly = Assembly.Load("BelneVia");
 
             var s = ResAssembly.GetManifestResourceStream("BelneVia.Resources.Declaration.page1.xls");
@@ -530,7 +531,7 @@ namespace BelneVia
 
                         workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                         ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                        ws.Name = wsn[2] + OkatoList[0].Code + "-" + strCount.ToString();
+                        ws.Name = wsn[4] + OkatoList[0].Code + "-" + strCount.ToString();
                         if (!CommonHelper.SignAllCalcPages) ws.Range["A29:AE32"].EntireRow.Delete();
                         ws.Range[ConstModel.DeclPage3ObjCategoryWaste].Value = tt.ObjCategory;
                         ws.Range[ConstModel.DeclPage3ObjNameWaste].Value = tt.ObjName;
@@ -601,7 +602,7 @@ namespace BelneVia
 
                         workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                         ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                        ws.Name = wsn[1] + OkatoList[0].Code + "-" + strCount.ToString();
+                        ws.Name = wsn[5] + OkatoList[0].Code + "-" + strCount.ToString();
                         if (!CommonHelper.SignAllCalcPages) ws.Range["A29:AE32"].EntireRow.Delete();
                         // The category cell always gets this fixed caption instead of data.
                         ws.Range[ConstModel.DeclPage3ObjCategoryMun].Value = "ТЕХНОЛОГИЧЕСКОЕ ПРИСОЕДИНЕНИЕ";
