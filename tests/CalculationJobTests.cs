@@ -16,7 +16,8 @@ namespace PelveRel.Tests
 	/// <summary>
 	/// Расчеты платы (вкладка 1, работы 15-22) через бизнес-слой в том порядке, в каком их вызывают
 	/// экраны PelveRel, на данных, заведенных карточками реестра (CreateOrUpdate), в БД из справочников
-	/// PelveRelRes. Тверская обл. (ЦФО, экономический район 3: выбросы 1,9, отходы 1,6), г. Тверь.
+	/// PelveRelRes. Тверская обл. (ЦФО, экономический район 3: выбросы 1,9, отходы 1,6; с 2016 года - 1),
+	/// г. Тверь.
 	/// Каждая работа берет свой отчетный год (уникальность: организация, РПН, год, период).
 	/// </summary>
 	public class CalculationJobTests : IClassFixture<CalculationJobTests.Register>
@@ -38,7 +39,7 @@ namespace PelveRel.Tests
 		/// </summary>
 		public class Register
 		{
-			public string OrgId, TerrId, NoxId, PermitId, OutletId, SuspId, DischargeId, LampsId, LimitDocId;
+			public string OrgId, TerrId, NoxId, PermitId, OutletId, SuspId, DischargeId, LampsId, OfficeId, LimitDocId;
 			public IOrganizationData Org;
 
 			public Register()
@@ -80,15 +81,17 @@ namespace PelveRel.Tests
 				TheBusinessLayer.DocumentCObjectLogic.CreateOrUpdate(docOutlet);
 				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWaterLimit(Data<IWaterLimitData>(l => { l.LineNum = 1; l.OrgPolId = SuspId; l.DocObjId = docOutlet.Id; l.PermPDSY = 2m; l.PermVSSY = 3m; }));
 
-				// Отход I класса (лампы) и документ об утверждении нормативов образования отходов на
-				// промплощадке на 2019 год: норматив 2 т.
+				// Отходы I класса (лампы) и IV класса (офисный мусор) и документ об утверждении нормативов
+				// образования отходов на промплощадке на 2024 год: нормативы 0,4 т и 1 т.
 				LampsId = TheBusinessLayer.OrganizationLogic.CreateOrUpdateWaste(OrgId, null, new Pollutant { PolId = "W2014_2", PolCodeStr = "47110101521", Class = 1, PolName = "Лампы ртутные" });
-				var limits = Data<IDocumentCtrlData>(d => { d.IcType = "20107"; d.Number = "Н-1"; d.Date = new DateTime(2018, 12, 20); d.BeginDate = new DateTime(2019, 1, 1); d.EndDate = new DateTime(2019, 12, 31); d.OrganizationId = OrgId; d.IsReCalc = true; });
+				OfficeId = TheBusinessLayer.OrganizationLogic.CreateOrUpdateWaste(OrgId, null, new Pollutant { PolId = "W2014_1", PolCodeStr = "73310001724", Class = 4, PolName = "Мусор от офисных помещений" });
+				var limits = Data<IDocumentCtrlData>(d => { d.IcType = "20107"; d.Number = "Н-1"; d.Date = new DateTime(2023, 12, 20); d.BeginDate = new DateTime(2024, 1, 1); d.EndDate = new DateTime(2024, 12, 31); d.OrganizationId = OrgId; d.IsReCalc = true; });
 				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdate(limits);
 				LimitDocId = limits.Id;
 				var docWaste = Data<IDocumentCObjectData>(d => { d.DocId = LimitDocId; d.ObjId = TerrId; });
 				TheBusinessLayer.DocumentCObjectLogic.CreateOrUpdateWithWastePollutant(docWaste);
-				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWastePollution(null, LampsId, LimitDocId, 1, 2m, docWaste.Id);
+				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWastePollution(null, LampsId, LimitDocId, 1, 0.4m, docWaste.Id);
+				TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWastePollution(null, OfficeId, LimitDocId, 2, 1m, docWaste.Id);
 			}
 		}
 
@@ -96,8 +99,8 @@ namespace PelveRel.Tests
 		public CalculationJobTests(Register register) { r = register; }
 
 		// 15. Создание расчета автоматически (ViewModelCalcPaymentCreation): итог по ОКАТО промплощадки
-		// с коэффициентами района, разделы выбросов и сбросов по разрешениям с веществами из них (без
-		// фактической массы); коэффициенты декларации 2016+ (CF_ND нет - 1, CF_VR 5); повтор запрещен.
+		// с коэффициентами района (с 2016 года 1), разделы выбросов и сбросов по разрешениям с веществами из
+		// них (без фактической массы); коэффициенты декларации 2016+ (CF_ND нет - 1, CF_VR 5); повтор запрещен.
 		[Fact]
 		public void CreateCalculationAutomatically()
 		{
@@ -109,13 +112,13 @@ namespace PelveRel.Tests
 				Assert.Equal(new object[] { "Управление Росприроднадзора по Тверской области", "ООО Ромашка", "170000, г. Тверь, ул. Советская, 1", (byte)1, false, 1m, 5m },
 					new object[] { cp.Rosprir, cp.FName, cp.AddrStr, cp.TypeDoc, cp.CpmClose, cp.CfNd, cp.CfVr });
 				var total = cp.TotalOkatos.Single();
-				Assert.Equal(new object[] { Tver, "04811201000010000120", 1.9m, 1.6m, (short)1 }, new object[] { total.OkatoId, total.BudgetClassCode.Code, total.CfEsEm, total.CfEsWs, total.LineNum });
+				Assert.Equal(new object[] { Tver, "04811201000010000120", 1m, 1m, (short)1 }, new object[] { total.OkatoId, total.BudgetClassCode.Code, total.CfEsEm, total.CfEsWs, total.LineNum });
 				// Раздел по организации (без объекта) тоже заводится: разрешение организации есть, но
 				// его вещество закреплено за объектом, так что выброс в нем - без документов.
 				var byOrg = total.CpStatObjEmisses.Single(s => s.CObjectId == null).CpStatObjEmissFacts.Single();
 				Assert.Equal(new object[] { r.NoxId, 0m, 0 }, new object[] { byOrg.OrgPollutantId, byOrg.PDV, byOrg.CpStatObjEmissFactDocs.Count });
 				var stat = total.CpStatObjEmisses.Single(s => s.CObjectId != null);
-				Assert.Equal(new object[] { r.TerrId, 1m, 1.2m, "г. Тверь, ул. Заводская, 2" }, new object[] { stat.CObjectId, stat.CfPa, stat.CfUa, stat.LocAddr });
+				Assert.Equal(new object[] { r.TerrId, 1m, 1m, "г. Тверь, ул. Заводская, 2" }, new object[] { stat.CObjectId, stat.CfPa, stat.CfUa, stat.LocAddr });
 				var fact = stat.CpStatObjEmissFacts.Single();
 				// Без массы выброса: ПДВ из разрешения на весь год, платы нет.
 				Assert.Equal(new object[] { r.NoxId, 10m, 15m, 0m, 0m }, new object[] { fact.OrgPollutantId, fact.PDV, fact.VSV, fact.MOG, fact.SEmiss });
@@ -159,7 +162,7 @@ namespace PelveRel.Tests
 
 		// 19. Раздел выбросов стационарным объектом: масса 16,5 т делится по разрешению (ПДВ 10, ВСВ 15
 		// в год) на 10 т в пределах ПДВ, 5 т в пределах ВСВ и 1,5 т сверх; ставка 138,8 руб/т,
-		// ВСВ x5, сверх x25 и сезонный x25; коэффициенты: район 1,9, город 1,2, ФБ (норматив 2003) 1.
+		// ВСВ x5, сверх x25; коэффициенты с 2016 года: район 1, город 1, ФБ (индекс 2018 года) 1.
 		[Fact]
 		public void StationarySection_MassSplitsByPermitTiers()
 		{
@@ -171,13 +174,13 @@ namespace PelveRel.Tests
 			using (var context = new MainContext())
 			{
 				var saved = context.CpStatObjEmissFacts.Find(fact.Id);
-				// 10*138,8*2,28; 5*694*2,28; 1,5*3470*25*2,28
-				Assert.Equal(new decimal?[] { 3164.64m, 7911.6m, 296685m, 1m, 25m }, new[] { saved.SumRsg1, saved.SumRsg2, saved.SumLimG, saved.CfFb, saved.CfSp });
-				Assert.Equal(307761.24m, saved.SEmiss);
+				// 10*138,8; 5*694; 1,5*3470
+				Assert.Equal(new decimal?[] { 1388m, 3470m, 5205m, 1m, 1m }, new[] { saved.SumRsg1, saved.SumRsg2, saved.SumLimG, saved.CfFb, saved.CfSp });
+				Assert.Equal(10063m, saved.SEmiss);
 				var link = saved.CpStatObjEmissFactDocs.Single();
 				Assert.Equal(new object[] { r.PermitId, 10m, 5m }, new object[] { link.DocId, link.Rsg1, link.Rsg2 });
 			}
-			Assert.Equal(new[] { 3164.64m, 7911.6m, 296685m }, TheBusinessLayer.CalculateLogic.GetSumCpStatObjEmissFact(StatSection(cpId, r.TerrId).CpTotalOkatoId));
+			Assert.Equal(new[] { 1388m, 3470m, 5205m }, TheBusinessLayer.CalculateLogic.GetSumCpStatObjEmissFact(StatSection(cpId, r.TerrId).CpTotalOkatoId));
 		}
 
 		// 16. Корректирующий расчет (ViewModelFrmMain.createCorrectedCalcPayment, тип 1) и копия в другой
@@ -187,7 +190,7 @@ namespace PelveRel.Tests
 		public void CorrectiveAndCopiedCalculation()
 		{
 			var srcId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2020, 5);
-			EnterStatMass(srcId, r.TerrId, 13m); // 10*138,8*2,28 + 3*694*2,28
+			EnterStatMass(srcId, r.TerrId, 13m); // 10*138,8*1,08 + 3*694*1,08
 
 			string corr1, corr2, copy;
 			Assert.True(TheBusinessLayer.CalculateLogic.CreateCorrectedOrFromExistCalculatePayment(srcId, 1, null, null, out corr1));
@@ -205,7 +208,7 @@ namespace PelveRel.Tests
 				{
 					var fact = context.CpStatObjEmissFacts.Single(f => f.CpStatObjEmiss.CpTotalOkato.CalcPaymentId == id && f.CpStatObjEmiss.CObjectId == r.TerrId);
 					var link = fact.CpStatObjEmissFactDocs.Single();
-					Assert.Equal(new object[] { 2, 2, 13m, 3164.64m, 4746.96m, 7911.6m, r.PermitId, 10m, 3m },
+					Assert.Equal(new object[] { 2, 2, 13m, 1499.04m, 2248.56m, 3747.6m, r.PermitId, 10m, 3m },
 						new object[] { fact.CpStatObjEmiss.CpTotalOkato.CpStatObjEmisses.Count, fact.CpStatObjEmiss.CpTotalOkato.CpStatObjEmisses.Sum(e => e.CpStatObjEmissFacts.Count), fact.MOG, fact.SumRsg1, fact.SumRsg2, fact.SEmiss, link.DocId, link.Rsg1, link.Rsg2 });
 					facts.Add(fact.Id);
 				}
@@ -214,16 +217,16 @@ namespace PelveRel.Tests
 		}
 
 		// 17. Титульный лист: расчет, добавленный вручную (ViewModelCalculate.addCalcPayment), корректировка
-		// суммы, показатели ПНГ объекта и затраты, пересчет ПНГ (сжигание в пределах 5% добычи и сверх),
-		// закрытие без итогов запрещено, удаление уносит подчиненные строки; автоматический расчет
-		// закрывается, копируя реквизиты организации, и открывается вновь.
+		// суммы, показатели ПНГ объекта (учет приборами) и затраты, пересчет ПНГ (сжигание в пределах 5%
+		// добычи и сверх), закрытие без итогов запрещено; выбросы, кроме ПНГ, с Кпнг; удаление уносит
+		// подчиненные строки; автоматический расчет закрывается, копируя реквизиты организации, и открывается вновь.
 		[Fact]
 		public void TitlePage_ApgRecalcCloseReopenDelete()
 		{
-			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = 2021; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
+			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = 2023; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; c.ApgYearOutput = 10m; });
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdate(cp);
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdateCpSumCorrect(Data<ICpSumCorrectData>(c => { c.CalcPaymentId = cp.Id; c.Kind = 1; c.OrgPollutantId = r.NoxId; c.CObjectId = r.TerrId; }));
-			var factor = Data<IApgFactorData>(f => { f.CalcPaymentId = cp.Id; f.CObjectId = r.TerrId; f.Output = 1000m; f.Burning = 80m; });
+			var factor = Data<IApgFactorData>(f => { f.CalcPaymentId = cp.Id; f.CObjectId = r.TerrId; f.Output = 1000m; f.Burning = 80m; f.RegSys = true; });
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdateFactor(factor);
 			var expense = Data<IApgExpenseData>(e => { e.CalcPaymentId = cp.Id; e.ObjName = "Компрессорная"; e.Sum1 = 120m; });
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdateExpense(expense);
@@ -234,6 +237,23 @@ namespace PelveRel.Tests
 			Assert.Contains("Расчет не содержит итогов по ОКАТО.", TheBusinessLayer.CalculateLogic.CheckCloseCalcPayment(cp.Id, Rpn));
 			TheBusinessLayer.CalcPaymentLogic.DeleteExpense(expense.Id);
 			Assert.Empty(TheBusinessLayer.CalcPaymentLogic.GetExpenses(cp.Id, q => q.Select(e => e.Id)));
+
+			// Итог по г. Твери и раздел "Выбросы, кроме ПНГ" (AddCpStatObjEmiss 2, CpStatObjEmissModel.GetData,
+			// Save) промплощадки; выброс 0,6 т NO2 (initFact, ввод массы, CreateOrUpdateEmissFact).
+			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; });
+			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
+			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(total.Id, false);
+			TheBusinessLayer.CalculateLogic.CLLoadCObject(r.TerrId);
+			var begin = TheBusinessLayer.CalculateLogic.GetCpBeginDate(total.Id, false);
+			var calc = Common.CLMain.GetMainCalc();
+			var emiss = Data<ICpStatObjEmissData>(s => { s.CpTotalOkatoId = total.Id; s.LineNum = 1; s.CObjectId = r.TerrId; s.ApgEmiss = 2; s.CfPa = Convert.ToDecimal(calc.GetCfPa(begin, r.TerrId)); s.CfUa = Convert.ToDecimal(calc.GetCfUa(begin, r.TerrId, null)); });
+			TheBusinessLayer.CpStatObjEmissLogic.CreateOrUpdate(emiss);
+			TheBusinessLayer.CpStatObjEmissLogic.CLLoadCalc(emiss.Id, true);
+			var apg = new ReportCpStatObjEmissFactData { CpStatObjEmissId = emiss.Id, CpTotalOkatoId = total.Id, CalcPaymentId = cp.Id, CObjectId = r.TerrId, UnitMeasureId = FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow.CalculateLogic.UnitMeasureId, RptPeriod = 5, OrgPolId = r.NoxId, MOG = 0.6m };
+			TheBusinessLayer.CalculateLogic.CreateOrUpdateStatFacts(new List<ICpStatObjEmissFactData> { apg }, false);
+			// Раздел ПНГ считается без разрешений: вся масса сверх (x25); индекс 2023 года 1,26; Кпнг 25 (учет
+			// приборами, сжигание 8% > 5%): 0,6*138,8*25*1,26*25; коэффициенты района, города, особых территорий - 1.
+			Assert.Equal(new decimal?[] { 25m, 1m, 1.26m, 65583m }, new decimal?[] { apg.CfSr, apg.CfSp, apg.CfFb, apg.SEmiss });
 			TheBusinessLayer.CalcPaymentLogic.Delete(cp.Id);
 			using (var context = new MainContext())
 				Assert.Equal(new[] { 0, 0, 0 }, new[] { context.CalcPayments.Count(c => c.Id == cp.Id), context.CpSumCorrects.Count(c => c.CalcPaymentId == cp.Id), context.CpApgFactors.Count(c => c.CalcPaymentId == cp.Id) });
@@ -249,7 +269,7 @@ namespace PelveRel.Tests
 				TheBusinessLayer.CalculateLogic.AfterChangeStatusCalcPayment(autoId, true);
 				Assert.Equal("ООО Ромашка-Тверь", TheBusinessLayer.CalcPaymentLogic.GetCalcPayment(autoId, c => c.FName));
 				TheBusinessLayer.CalculateLogic.AfterChangeStatusCalcPayment(autoId, false);
-				Assert.Equal(new object[] { "ООО Ромашка-Тверь", 1.9m }, TheBusinessLayer.CalcPaymentLogic.GetCalcPayment(autoId, c => new object[] { c.FName, c.TotalOkatos.Single().CfEsEm }));
+				Assert.Equal(new object[] { "ООО Ромашка-Тверь", 1m }, TheBusinessLayer.CalcPaymentLogic.GetCalcPayment(autoId, c => new object[] { c.FName, c.TotalOkatos.Single().CfEsEm }));
 			}
 			finally
 			{
@@ -258,13 +278,13 @@ namespace PelveRel.Tests
 			}
 		}
 
-		// 18. Итог по ОКАТО: плата за выбросы 8 т в пределах ПДВ (8*138,8*2,28), уменьшение по актам снижения
+		// 18. Итог по ОКАТО: плата за выбросы 8 т в пределах ПДВ (8*138,8*1,08), уменьшение по актам снижения
 		// не больше платы, разница с авансами; новый итог вручную получает следующий номер строки и
 		// коэффициенты выбранного ОКАТО.
 		[Fact]
 		public void TerritorySummary_AdvancePaymentsAndDecreaseActs()
 		{
-			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2023, 5);
+			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2021, 5);
 			EnterStatMass(cpId, r.TerrId, 8m);
 			var totalId = StatSection(cpId, r.TerrId).CpTotalOkatoId;
 			Func<decimal[]> emissions = () => { var sum = TheBusinessLayer.CpTotalOkatoLogic.GetCpSum(totalId, true); return Enumerable.Range(0, 9).Select(j => sum[0, j]).ToArray(); };
@@ -273,11 +293,11 @@ namespace PelveRel.Tests
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdateCpAdvPayment(adv);
 			var act = Data<ICpDecreaseActData>(a => { a.CpTotalOkatoId = totalId; a.BudgetClassCodeId = "2012_10"; a.Sum = 1000m; });
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdateCpDecreaseAct(act);
-			Assert.Equal(new[] { 2531.71m, 0, 0, 0, 2531.71m, 1000m, 1000m, 1531.71m, 931.71m }, emissions());
+			Assert.Equal(new[] { 1199.23m, 0, 0, 0, 1199.23m, 1000m, 1000m, 199.23m, -400.77m }, emissions());
 
 			act.Sum = 5000m;
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdateCpDecreaseAct(act);
-			Assert.Equal(new[] { 2531.71m, 0, 0, 0, 2531.71m, 5000m, 2531.71m, 0, -600m }, emissions());
+			Assert.Equal(new[] { 1199.23m, 0, 0, 0, 1199.23m, 5000m, 1199.23m, 0, -600m }, emissions());
 			TheBusinessLayer.CpTotalOkatoLogic.DeleteCpAdvPayment(adv.Id);
 			Assert.Equal(0, emissions()[8]);
 
@@ -288,16 +308,16 @@ namespace PelveRel.Tests
 			total.CfEsEm = Convert.ToDecimal(Common.CLMain.GetMainCalc().GetCfEsEm(begin, Region, null));
 			total.CfEsWs = Convert.ToDecimal(Common.CLMain.GetMainCalc().GetCfEsWs(begin, Region, null));
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
-			Assert.Equal(new object[] { (short)2, 1.9m, 1.6m, Region }, TheBusinessLayer.CpTotalOkatoLogic.GetCpTotalOkato(total.Id, t => new object[] { t.LineNum, t.CfEsEm, t.CfEsWs, t.OkatoId }));
+			Assert.Equal(new object[] { (short)2, 1m, 1m, Region }, TheBusinessLayer.CpTotalOkatoLogic.GetCpTotalOkato(total.Id, t => new object[] { t.LineNum, t.CfEsEm, t.CfEsWs, t.OkatoId }));
 		}
 
 		// 20. Передвижные источники: раздел по промплощадке, строки топлива считаются ядром при вводе
-		// (расход * норматив * район 1,9 * город 1,2 * ФБ 25) и пересчитываются по разделу; плата за
-		// передвижные объекты с 2015 года дает предупреждение при закрытии.
+		// (расход * норматив * ФБ - индекс 2019 года 1,04; район и город с 2016 года 1) и пересчитываются
+		// по разделу; плата за передвижные объекты с 2015 года дает предупреждение при закрытии.
 		[Fact]
 		public void VehiclesSection_FuelLinesCalculatedAndRecalculated()
 		{
-			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2024, 5);
+			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2019, 5);
 			var totalId = StatSection(cpId, r.TerrId).CpTotalOkatoId;
 			// ViewModelCpVehiclesEmiss.Save для нового раздела.
 			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(totalId, false);
@@ -317,18 +337,18 @@ namespace PelveRel.Tests
 				TheBusinessLayer.CpVehiclesEmissFactLogic.CreateOrUpdate(fact);
 				return fact;
 			}).ToList();
-			Assert.Equal(new[] { 741m, 570m }, facts.Select(f => f.SVEmiss)); // 10*1,3*57; 4*2,5*57
-			Assert.Equal(new object[] { 1.3m, 1.9m, 25m, (short)1, (short)2 }, new object[] { facts[0].NPlataFu, facts[0].CfEsEm, facts[0].CfFb, facts[0].LineNum, facts[1].LineNum });
+			Assert.Equal(new[] { 13.52m, 10.4m }, facts.Select(f => f.SVEmiss)); // 10*1,3*1,04; 4*2,5*1,04
+			Assert.Equal(new object[] { 1.3m, 1m, 1.04m, (short)1, (short)2 }, new object[] { facts[0].NPlataFu, facts[0].CfEsEm, facts[0].CfFb, facts[0].LineNum, facts[1].LineNum });
 
 			TheBusinessLayer.CpVehiclesEmissLogic.RecalcFacts(section.Id);
-			Assert.Equal(new[] { 741m, 570m }, TheBusinessLayer.CpVehiclesEmissFactLogic.GetCpVehiclesEmissFacts(section.Id, q => q.Select(f => f.SVEmiss)));
-			Assert.Equal(1311m, TheBusinessLayer.CalculateLogic.GetSumCpVehicleEmissFact(totalId));
+			Assert.Equal(new[] { 13.52m, 10.4m }, TheBusinessLayer.CpVehiclesEmissFactLogic.GetCpVehiclesEmissFacts(section.Id, q => q.Select(f => f.SVEmiss)));
+			Assert.Equal(23.92m, TheBusinessLayer.CalculateLogic.GetSumCpVehicleEmissFact(totalId));
 			Assert.Contains("передвижными объектами не взимается", TheBusinessLayer.CalculateLogic.GetCpWarning(cpId, false));
 		}
 
 		// 21. Сбросы: выпуск с разрешением (НДС 2 т, лимит 3 т); введено 3,5 т взвешенных веществ -
-		// 2 т в пределах НДС (975,4 руб/т), 1 т в пределах лимита (x5), 0,5 т сверх (x25 и сезонный
-		// x25); коэффициент бассейна 1,32.
+		// 2 т в пределах НДС (975,4 руб/т), 1 т в пределах лимита (x5), 0,5 т сверх (x25); коэффициент
+		// бассейна 1,32, индекс 1,32 (значение 2024 года, новее в справочнике нет).
 		[Fact]
 		public void WaterSection_DischargeSplitsByLimits()
 		{
@@ -351,37 +371,42 @@ namespace PelveRel.Tests
 			{
 				var saved = context.CpWaterFacts.Find(fact.Id);
 				Assert.Equal(new decimal?[] { 3.5m, 2m, 1m, 0.5m }, new[] { saved.SBG, saved.PDSG, saved.LimG, saved.SVLimG });
-				// 2*975,4*1,32; 1*4877*1,32; 0,5*24385*25*1,32
-				Assert.Equal(new decimal?[] { 2575.06m, 6437.64m, 402352.5m, 411365.2m }, new[] { saved.SPDS, saved.SLim, saved.SSvLim, saved.SWater });
+				// 2*975,4*1,32*1,32; 1*4877*1,32*1,32; 0,5*24385*1,32*1,32
+				Assert.Equal(new decimal?[] { 3399.07m, 8497.68m, 21244.21m, 33140.96m }, new[] { saved.SPDS, saved.SLim, saved.SSvLim, saved.SWater });
 				var link = saved.CpWaterFactDocs.Single();
 				Assert.Equal(new object[] { r.DischargeId, 2m, 1m }, new object[] { link.DocId, link.PDSG, link.LimG });
 			}
-			Assert.Equal(new[] { 2575.06m, 6437.64m, 402352.5m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
+			Assert.Equal(new[] { 3399.07m, 8497.68m, 21244.21m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
 		}
 
-		// 22. Размещение отходов (addCpWastePayment(0)) за 2019 год: раздел по промплощадке без объекта
-		// размещения, виды отходов заполняются по нормативам документа, введено образование 3 т ламп - 2 т
-		// в пределах норматива (ставка 2019 года 4643,7 руб/т), 1 т сверх (x5 и сезонный x5); район 1,6.
+		// 22. Размещение отходов (addCpWastePayment(0)) за 2024 год: раздел по промплощадке без объекта
+		// размещения, виды отходов заполняются по нормативам документа, введено образование 0,55 т ламп -
+		// 0,4 т в пределах норматива (ставка 4643,7 руб/т), 0,15 т сверх (x5); индекс 2024 года 1,32, район
+		// с 2016 года 1. Сохранение затем строки офисного мусора не меняет лимит строки ламп.
 		[Fact]
 		public void WasteSection_FormingSplitsByNorm()
 		{
-			var section = WasteSection(2019);
+			var section = WasteSection(2024);
 			var facts = WasteFacts(section);
-			var fact = facts.Single();
-			Assert.Equal(new object[] { r.LampsId, (byte?)1 }, new object[] { fact.OrgPolId, fact.WSType });
-			fact.Forming = 3m;
+			var fact = facts.Single(f => f.OrgPolId == r.LampsId);
+			Assert.Equal((byte?)1, fact.WSType);
+			fact.Forming = 0.55m;
 			TheBusinessLayer.CalculateLogic.CreateOrUpdateWasteFacts(section, facts, fact.Id);
 
 			using (var context = new MainContext())
 			{
 				var saved = context.CpWasteFacts.Find(fact.Id);
-				Assert.Equal(new decimal?[] { 3m, 3m, 2m, 1m, 4643.7m, 5m }, new[] { saved.Forming, saved.Razm, saved.RazmLimit, saved.RazmSVLimit, saved.NPlataLimit, saved.CfSp });
-				// 2*4643,7*1,6; 1*23218,5*5*1,6
-				Assert.Equal(new decimal?[] { 14859.84m, 185748m, 200607.84m }, new[] { saved.TotalLCostLim, saved.TotalLCostSVLim, saved.SWaste });
-				var link = saved.CpWasteFactDocs.Single();
-				Assert.Equal(new object[] { r.LimitDocId, 2m }, new object[] { link.DocId, link.RazmLimit });
+				Assert.Equal(new decimal?[] { 0.55m, 0.55m, 0.4m, 0.15m, 4643.7m, 1m, 1.32m }, new[] { saved.Forming, saved.Razm, saved.RazmLimit, saved.RazmSVLimit, saved.NPlataLimit, saved.CfSp, saved.CfFb });
+				// 0,4*4643,7*1,32; 0,15*4643,7*5*1,32
+				Assert.Equal(new decimal?[] { 2451.87m, 4597.26m, 7049.13m }, new[] { saved.TotalLCostLim, saved.TotalLCostSVLim, saved.SWaste });
 			}
-			Assert.Equal(new[] { 14859.84m, 185748m }, TheBusinessLayer.CalculateLogic.GetSumCpWasteFact(section.CpTotalOkatoId, null));
+			Assert.Equal(new[] { 2451.87m, 4597.26m }, TheBusinessLayer.CalculateLogic.GetSumCpWasteFact(section.CpTotalOkatoId, null));
+
+			var office = facts.Single(f => f.OrgPolId == r.OfficeId);
+			office.Forming = 0.5m;
+			TheBusinessLayer.CalculateLogic.CreateOrUpdateWasteFacts(section, facts, office.Id);
+			using (var context = new MainContext())
+				Assert.Equal(new object[] { r.LimitDocId, 0.4m }, context.CpWasteFacts.Find(fact.Id).CpWasteFactDocs.Select(l => new object[] { l.DocId, l.RazmLimit }).Single());
 		}
 
 		// Годовой расчет, добавленный вручную, с итогом по г. Твери и разделом отходов промплощадки
@@ -390,10 +415,10 @@ namespace PelveRel.Tests
 		{
 			var cp = Data<ICalcPaymentData>(c => { c.OrganizationId = r.OrgId; c.RPNId = Rpn; c.RptYear = year; c.RptPeriod = 5; c.TypeDoc = 1; c.CpmState = true; c.FName = "ООО Ромашка"; c.Rosprir = "Управление"; c.AddrStr = "г. Тверь"; });
 			TheBusinessLayer.CalcPaymentLogic.CreateOrUpdate(cp);
-			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; t.CfEsEm = 1.9m; t.CfEsWs = 1.6m; });
+			var total = Data<ICpTotalOkatoData>(t => { t.CalcPaymentId = cp.Id; t.LineNum = 1; t.BudgetClassCodeId = "04811201000010000120"; t.OkatoId = Tver; t.CfEsEm = 1m; t.CfEsWs = 1m; });
 			TheBusinessLayer.CpTotalOkatoLogic.CreateOrUpdate(total);
 			TheBusinessLayer.CalculateLogic.CLLoadTotalOkato(total.Id, false);
-			var section = new CpWastePaymentData { CpTotalOkatoId = total.Id, LineNum = TheBusinessLayer.CpWastePaymentLogic.GetNextLineNumberInCpWastePayment(total.Id), CObjectTerrId = r.TerrId, OrgSname = "Ромашка", CfPa = 1m, CfWf = 1m, CfEsWs = 1.6m };
+			var section = new CpWastePaymentData { CpTotalOkatoId = total.Id, LineNum = TheBusinessLayer.CpWastePaymentLogic.GetNextLineNumberInCpWastePayment(total.Id), CObjectTerrId = r.TerrId, OrgSname = "Ромашка", CfPa = 1m, CfWf = 1m, CfEsWs = 1m };
 			TheBusinessLayer.CpWastePaymentLogic.CreateOrUpdate(section);
 			TheBusinessLayer.CpWastePaymentLogic.UpdateLics(section.Id, year, 5);
 			TheBusinessLayer.CpWastePaymentLogic.CLLoadCalc(section.Id, true);

@@ -66,7 +66,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                          }
 
                          listDoc.ForEach(d => { d.CobjectTerrId = wp.CObjectTerrId; });
-                         fact.ListDocumentWasteFact = listDoc;
+                         if (factId == null || fact.Id == factId || fact.ListDocumentWasteFact == null) fact.ListDocumentWasteFact = listDoc;
                          foreach (var d in listDoc)
                          {
                              // Matching is by Id so that the same permit shared by several facts
@@ -88,7 +88,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     foreach (var fact in factData)
                     {
                         TheBusinessLayer.CpWasteFactLogic.CreateOrUpdate(fact);
-                        if (wp.WspTko == 0)
+                        if (wp.WspTko == 0 && (factId == null || fact.Id == factId))
                         {
                             // Documents are linked only after CreateOrUpdate has run, so the fact
                             // is saved before its links are written.
