@@ -150,6 +150,8 @@ namespace PelveRel.Tests
 
 		// Декларация (ViewModelCalculate.exportXLS -> Export, год после 2015): выбросы при сжигании ПНГ и кроме ПНГ
 		// (ApgEmiss 1 и 2), страница присоединения и размещение отходов встают каждая на свой лист с своим именем.
+		// На странице присоединения (объекты 1 и 2) факты стоят в своих строках под шапкой, итоги - в строке
+		// "Итого:" под ними, уровень использования - по суммам: 3,05 / 3,3 = 92,42 %.
 		[Fact]
 		public void ExportDeclaration_ApgAndWastePagesGetOwnSheets()
 		{
@@ -161,8 +163,15 @@ namespace PelveRel.Tests
 				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
 				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2020, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
 				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total", LineNum = 1, CalcPaymentId = "calc", OkatoId = "okato", BudgetClassCodeId = "kbk" });
-				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg1", LineNum = 1, CpTotalOkatoId = "total", ApgEmiss = 1 });
-				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg2", LineNum = 2, CpTotalOkatoId = "total", ApgEmiss = 2 });
+				context.CObjects.Add(new CObjectEntity { Id = "obj1", Type = 1, Name = "Куст 1", OrganizationId = "org", OkatoId = "okato" });
+				context.CObjects.Add(new CObjectEntity { Id = "obj2", Type = 1, Name = "Куст 2", OrganizationId = "org", OkatoId = "okato" });
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", Kind = 1, OrganizationId = "org", NoneFKKOName = "Метан" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg1", LineNum = 1, CpTotalOkatoId = "total", ApgEmiss = 1, CObjectId = "obj1" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg2", LineNum = 2, CpTotalOkatoId = "total", ApgEmiss = 2, CObjectId = "obj2" });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f1", LineNum = 1, CpStatObjEmissId = "apg1", OrgPollutantId = "pol", PDV = 2m, SumLimG = 10m, SEmiss = 100m });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f2", LineNum = 1, CpStatObjEmissId = "apg2", OrgPollutantId = "pol", PDV = 3m, SumLimG = 5m, SEmiss = 50.5m });
+				context.CpApgFactors.Add(new CpApgFactorEntity { Id = "k1", CalcPaymentId = "calc", CObjectId = "obj1", Output = 1000m, Using = 950m });
+				context.CpApgFactors.Add(new CpApgFactorEntity { Id = "k2", CalcPaymentId = "calc", CObjectId = "obj2", Output = 2300m, Using = 2100m });
 				context.CpWastePayments.Add(new CpWastePaymentEntity { Id = "waste", LineNum = 1, CpTotalOkatoId = "total" });
 				context.SaveChanges();
 			}
@@ -178,7 +187,14 @@ namespace PelveRel.Tests
 			Assert.Equal("стр.2 46000000000|пнг. 46000000000-1|пнг.п. 46000000000-2|отх. 46000000000-1|тех.пр. 46000000000-1", string.Join("|", names));
 			// Без первой строки шаблона: код объекта отходов C9 -> C8, подпись присоединения O5 -> O4.
 			Assert.Equal("46000000000", wb.GetSheet("отх. 46000000000-1").GetRow(7).GetCell(2).StringCellValue);
-			Assert.Equal("ТЕХНОЛОГИЧЕСКОЕ ПРИСОЕДИНЕНИЕ", wb.GetSheet("тех.пр. 46000000000-1").GetRow(3).GetCell(14).StringCellValue);
+			var conn = wb.GetSheet("тех.пр. 46000000000-1");
+			Assert.Equal("ТЕХНОЛОГИЧЕСКОЕ ПРИСОЕДИНЕНИЕ", conn.GetRow(3).GetCell(14).StringCellValue);
+			// Шапка таблицы (строка 22), затем по объекту: заголовок, факт, итог объекта; под ними итог страницы.
+			Assert.Equal("№", conn.GetRow(21).GetCell(0).StringCellValue);
+			Assert.Equal("Метан|2|Итого:|X", conn.GetRow(26).GetCell(1).StringCellValue + "|" + conn.GetRow(26).GetCell(2).NumericCellValue + "|" + conn.GetRow(27).GetCell(1).StringCellValue + "|" + conn.GetRow(27).GetCell(2).StringCellValue);
+			Assert.Equal("Метан|3", conn.GetRow(29).GetCell(1).StringCellValue + "|" + conn.GetRow(29).GetCell(2).NumericCellValue);
+			Assert.Equal("Итого:|15|150.5", conn.GetRow(31).GetCell(1).StringCellValue + "|" + conn.GetRow(31).GetCell(23).NumericCellValue + "|" + conn.GetRow(31).GetCell(24).NumericCellValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			Assert.Equal(92.42, Math.Round(conn.GetRow(18).GetCell(18).NumericCellValue, 2));
 		}
 }
 }

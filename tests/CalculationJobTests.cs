@@ -123,9 +123,9 @@ namespace PelveRel.Tests
 				// Без массы выброса: ПДВ из разрешения на весь год, платы нет.
 				Assert.Equal(new object[] { r.NoxId, 10m, 15m, 0m, 0m }, new object[] { fact.OrgPollutantId, fact.PDV, fact.VSV, fact.MOG, fact.SEmiss });
 				Assert.Equal(r.PermitId, fact.CpStatObjEmissFactDocs.Single().DocId);
-				// Сбросы выпуска по разрешению: коэффициент бассейна Волги в Тверской обл. 1,32.
+				// Сбросы выпуска по разрешению: коэффициент бассейна Волги в Тверской обл. с 2016 года 1.
 				var water = total.CpWaterPayments.Single();
-				Assert.Equal(new object[] { r.OutletId, 1.32m, 1m, "р. Тьмака" }, new object[] { water.CObjectId, water.CfEsWt, water.CfPi, water.LocAddr });
+				Assert.Equal(new object[] { r.OutletId, 1m, 1m, "р. Тьмака" }, new object[] { water.CObjectId, water.CfEsWt, water.CfPi, water.LocAddr });
 				var waterFact = water.CpWaterFacts.Single();
 				Assert.Equal(new object[] { r.SuspId, 2m, 3m, r.DischargeId }, new object[] { waterFact.OrgPollutantId, waterFact.PDS, waterFact.VSS, waterFact.CpWaterFactDocs.Single().DocId });
 			}
@@ -346,13 +346,14 @@ namespace PelveRel.Tests
 			Assert.Contains("передвижными объектами не взимается", TheBusinessLayer.CalculateLogic.GetCpWarning(cpId, false));
 		}
 
-		// 21. Сбросы: выпуск с разрешением (НДС 2 т, лимит 3 т); введено 3,5 т взвешенных веществ -
-		// 2 т в пределах НДС (975,4 руб/т), 1 т в пределах лимита (x5), 0,5 т сверх (x25); коэффициент
-		// бассейна 1,32, индекс 1,32 (значение 2024 года, новее в справочнике нет).
+		// 21. Сбросы, декларация за 2020 год (период 0 - год; прогноз на 2020 год - в расчете 16):
+		// выпуск с разрешением (НДС 2 т, лимит 3 т); введено 3,5 т взвешенных веществ - 2 т в пределах НДС
+		// (975,4 руб/т), 1 т в пределах лимита (x5), 0,5 т сверх (x25); коэффициент бассейна с 2016 года 1,
+		// индекс 2020 года 1,08. Затем 1,5 т - все в пределах НДС.
 		[Fact]
 		public void WaterSection_DischargeSplitsByLimits()
 		{
-			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2025, 5);
+			var cpId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2020, 0);
 			CpWaterPaymentEntity section;
 			using (var context = new MainContext())
 				section = context.CpWaterPayments.AsNoTracking().Single(w => w.CpTotalOkato.CalcPaymentId == cpId);
@@ -371,12 +372,17 @@ namespace PelveRel.Tests
 			{
 				var saved = context.CpWaterFacts.Find(fact.Id);
 				Assert.Equal(new decimal?[] { 3.5m, 2m, 1m, 0.5m }, new[] { saved.SBG, saved.PDSG, saved.LimG, saved.SVLimG });
-				// 2*975,4*1,32*1,32; 1*4877*1,32*1,32; 0,5*24385*1,32*1,32
-				Assert.Equal(new decimal?[] { 3399.07m, 8497.68m, 21244.21m, 33140.96m }, new[] { saved.SPDS, saved.SLim, saved.SSvLim, saved.SWater });
+				// 2*975,4*1,08; 1*4877*1,08; 0,5*24385*1,08
+				Assert.Equal(new decimal?[] { 2106.86m, 5267.16m, 13167.9m, 20541.92m }, new[] { saved.SPDS, saved.SLim, saved.SSvLim, saved.SWater });
 				var link = saved.CpWaterFactDocs.Single();
 				Assert.Equal(new object[] { r.DischargeId, 2m, 1m }, new object[] { link.DocId, link.PDSG, link.LimG });
 			}
-			Assert.Equal(new[] { 3399.07m, 8497.68m, 21244.21m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
+			Assert.Equal(new[] { 2106.86m, 5267.16m, 13167.9m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
+
+			fact.SBG = 1.5m;
+			TheBusinessLayer.CalculateLogic.CreateOrUpdateWaterFact(fact.Id, section.CObjectId, section.CpTotalOkatoId, fact, section.WoLim);
+			// 1,5*975,4*1,08
+			Assert.Equal(new[] { 1580.15m, 0m, 0m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
 		}
 
 		// 22. Размещение отходов (addCpWastePayment(0)) за 2024 год: раздел по промплощадке без объекта

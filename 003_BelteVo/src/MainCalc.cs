@@ -691,10 +691,10 @@ namespace BelteVo
                 // Throws if no TotalOkato has this id, because FirstOrDefault yields null before
                 // OkatoId is read. The exception is rewrapped below.
                 var okatoId = GetOkatoRootId(TotalOkatos.Where(t => t.TOK_ID == cpTotalOkatoId).FirstOrDefault().OkatoId);
-                // Takes the newest watershed row for the root OKATO regardless of beginDate. Null
-                // rows in the table are skipped.
+                // Takes the newest watershed row for the root OKATO dated on or before beginDate.
+                // Null rows in the table are skipped.
                 WatershedCoeffEntity wc = WaterCoefficients.Where(t => t != null).Where(
-                    t => t.OkatoId == okatoId).OrderByDescending(t => t.Date).FirstOrDefault();
+                    t => t.OkatoId == okatoId && t.Date <= beginDate).OrderByDescending(t => t.Date).FirstOrDefault();
                 // With no row for the watershed the coefficient is 1; otherwise PayAqua is rounded
                 // to two places, for example 1.137 becomes 1.14.
                 return wc == null ? 1 : Math.Round(wc.PayAqua, 2);

@@ -17,7 +17,7 @@ namespace BelneVia
 
         public const string DeclPage3ObjCategoryMun = "O5", DeclPage3ObjNameMun = "C7", DeclPage3ObjCodeMun = "C9", DeclPage3ObjAddrMun = "E11",
             DeclPage3ChargedCoefMun = "F16", DeclPage3OutputMun = "E18", DeclPage3BurningMun = "S18", DeclPage3UsingMun = "Y18",
-            DeclPage3TechLossesMun = "C20", DeclPage3UseLevelMun = "S20", DeclPage3ApgFactorMun = "B9", DeclPage3SumLimGMun = "X26", DeclPage3SEmissMun = "Y26";
+            DeclPage3TechLossesMun = "C20", DeclPage3UseLevelMun = "S20", DeclPage3ApgFactorMun = "B9", DeclPage3SumLimGMun = "X27", DeclPage3SEmissMun = "Y27";
 
         /// <summary>First permit row (zero-based) and the last permit column of the narrow and wide pages.</summary>
         public const int DeclPage3NPP = 12, DeclPage3NDAtm = 17, DeclPage3NDMasl = 19;
@@ -28,10 +28,10 @@ namespace BelneVia
             DeclPage3PFactNTr = "L", DeclPage3PFactVTr = "M", DeclPage3PFactSumTr = "N", DeclPage3PFactLimTr = "O", DeclPage3PFactSumLimIT = "P";
 
         /// <summary>
-        /// Added to a one-based row number it gives the zero-based row of the line under a fact;
-        /// FEnd is the last column (Y) that line runs to.
+        /// Added to a fact's zero-based row it gives the row whose bottom edge is the line under the
+        /// fact; FEnd is the last column (Y) that line runs to.
         /// </summary>
-        public const int DeclPage3PFactLine = -1, DeclPage3FEnd = 24;
+        public const int DeclPage3PFactLine = 0, DeclPage3FEnd = 24;
     }
 
     /// <summary>Kinds of territory page for Page3x.GetData.</summary>

@@ -645,24 +645,24 @@ namespace BelneVia
                                 // Column 0 of the fact array is set to the one-based sequence
                                 // number of the fact.
                                 tt.Page3Facts.SetValue(i + 1, new int[] { 0, 0 });
-                                ws.Range[ConstModel.DeclPage3PFactDate + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 2 });
-                                ws.Range[ConstModel.DeclPage3PFactKOGU + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 3 });
-                                ws.Range[ConstModel.DeclPage3PFactKT + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 4 });
-                                ws.Range[ConstModel.DeclPage3PFactKZ + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 5 });
-                                ws.Range[ConstModel.DeclPage3PFactKU + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 6 });
-                                ws.Range[ConstModel.DeclPage3PFactNPriz + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 7 });
-                                ws.Range[ConstModel.DeclPage3PFactVPriz + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 8 });
-                                ws.Range[ConstModel.DeclPage3PFactNRb + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 9 });
-                                ws.Range[ConstModel.DeclPage3PFactVRb + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 10 });
-                                ws.Range[ConstModel.DeclPage3PFactNTr + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 11 });
-                                ws.Range[ConstModel.DeclPage3PFactVTr + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 12 });
-                                ws.Range[ConstModel.DeclPage3PFactSumTr + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 13 });
-                                ws.Range[ConstModel.DeclPage3PFactLimTr + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 14 });
-                                ws.Range[ConstModel.DeclPage3PFactSumLimIT + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 15 });
+                                ws.Range[ConstModel.DeclPage3PFactDate + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 2 });
+                                ws.Range[ConstModel.DeclPage3PFactKOGU + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 3 });
+                                ws.Range[ConstModel.DeclPage3PFactKT + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 4 });
+                                ws.Range[ConstModel.DeclPage3PFactKZ + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 5 });
+                                ws.Range[ConstModel.DeclPage3PFactKU + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 6 });
+                                ws.Range[ConstModel.DeclPage3PFactNPriz + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 7 });
+                                ws.Range[ConstModel.DeclPage3PFactVPriz + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 8 });
+                                ws.Range[ConstModel.DeclPage3PFactNRb + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 9 });
+                                ws.Range[ConstModel.DeclPage3PFactVRb + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 10 });
+                                ws.Range[ConstModel.DeclPage3PFactNTr + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 11 });
+                                ws.Range[ConstModel.DeclPage3PFactVTr + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 12 });
+                                ws.Range[ConstModel.DeclPage3PFactSumTr + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 13 });
+                                ws.Range[ConstModel.DeclPage3PFactLimTr + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 14 });
+                                ws.Range[ConstModel.DeclPage3PFactSumLimIT + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 15 });
                                 // A bottom border is drawn wherever a fact's code differs from vv,
                                 // which separates groups of facts that share a code.
                                 if (vv != tt.Page3Facts.GetValue(new int[] { i, 1 }).ToString()) ws.Range[ConstModel.DeclPage3PFactLine + rowStart + i + 1, 0, ConstModel.DeclPage3PFactLine + rowStart + i + 1, ConstModel.DeclPage3FEnd].Borders[SpreadsheetGear.BordersIndex.EdgeBottom].LineStyle = SpreadsheetGear.LineStyle.Continuous;
-                                ws.Range[ConstModel.DeclPage3PFactCodeCell + rowStart + i + 1].Value = tt.Page3Facts.GetValue(new int[] { i, 1 });
+                                ws.Range[ConstModel.DeclPage3PFactCodeCell + (rowStart + i + 2)].Value = tt.Page3Facts.GetValue(new int[] { i, 1 });
                                 if (vv != tt.Page3Facts.GetValue(new int[] { i, 1 }).ToString()) vv = tt.Page3Facts.GetValue(new int[] { i, 1 }).ToString();
                                 i--;
                                 v--;

@@ -108,10 +108,9 @@ namespace BelneVia.Model.Declaration
                 Using += (factors.Sum(t => t.Using ?? 0)) / 1000;
                 TechLosses += (factors.Sum(t => t.TechLosses ?? 0)) / 1000;
 
-                // Output is already increased by this calculation's volume before the division.
-                // The outp > 0 check skips only calculations that add no output, so Output can
-                // never be zero at this point.
-                UseLevel += (outp > 0 ? Using / Output * 100 : 0);
+                // The use level is that of the running totals, so after the last calculation it is
+                // the page's Using / Output; it stays 0 while no calculation has added output.
+                UseLevel = (Output > 0 ? Using / Output * 100 : 0);
                 
                 docRows.AddRange(ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.GetDocumentsByStat(cpIdList[l], t=>t.Select(a => new DocRow { Number = a.Number, DocDate = a.Date, DocBeginDate = a.BeginDate, DocEndDate = a.EndDate, DocExtEDate = a.ExtEDate, DocStopDate = a.StopDate }).OrderBy(f => f.DocDate)));
 
