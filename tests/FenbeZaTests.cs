@@ -102,8 +102,8 @@ namespace PelveRel.Tests
 
 		// Создание новой БД при первом запуске (App.xaml.cs): Initializer из InitializationWorkflow строит
 		// схему в пустом .sdf из App.config и загружает все справочники PelveRelRes; версия БД берется из
-		// PelveRel.exe в текущей папке и в конце помечается действующей. Initialize(true) передает ошибку
-		// в ErrorInfo, а не бросает ее в потоке пула.
+		// PelveRel.exe в папке программы (текущая папка - другая, без него) и в конце помечается
+		// действующей. Initialize(true) передает ошибку в ErrorInfo, а не бросает ее в потоке пула.
 		internal static InitializerEventArgs CreateDatabase(string dir)
 		{
 			string file, cwd = Environment.CurrentDirectory;
@@ -111,7 +111,8 @@ namespace PelveRel.Tests
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.Delete(file);
 			Directory.CreateDirectory(dir);
-			File.Copy(typeof(TheBusinessLayer).Assembly.Location, Path.Combine(dir, "PelveRel.exe"), true);
+			File.Copy(typeof(TheBusinessLayer).Assembly.Location, CommonHelper.AppPath + "PelveRel.exe", true);
+			File.Delete(Path.Combine(dir, "PelveRel.exe"));
 			Directory.CreateDirectory(CommonHelper.DesktopPath);
 			var saved = CommonHelper.DBVersion;
 			InitializerEventArgs result = null;

@@ -46,14 +46,20 @@ namespace PelveRel
                     {
                         // The executable path is compared as well as the name, so copies installed
                         // in different folders can run side by side.
-                        if (process.MainModule.FileName == currentProcess.MainModule.FileName)
+                        try
                         {
-                            // Restore and focus the main window of that process
-                            ShowWindowAsync(process.MainWindowHandle, 9 /* SW_RESTORE */);
-                            // Shutdown does not stop this method, so the return is needed to keep
-                            // the rest of startup from running.
-                            Current.Shutdown();
-                            return;
+                            if (process.MainModule.FileName == currentProcess.MainModule.FileName)
+                            {
+                                // Restore and focus the main window of that process
+                                ShowWindowAsync(process.MainWindowHandle, 9 /* SW_RESTORE */);
+                                // Shutdown does not stop this method, so the return is needed to keep
+                                // the rest of startup from running.
+                                Current.Shutdown();
+                                return;
+                            }
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
                         }
                     }
                 }
@@ -154,7 +160,7 @@ namespace PelveRel
                         else throw new Exception("Идет обновление базы данных. Повторите попытку позже.");
                     }
 
-                    FileVersionInfo fileVersion = FileVersionInfo.GetVersionInfo("PelveRel.exe");
+                    FileVersionInfo fileVersion = FileVersionInfo.GetVersionInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PelveRel.exe"));
                     Version newDatabaseVersion = new Version(fileVersion.FileMajorPart, fileVersion.FileMinorPart);
                     if (CommonHelper.DBVersion > newDatabaseVersion) throw new Exception("Версия базы данных выше версии модуля, обновите модуль.");
                     if (CommonHelper.DBVersion < newDatabaseVersion)

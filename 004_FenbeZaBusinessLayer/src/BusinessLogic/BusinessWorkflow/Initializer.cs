@@ -154,7 +154,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 					return;
 				}
 				//Версия базы определяется версией программы, т.к. обновление выполняется вместе с программой
-				System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo("PelveRel.exe");
+				System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(CommonHelper.AppPath + "PelveRel.exe");
 				CommonHelper.DBVersion = new Version(versionInfo.FileMajorPart, versionInfo.FileMinorPart);
 
 				//Запрещаем инициализацию новой БД при старте, т.к. ее создаем
