@@ -1070,6 +1070,7 @@ namespace PelveRel.Model.CpWaterPaymentEdit
             // Next line number within the totals record given by cpTotalOkatoId.
             LineNum = TheBusinessLayer.CpWaterPaymentLogic.GetNextLineNumberInCpWaterPayment(cpTotalOkatoId);
             WoLim = 0;
+            ListCfFb = TheBusinessLayer.CalculateLogic.GetCfFbList(BeginDate);
             CalcPaymentRowModel data = TheBusinessLayer.CalcPaymentLogic.GetRptPeriodIsClose(cpTotalOkatoId, o => new CalcPaymentRowModel { CpmClose = o.CpmClose, RptYear = o.RptYear, RptPeriod = o.RptPeriod, OrgId = o.Organization.Id });
             Year = data.RptYear;
             RptPeriod = data.RptPeriod;
