@@ -286,12 +286,12 @@ namespace PelveRel.Model
             get => _OrgId;
             set
             {
-                // Find returns null when the id is not in ListOrganization, and reading Inn would
-                // then throw. Any value set here must come from the loaded list.
+                // Find returns null when the id is not in ListOrganization, and Inn is then
+                // cleared. The list is null for types 2 and 20.
                 if (OrgId != value)
                 {
                     _OrgId = value;
-                    Inn = ListOrganization.Find(t => t.Id == value).Inn;
+                    Inn = ListOrganization?.Find(t => t.Id == value)?.Inn;
                     RaisePropertyChanged("OrgId");
                 }
             }
