@@ -143,7 +143,7 @@ namespace PelveRel.Model.Finder
 
         /// <summary>
         /// 0 selects the current FKKO catalog; any other value selects FKKO-2002. Title changes
-        /// with it, but only "FKKOType" is raised.
+        /// with it, and "Title" is raised as well.
         /// </summary>
         public byte FKKOType
         {
@@ -153,7 +153,10 @@ namespace PelveRel.Model.Finder
                 if (_FKKOType != value)
                 {
                     _FKKOType = value;
+                    _FindCollection = null;
                     RaisePropertyChanged("FKKOType");
+                    RaisePropertyChanged("Title");
+                    RaisePropertyChanged("FindCollection");
                 }
             }
         }
@@ -188,8 +191,8 @@ namespace PelveRel.Model.Finder
 
         protected override void RefreshPollutions()
         {
-            // Evaluated only on the first read of FindCollection. Changing FKKOType afterwards
-            // leaves the loaded catalog in place.
+            // Evaluated on the first read of FindCollection. Changing FKKOType afterwards
+            // clears the loaded catalog so the next read loads the selected one.
             _FindCollection = FKKOType == 0
                                   ? RWastePollutionModel.Data
                                   : RWastePollutionModel.Data2002;
