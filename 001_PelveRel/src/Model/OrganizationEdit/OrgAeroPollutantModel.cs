@@ -347,6 +347,7 @@ namespace PelveRel.Model.OrganizationEdit
                 // organization page's list. First throws if no entry matches, and the cast chain
                 // throws if the main window's current frame is not a PageOrganization.
                 this._Pol913Id = Enumerable.First<AeroPollution344Model>((((ViewModelFrmMain)Application.Current.MainWindow.DataContext).InnerReestrFrame.ViewModel.InnerFrame as PageOrganization).ViewModel.Model.ListAeroPollution344, t => (t.Pol344Id == this._Pol344Id)).Pol913Id;
+                this.RaisePropertyChanged("Pol913Id");
                 // The 913 id is assigned through its backing property, not Pol913Id, so
                 // AfterChangePol913Id does not run here. The limits are fetched once for the new
                 // 344, pollutant and 913 ids together.

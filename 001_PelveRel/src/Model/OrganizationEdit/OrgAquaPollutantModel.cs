@@ -279,6 +279,7 @@ namespace PelveRel.Model.OrganizationEdit
                 // run a second lookup. NPdv is taken from the result below instead.
                 _Pol913Id = (((PelveRel.ViewModel.ViewModelFrmMain)System.Windows.Application.Current.MainWindow.DataContext).InnerReestrFrame.ViewModel.InnerFrame as PelveRel.View.PageOrganization)
                     .ViewModel.Model.ListAquaPollution344.First(t => t.Pol344Id == _Pol344Id).Pol913Id;
+                RaisePropertyChanged("Pol913Id");
                 IPollutant nPdv = ApplicationFacade.TheBusinessLayer.OrganizationLogic.GetOrgPollutantAquaNormativeDate(Pol344Id, PolId, _Pol913Id);
                 Pdv = nPdv.Pdv;
                 Vsv = nPdv.Vsv;
