@@ -1136,8 +1136,8 @@ namespace PelveRel.Model.OrganizationEdit
                 var m = sender as OrgWastePollutantModel;
                 if (m != null)
                 {
-                    // The lookup matches the reference data by the row's Id, not by the new PolId.
-                    var value = RWastePollutionModel.Data.Where(l => l.Id == m.Id).Select(l => new
+                    // The lookup matches the reference data by the row's new PolId.
+                    var value = RWastePollutionModel.Data.Where(l => l.Id == m.PolId).Select(l => new
                     {
                         name = l.Name,
                         code = l.CodeStr
