@@ -410,8 +410,13 @@ namespace PelveRel.Model.ReportTree
             ReportTreeView = new ObservableCollection<TreeViewItemReportModel>(listOrganization);
             IgnoreSelect = false;
             // The first organization is selected only when nothing is selected yet. After a
-            // reload, the existing SelectedObject is kept even though it still points to a node
-            // from the old tree.
+            // reload, the node in the new tree that matches the existing SelectedObject is selected.
+            var reselected = SelectedObject == null ? null : FindNode(ReportTreeView, SelectedObject);
+            if (reselected != null)
+            {
+                reselected.IsSelected = true;
+                SelectedObject = reselected;
+            }
             if (SelectedObject == null && ReportTreeView.Any()) ReportTreeView.First().IsSelected = true;
         }
 
@@ -430,6 +435,18 @@ namespace PelveRel.Model.ReportTree
                 nList.IsExpanded = old.IsExpanded;
                 if (old.Contents != null && old.Contents.Count != 0 && nList.Contents != null && nList.Contents.Any()) SetExpanded(nList.Contents, old.Contents);
             }
+        }
+
+        private TreeViewItemReportModel FindNode(IEnumerable<TreeViewItemReportModel> list, TreeViewItemReportModel target)
+        {
+            foreach (var n in list)
+            {
+                if (n.Id == target.Id && n.TypeInTree == target.TypeInTree && n.RootOrg == target.RootOrg) return n;
+                if (n.Contents == null) continue;
+                var found = FindNode(n.Contents, target);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         public void SelectNode(TypeInReportTree type, string id)
