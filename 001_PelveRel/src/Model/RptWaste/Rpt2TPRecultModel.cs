@@ -28,6 +28,8 @@ namespace PelveRel.Model.RptWaste
             // Type 25 identifies this report kind to the base class.
             Type = 25;
             OrganizationId = orgId;
+            // Loads the disturbance-type list used for the DisturbType column of the Facts rows.
+            ListDisturbType = EntypesModel.GetData(32);
             // The report year is taken from the date 31 days back. A report created in early
             // January defaults to the previous year, while one created in mid-year keeps the
             // current year.
