@@ -379,11 +379,10 @@ namespace PelveRel.Model.RptWaste
         /// </summary>
         private void CalcPack()
         {
-            // Writes the underscore property directly, so RePackLCValue's setter and its
-            // CalcTotalPack call are skipped here; the total is then refreshed by the
-            // PackValueView assignment on the next line, but only if the packaging value actually
-            // changes.
-            _RePackLCValue = TheBusinessLayer.RptGoodsUtilFactLogic.CalcRePackLC(RePackValue, _Ratio, _LowerCoeff);
+            // Goes through RePackLCValue's setter, so the total is refreshed when the reduced tare
+            // changes; the PackValueView assignment on the next line refreshes it again if the
+            // packaging value changes.
+            RePackLCValue = TheBusinessLayer.RptGoodsUtilFactLogic.CalcRePackLC(RePackValue, _Ratio, _LowerCoeff);
             // Runs for every product type, unlike AfterChangeGoodsValue, which recalculates
             // packaging only for packaged goods.
             PackValueView = TheBusinessLayer.RptGoodsUtilFactLogic.CalcPack(GoodsValue, RePackValue, _Ratio);
@@ -487,7 +486,7 @@ namespace PelveRel.Model.RptWaste
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private decimal? _rePackLCValue;
         /// <summary>
-        /// Backing value for RePackLCValue; CalcPack writes here to avoid the public setter.
+        /// Backing value for RePackLCValue. Writing here does not recalculate the packaging total.
         /// </summary>
         public decimal? _RePackLCValue
         {
