@@ -53,7 +53,7 @@ namespace PelveRel.Model.Shared
         public static void UpPolBy2002(string Id)
         {
             // Earlier marks are cleared first, so only the entries for the current Id stay marked.
-            foreach (WastePollutionFinder item in _Data.Where(t => t.Class == 1))
+            foreach (WastePollutionFinder item in Data.Where(t => t.Class == 1))
                 item.Class = null;
 
             if (Id != null)
