@@ -170,10 +170,10 @@ namespace PelveRel.Utils {
             for (int i = 0; i < str.Length - 1; i++) num += int.Parse(str.Substring(i, 1)) * (i + 1);
             num %= 11;
             // A remainder of 10 triggers a second pass with weights starting at 3. After weight 10
-            // they wrap back to 3, 4 (i - 5 for i >= 8).
+            // they wrap back to 1 (i - 7 for i >= 8).
             if (num == 10) {
                 num = 0;
-                for (int i = 0; i < str.Length - 1; i++) num += int.Parse(str.Substring(i, 1)) * ((i + 3) < 11 ? i + 3 : i - 5);
+                for (int i = 0; i < str.Length - 1; i++) num += int.Parse(str.Substring(i, 1)) * ((i + 3) < 11 ? i + 3 : i - 7);
                 num %= 11;
             }
             // If the second pass also gives 10, the check digit must be 0.
