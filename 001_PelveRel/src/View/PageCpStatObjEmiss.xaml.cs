@@ -73,7 +73,7 @@ namespace PelveRel.View
             {
                 // A count above one means the pollutant just chosen already appears in another
                 // row, since the edited row is counted too.
-                if (ViewModel.Model.ListCpStatObjEmissFact.Data.Where(t => t.OrgPolId ==
+                if (e.Value != null && ViewModel.Model.ListCpStatObjEmissFact.Data.Where(t => t.OrgPolId ==
                     e.Value.ToString()).Count() > 1)
                 {
                     e.Handled = true;

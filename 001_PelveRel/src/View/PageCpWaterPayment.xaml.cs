@@ -63,9 +63,9 @@ namespace PelveRel.View
         private void TableViewWaterFact_CellValueChanged(object sender, DevExpress.Xpf.Grid.CellValueChangedEventArgs e)
         {
             // Fires only for the pollutant column. A count above one means the edited row plus at
-            // least one other carry this pollutant, so this row is a duplicate. e.Value must not
-            // be null here.
-            if (e.Column.FieldName == "OrgPolId" && ViewModel.Model.ListCpWaterFact.Data.FirstOrDefault(t => t.OrgPolId == e.Value.ToString()) != null && ViewModel.Model.ListCpWaterFact.Data.Where(t => t.OrgPolId == e.Value.ToString()).Count() > 1)
+            // least one other carry this pollutant, so this row is a duplicate. A cleared cell
+            // (e.Value null) is skipped.
+            if (e.Column.FieldName == "OrgPolId" && e.Value != null && ViewModel.Model.ListCpWaterFact.Data.FirstOrDefault(t => t.OrgPolId == e.Value.ToString()) != null && ViewModel.Model.ListCpWaterFact.Data.Where(t => t.OrgPolId == e.Value.ToString()).Count() > 1)
             {
                 // The edit is cancelled and the focused row removed, so the duplicate never
                 // reaches validation or saving.
