@@ -392,8 +392,8 @@ namespace PelveRel.ViewModel.CObject
         private void copyOkved(object param)
         {
             // Copying needs a stored record to attach the codes to. A record that has never been
-            // saved (Id is null) is saved first, which gives Model.Id a value.
-            if (Model.Id == null) Save();
+            // saved (Id is null) is saved first. If Model.Id is still empty after that, nothing is copied.
+            if (Model.Id == null && Save() == null) return;
 
             // Codes are taken from the owning organization (Model.OrganizationId) and added to
             // this record. The list is then reloaded to show the result.
