@@ -73,7 +73,7 @@ namespace PelveRel.ViewModel.CalcPaymentFunctions {
                 (param as Window).Close();
                 // Single needs exactly one period entry with the selected code. If it throws, the
                 // catch shows an error even though the calculation was already created.
-                DXMessageBox.Show(String.Format("Расчет создан за год: {0}, период: {1}.", Model.Year, Model.ListRptPeriod.Single(p => p.Code == Model.Period).Name), "Информация", MessageBoxButton.OK, MessageBoxImage.Information);
+                DXMessageBox.Show(String.Format("Расчет создан за год: {0}, период: {1}.", Model.Year, Model.ListRptPeriod.Single(p => p.Code == (Model.Period ?? 0)).Name), "Информация", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex) {
                 DXMessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
