@@ -189,9 +189,10 @@ namespace PelveRel.ViewModel.CpStatObjEmissFact
 
                     ((Window)data).DialogResult = true;
                 }
-                catch
+                catch (System.Exception ex)
                 {
-                    ((Window)data).DialogResult = false;
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
                 
             }

@@ -115,9 +115,10 @@ namespace PelveRel.ViewModel.CpWaterFact
                     if (!beforeSave()) return;
                     window.DialogResult = true;
                 }
-                catch
+                catch (System.Exception ex)
                 {
-                    window.DialogResult = false;
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
             }
             else
