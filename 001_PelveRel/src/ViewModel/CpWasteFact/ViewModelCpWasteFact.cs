@@ -176,8 +176,8 @@ namespace PelveRel.ViewModel.CpWasteFact
         }
 
         /// <summary>
-        /// The dialog result is true only when there were edits and saving raised no exception; any
-        /// failure is swallowed and the dialog still closes with false.
+        /// The dialog result is true only when there were edits and saving raised no exception; on
+        /// failure the error is shown and the dialog stays open with the edits intact.
         /// </summary>
         public void saveWasteFact(object data) {
             if (Model.IsChanged)
@@ -187,9 +187,10 @@ namespace PelveRel.ViewModel.CpWasteFact
                     beforeSave();
                     (data as Window).DialogResult = true;
                 }
-                catch
+                catch (System.Exception ex)
                 {
-                    (data as Window).DialogResult = false;
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
             }
             else (data as Window).DialogResult = false;
