@@ -632,9 +632,9 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
                 }
                 foreach (var wt in Model.ListWasteTrLimitYear.Where(t => t.WastePollutantId == oldwpId))
                 {
-                    // A null id forces an insert. wt.Id goes in as the last argument before it is
-                    // overwritten with the returned value.
-                    wt.Id = ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWasteTrLimitYear(null, pollutant.WastePollutantId, wt.TrLimYear ?? 0, wt.LimitTr, wt.OrganizationId, wt.Id);
+                    // A null id forces an insert. wt.Id goes in as the last argument and the
+                    // returned key is stored in WId.
+                    wt.WId = ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.CreateOrUpdateWasteTrLimitYear(null, pollutant.WastePollutantId, wt.TrLimYear ?? 0, wt.LimitTr, wt.OrganizationId, wt.Id);
                     wt.WastePollutantId = pollutant.WastePollutantId;
                 }
                 foreach (var w in Model.ListWasteNormy.Where(t => t.WastePollutantId == oldwpId))
