@@ -195,7 +195,7 @@ namespace PelveRel.ViewModel.Finder
                     // whether anything was selected.
                     if (this.Model.ExistPollution != null)
                     {
-                        if (!this.Model.CurrentLine.IsExists)
+                        if (this.Model.CurrentLine != null && !this.Model.CurrentLine.IsExists)
                             this.Model.CurrentLine.IsChecked = true;
                         this.SetResult(param as Window);
                     }
