@@ -1000,7 +1000,8 @@ namespace PelveRel.ViewModel.ReportTree
             {
                 // A wait cursor is shown for the whole dialog and export. The finally block below
                 // restores it on success, cancel and error alike.
-                InnerFrame.Cursor = System.Windows.Input.Cursors.Wait;
+                if (InnerFrame != null)
+                    InnerFrame.Cursor = System.Windows.Input.Cursors.Wait;
                 SaveFileDialog SaveDialog = new SaveFileDialog();
                 SaveDialog.Title = "Выгрузить отчет в ...";
                 SaveDialog.AddExtension = true;
@@ -1083,7 +1084,8 @@ namespace PelveRel.ViewModel.ReportTree
             }
             finally
             {
-                InnerFrame.Cursor = System.Windows.Input.Cursors.Arrow;
+                if (InnerFrame != null)
+                    InnerFrame.Cursor = System.Windows.Input.Cursors.Arrow;
             }
         }
 
