@@ -92,9 +92,8 @@ namespace PelveRel.ViewModel.RptWaste
                     if (value == Model.DocYear)
                         return;
                     Model.DocYear = value;
-                    // IsNot2017Visible is not raised here, so bindings to it keep the previous
-                    // year's state until something else refreshes them.
                     RaisePropertyChanged("Is2017Visible");
+                    RaisePropertyChanged("IsNot2017Visible");
                     RaisePropertyChanged("UseHeader");
                     RaisePropertyChanged("DefusedHeader");
                     // Columns are re-indexed in declaration order so that columns hidden or shown
@@ -303,7 +302,11 @@ namespace PelveRel.ViewModel.RptWaste
             // Unsaved report changes are saved first so that Model.Id exists before facts
             // reference it as Rpt2TPWasteId.
             if (IsChanged)
+            {
                 Save();
+                if (Model.IsChanged)
+                    return;
+            }
             var orgPollutants = ApplicationFacade.TheBusinessLayer.OrganizationLogic
                 .GetOrgWastePollutant(Model.OrganizationId, t => t.Select(a => new OrgWastePollutantRowModel
                     {
@@ -322,6 +325,7 @@ namespace PelveRel.ViewModel.RptWaste
                     {
                         Rpt2TPWasteId = Model.Id,
                         FKKOType = Model.FKKOType,
+                        Is2017 = Model.Is2017,
                         OrgPolId = p.OrgPolId,
                         Code = p.PolCode,
                         NoneFKKOName = p.PolName,
@@ -360,7 +364,11 @@ namespace PelveRel.ViewModel.RptWaste
         private void addPolByCalc(object param)
         {
             if(IsChanged)
+            {
                 Save();
+                if (Model.IsChanged)
+                    return;
+            }
             // Facts are generated on the server side; the in-memory list is reloaded only when
             // generation reports success, otherwise the grid keeps its current rows.
             if (ApplicationFacade.TheBusinessLayer.Rpt2TPLogic.AutoCreateFacts(Model.Id))

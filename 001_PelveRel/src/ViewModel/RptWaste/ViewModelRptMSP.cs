@@ -181,7 +181,11 @@ namespace PelveRel.ViewModel.RptWaste
         private void autoCreateFacts(object param)
         {
             if (IsChanged)
+            {
                 Save();
+                if (Model.IsChanged)
+                    return;
+            }
             if (TheBusinessLayer.RptMSPLogic.AutoCreateFacts(Model.Id))
             {
                 Model.RefreshFacts();
