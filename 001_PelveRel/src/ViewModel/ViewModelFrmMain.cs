@@ -344,9 +344,9 @@ namespace PelveRel.ViewModel
     /// </summary>
     public bool canExecute(object parameter)
     {
-      var selObj = InnerCalculateFrame.ViewModel.Model.SelectedObject;
-      // selObj is read through InnerCalculateFrame before the null check, so the frame must be set
-      // before WPF first queries CanExecute.
+      var selObj = InnerCalculateFrame != null ? InnerCalculateFrame.ViewModel.Model.SelectedObject : null;
+      // selObj is read through InnerCalculateFrame only when the frame is set, so CanExecute may be
+      // queried before the frame is assigned.
       return (((SelectedTabIndex == 1) && (InnerCalculateFrame != null) && (selObj != null) &&
               (selObj.TypeInTree != TypeInCalculateTree.NonExist)));
     }
@@ -434,7 +434,7 @@ namespace PelveRel.ViewModel
     /// </summary>
     public bool canExecuteRpt(object parameter)
     {
-      var selObj = InnerReportFrame.ViewModel.Model.SelectedObject;
+      var selObj = InnerReportFrame != null ? InnerReportFrame.ViewModel.Model.SelectedObject : null;
       return (((SelectedTabIndex == 2) && (InnerReportFrame != null) && (selObj != null) &&
               ((selObj.TypeInTree == TypeInReportTree.Rpt2TP) || (selObj.TypeInTree == TypeInReportTree.Rpt2TPRecult) || (selObj.TypeInTree == TypeInReportTree.RptMSP))));
     }
