@@ -70,7 +70,7 @@ namespace CaltaVia.Migrations
                 c => new
                     {
                         TNVD_ID = c.String(nullable: false, maxLength: 32),
-                        PARENT_ID = c.String(maxLength: 16),
+                        PARENT_ID = c.String(maxLength: 32),
                         TNVD_LVL = c.String(nullable: false, maxLength: 800),
                         TNVD_VAL = c.Decimal(precision: 5, scale: 2),
                         BEGDATE = c.DateTime(),
