@@ -51,9 +51,9 @@ namespace CaltaVia.Migrations
                   c => new
                       {
                           UTL_ID = c.String(nullable: false, maxLength: 32),
-                          OKPD_ID = c.Short(nullable: false),
-                          TNVD_ID = c.Short(nullable: false),
-                          UM_ID = c.Decimal(nullable: false, precision: 5, scale: 2),
+                          OKPD_ID = c.String(nullable: false, maxLength: 32),
+                          TNVD_ID = c.String(nullable: false, maxLength: 32),
+                          UM_ID = c.String(nullable: false, maxLength: 32),
                           UTL_FKKO = c.String(maxLength: 32),
                           UTL_FKKO_CHILD1 = c.String(maxLength: 32),
                           UTL_CODE = c.String(nullable: false, maxLength: 32),
