@@ -76,11 +76,11 @@ namespace CaltaVia.Migrations
                         OrganizationName = c.String(maxLength: 250),
                         ProvedAdressRegion = c.String(maxLength: 500),
                         DE_OBJ_VAT_EXPENSES = c.Decimal(precision: 15, scale: 5),
-                        DE_OBJ_NAME = c.Decimal(precision: 15, scale: 5),
+                        DE_OBJ_NAME = c.String(maxLength: 500),
                         DE_OBJ_VAT_EXPL = c.Decimal(precision: 15, scale: 5),
                         DE_OBJ_VAT_EXPL_BEF = c.Decimal(precision: 15, scale: 5),
                         DE_OBJ_UR_EXPL = c.Decimal(precision: 15, scale: 5),
-                        DE_EXPENSES = c.String(nullable: false, maxLength: 32),
+                        DE_EXPENSES = c.Decimal(precision: 15, scale: 5),
                         DE_DOC_PATH = c.String(maxLength: 32),
                     })
                 .PrimaryKey(t => t.DE_ID)
