@@ -105,6 +105,12 @@ namespace BelteVo
             this.POL_NDATE = ApgData.POL_NDATE;
             this.S_EMISS = ApgData.S_EMISS;
             this.CALC_MODE = ApgData.CALC_MODE;
+            this.AERO344_ID = ApgData.AERO344_ID;
+            this.NPLATA_SL = ApgData.NPLATA_SL;
+            this.CF_ES_EM = ApgData.CF_ES_EM;
+            this.EU = ApgData.EU;
+            this.START_NEGIMP = ApgData.START_NEGIMP;
+            this.END_NEGIMP = ApgData.END_NEGIMP;
             if (CalcData != null) 
             {
                 this.MC_ID = CalcData.MC_ID;
