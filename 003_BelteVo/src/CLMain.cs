@@ -335,7 +335,7 @@ namespace BelteVo
 
         public void DoCalculation(byte Calc_Type, byte Calc_Target, EntityType EntType, String ID)
         {
-            MainCalcData.DoCalculation(Calc_Type, 0, EntityType.EOkato, null);
+            MainCalcData.DoCalculation(Calc_Type, Calc_Target, EntType, ID);
         }
 
         /// <summary>
