@@ -178,6 +178,7 @@ namespace PelveRel.Tests
         [InlineData("2016-01-01", "2018-12-31", "2017-03-01", null, null, 306)]     // stop day itself excluded
         [InlineData("2016-01-01", "2017-03-31", null, "2017-07-01", "2017-09-30", 183)] // 90 + 92 days
         [InlineData("2015-01-01", "2016-12-31", null, null, null, 365)]             // expired: no covered day
+        [InlineData("2018-03-01", "2019-12-31", null, null, null, 365)]             // not yet begun: no covered day
         public void EmissionOnDaysWithoutPermit(string begin, string end, string stop, string extB, string extE, double eu)
         {
             var cl = NewEngine(2017, 0);

@@ -129,7 +129,7 @@ namespace BelteVo
                 // Dec gives next year's day, hence end 367.
                 DateTime DocRealEnd = DOC_END_DATE.AddDays(1.0);
                 // A term that began in an earlier year starts at day 1 of the reporting year.
-                int start = MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : DOC_BEGIN_DATE.DayOfYear;
+                int start = MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : MainCalc.RPT_YEAR < DOC_BEGIN_DATE.Year ? 367 : DOC_BEGIN_DATE.DayOfYear;
                 // End 367 covers the whole year when the term runs past it; 0 leaves nothing
                 // active when it ended before it.
                 int end = MainCalc.RPT_YEAR < DocRealEnd.Year ? 367 : MainCalc.RPT_YEAR > DocRealEnd.Year ? 0 : DocRealEnd.DayOfYear;
@@ -174,7 +174,7 @@ namespace BelteVo
                     // 365 or 366; Dplr uses the real year length rather than the fixed 367 bound.
                     int NumberOfDaysInRptYear = new DateTime(MainCalc.RPT_YEAR, 12, 31).DayOfYear;
                     DocRealEnd = DOC_END_DATE.AddDays(1.0);
-                    start = MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : DOC_BEGIN_DATE.DayOfYear;
+                    start = MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : MainCalc.RPT_YEAR < DOC_BEGIN_DATE.Year ? 367 : DOC_BEGIN_DATE.DayOfYear;
                     // Stop dates are ignored here, so Dplr counts the planned term, not the
                     // stopped one.
                     end = MainCalc.RPT_YEAR < DocRealEnd.Year ? NumberOfDaysInRptYear + 1 : MainCalc.RPT_YEAR > DocRealEnd.Year ? 0 : DocRealEnd.DayOfYear;
@@ -277,7 +277,7 @@ namespace BelteVo
                 {
                     int NumberOfDaysInRptYear = new DateTime(this.MainCalc.RPT_YEAR, 12, 31).DayOfYear;
                     DocRealEnd = DOC_END_DATE.AddDays(1.0);
-                    start = this.MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : DOC_BEGIN_DATE.DayOfYear;
+                    start = this.MainCalc.RPT_YEAR > DOC_BEGIN_DATE.Year ? 1 : this.MainCalc.RPT_YEAR < DOC_BEGIN_DATE.Year ? 367 : DOC_BEGIN_DATE.DayOfYear;
                     end = this.MainCalc.RPT_YEAR < DocRealEnd.Year ? NumberOfDaysInRptYear + 1 : 
                         this.MainCalc.RPT_YEAR > DocRealEnd.Year ? 0 : DocRealEnd.DayOfYear;
                     if ((DOC_EXT_BDATE >= MainCalc.DateMinValue) && (DOC_EXT_EDATE >= MainCalc.DateMinValue))
