@@ -212,8 +212,8 @@ namespace BelteVo
 
                 var fuelCf = FuelCoefficients.Where(t => t.FUEL_ID == FuelId && t.CF_DATE <= CalcPeriodBegin).OrderByDescending(t => t.CF_DATE).FirstOrDefault();
                 // FirstOrDefault gives null when the fuel has no coefficient dated on or before
-                // the period start, and reading CF_DATE then throws; the catch below rethrows it
-                // with the same message.
+                // the period start; only the neutral coefficient is offered then.
+                if (fuelCf == null) return new List<double>() { 1 };
                 if (fuelCf.CF_DATE == newCoeffDate)
                 {
                     Code = "CF_FB1";
@@ -514,10 +514,10 @@ namespace BelteVo
             }
             else
             {
-                // Find returns null for an unknown id and reading its fields then throws, unlike
+                // Find returns null for an unknown id, which yields the neutral 1, unlike
                 // the null id path which uses the general CF_WF value.
                 CObject cod = CObjects.Find(t => t.OBJ_ID == cobjectId);
-                CfWf = GetCfWf(cod.WSIND_SPEC, cod.WSIND_ZONE, beginDate, FRof);
+                CfWf = cod != null ? GetCfWf(cod.WSIND_SPEC, cod.WSIND_ZONE, beginDate, FRof) : 1;
             }
             return CfWf;
         }
