@@ -190,6 +190,27 @@ namespace PelveRel.Tests
             Assert.Equal(365, r.DP);
         }
 
+        [Fact]
+        public void GasFlaringEmissionWithinPermit()
+        {
+            // CpStatObjEmissFactLogic.RecalcApgFact: a permit covering the whole year
+            var cl = NewEngine(2017, 0);
+            var calc = cl.GetMainCalc();
+            AddDoc(calc, "2016-01-01", "2018-12-31").EpdvTy = 1000;
+            var ot = calc.GetTotalOkatoById("TOK1").AddNewObjTypeApg();
+            ot.OBT_ID = "OA1";
+            var ap = ot.AddNewApgPollution();
+            ap.AGF_ID = "AGF1";
+            ap.AP_ID = "POL1";
+            ap.AERO344_ID = "A344";
+            ap.MOG = 365;
+            cl.DoCalculation(0, 4, EntityType.EPollution, ap.AGF_ID);
+            var r = calc.GetCalculatedData().GetApgPollutionById("AGF1");
+            Assert.Equal(0, r.EU, 9);
+            Assert.Equal(365, r.RSG1, 9);                // all within the permit
+            Assert.Equal(0, r.LIMG, 9);
+        }
+
         [Theory]
         // a year row with quarter values: the 2nd quarter's own limit
         [InlineData(2017, 30, 0, 999, 80, 0, 0, 0, 30, 50)]

@@ -1742,6 +1742,22 @@ namespace BelteVo
                                                     
                                         //подготовка документов
                                         var lDocs = new List<Document>();                                                    
+                                        foreach (var tmpDoc in Documents)
+                                        {
+                                            if (tmpDoc.ActiveDoc)
+                                                if (!PakMode || tmpObjType.GetDocuments().Contains(tmpDoc.DOC_ID))
+                                                    foreach (var tmpDocPerm in tmpDoc.GetPerms())
+                                                        if (oObject == null && tmpDocPerm.OBJ_ID == null ||
+                                                            oObject != null && tmpDocPerm.OBJ_ID == oObject.OBJ_ID)
+                                                            if ((tmpDocPerm.WASTE_ID == tmpApgPollution2.AP_ID &&
+                                                                 tmpDocPerm.WASTE_ID != null)
+                                                                ||
+                                                                (PakMode && tmpDocPerm.NONE_FKKO_NAME != null &&
+                                                                 tmpDocPerm.NONE_FKKO_NAME ==
+                                                                 tmpApgPollution2.NONE_FKKO_NAME))
+                                                                lDocs.Add(tmpDoc);
+                                        }
+                                        SolveIntersectsActiveTime(lDocs);
                                         int DaysNum = oCalcPeriod.Days;
 
                                         for (int i = oCalcPeriod.Begin.DayOfYear; i <= oCalcPeriod.End.DayOfYear; i++)
