@@ -280,7 +280,7 @@ namespace BelteVo
                 {
                     foreach (var org in ApgPolluterOrgs)
                     {
-                        if (org.APG_REG_SYS)
+                        if (org.APG_REG_SYS && org.APG_INITIAL_DEV == false)
                         {
                             supException = supException + (org.APG_SCOPE_SUPP *
                                                            (org.APG_PLAN_STOP / ((double)reportPeriod.Days -
