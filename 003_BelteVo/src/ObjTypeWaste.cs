@@ -183,8 +183,7 @@ namespace BelteVo
         /// <param name="OkatoData">Экземпляр родительского класса</param>
         public ObjTypeWaste(IObjTypeWaste ObjTypeData, MainCalc CalcData, TotalOkato OkatoData)
         {
-            // CF_ES_EM and CF_ES_WS are not copied, so they stay 0 in the new instance. Pollutions
-            // and documents start empty.
+            // Pollutions and documents start empty.
             this.OBT_ID = ObjTypeData.OBT_ID;
             this.PollutionType = ObjTypeData.PollutionType;
             this.OBJ_ID = ObjTypeData.OBJ_ID;
@@ -196,6 +195,8 @@ namespace BelteVo
             this.CF_PA = ObjTypeData.CF_PA;
 
             this.CF_WF = ObjTypeData.CF_WF;
+            this.CF_ES_EM = ObjTypeData.CF_ES_EM;
+            this.CF_ES_WS = ObjTypeData.CF_ES_WS;
             this.IND_ZONE = ObjTypeData.IND_ZONE;
             this.IND_SPEC = ObjTypeData.IND_SPEC;
 
