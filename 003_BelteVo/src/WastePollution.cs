@@ -295,12 +295,12 @@ namespace BelteVo
             if (wasteClass != 5)
                 return null;
             
-            // Find returns null when no object matches the id, so reading WSIND_TYPE then throws.
+            // Find returns null when no object matches the id; the fallback below then applies.
             if (!string.IsNullOrEmpty(cobjectTerrId) && this.MainCalc.GetCObjectCount() > 0)
             {
                 wsIndType = this.MainCalc.GetCObjects().Find(
                     t => t.OBJ_ID == cobjectTerrId)
-                    .WSIND_TYPE;
+                    ?.WSIND_TYPE;
             }
             // Order of fallback is object type, then the given type, then 3.
             return wsIndType ?? OrgWsIndType ?? 3;
