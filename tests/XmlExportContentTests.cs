@@ -37,6 +37,16 @@ namespace PelveRel.Tests
 				Assert.NotNull(root.SelectSingleNode("ORG_INFO[ID_ORG='" + recOrg + "']/WASTE_OBJECT[ID_WSO='" + recLandfill + "']"));
 			}
 
+			// 33. Выгрузка ОРО (2): блок организации-владельца несет ее ОГРН.
+			[Fact]
+			public void ExportWasteObjectXml_OrgBlockCarriesOgrn()
+			{
+				var orgId = NewOrg("6901000193");
+				var landfill = NewObject<IWasteObjectData>(orgId, 3, "Полигон 193");
+				var root = Load(Export(StatCodes.T_WASTE, landfill, Rpn, null)).DocumentElement;
+				Assert.Equal("1026900000000", root.SelectSingleNode("//ORO_DATA/ORG_ATTR/OGRN")?.InnerText);
+			}
+
 			// 33. Заявка о постановке на учет (20): выгружается выбранный в реестре объект (не вся организация)
 			// с его ОКВЭД и критерием категории; вид заявки - первым элементом вложений.
 			[Fact]

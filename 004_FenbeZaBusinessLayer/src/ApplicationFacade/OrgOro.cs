@@ -56,6 +56,7 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
                         a.Sname,
                         a.Findivid,
                         a.Inn,
+                        a.Ogrn,
                         a.RegDate,
                         ADDJ_OKATO = a.OkatoJur.Code,
                         a.AddjIndex,
@@ -70,6 +71,7 @@ namespace FenbeZa.BusinessLayer.ApplicationFacade
             Sname = org.Sname;
             Findivid = org.Findivid;
             Inn = org.Inn;
+            Ogrn = org.Ogrn;
             if (org.RegDate != null)
             {
                 // A missing registration date leaves REG_DATE null, so the element is not written.
