@@ -21,9 +21,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow {
                 var orgPols = docs.Select(t => t.OrgPollutionId).Distinct();
                 foreach (var orgPol in orgPols) {
                     string orgPollutantId = orgPol;
-                    // Matching uses Contains rather than equality, so a document whose pollutant
-                    // id contains this id as a substring is included as well.
-                    List<ICpFactDocumentData> docsNew = docs.Where(t => t.OrgPollutionId.Contains(orgPollutantId)).ToList();
+                    // Matching uses equality, so only documents of this exact pollutant id
+                    // are included.
+                    List<ICpFactDocumentData> docsNew = docs.Where(t => t.OrgPollutionId == orgPollutantId).ToList();
 
                     if(listOldOrgPollutant != null && listOldOrgPollutant.Contains(orgPollutantId)){ 
                         // Single throws if oldFacts holds no fact, or more than one fact, for a
