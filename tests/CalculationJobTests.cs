@@ -413,6 +413,14 @@ namespace PelveRel.Tests
 			TheBusinessLayer.CalculateLogic.CreateOrUpdateWasteFacts(section, facts, office.Id);
 			using (var context = new MainContext())
 				Assert.Equal(new object[] { r.LimitDocId, 0.4m }, context.CpWasteFacts.Find(fact.Id).CpWasteFactDocs.Select(l => new object[] { l.DocId, l.RazmLimit }).Single());
+
+			// Окно вида отхода (CpWasteFactModel.RefreshData), ручной режим: размещение в пределах норматива,
+			// введенное у каждого отхода по общему документу, остается у этого отхода.
+			facts.ForEach(f => f.CalcMode = 1);
+			fact.ListDocumentWasteFact.Single().PDdf = 0.3m;
+			office.ListDocumentWasteFact.Single().PDdf = 0.2m;
+			TheBusinessLayer.CpWasteFactLogic.RecalcFacts(facts, null);
+			Assert.Equal(new[] { 0.3m, 0.2m }, new[] { fact, office }.Select(f => f.ListDocumentWasteFact.Single().PDdf));
 		}
 
 		// Годовой расчет, добавленный вручную, с итогом по г. Твери и разделом отходов промплощадки

@@ -1496,13 +1496,13 @@ namespace BelteVo
                                                                                   6)
                                                         : 0);
                                                 tmpDocFact.PDV_LIMpf = PDV_LIMPF;
-                                                // In a quarterly report, earlier-period facts always
-                                                // add to PDV_LIMfk, whether or not the limit is
-                                                // annual.
+                                                // In a quarterly report, earlier-period facts of the
+                                                // same waste always add to PDV_LIMfk, whether or not
+                                                // the limit is annual.
                                                 if (RPT_PERIOD > 0 && RPT_PERIOD < 5)
                                                     foreach (DocFact AdditionalDocFact in
                                                             AdditionalCalcDocFacts.Where(
-                                                                x => x.DOC_ID == tmpDocFact.DOC_ID))
+                                                                x => x.DOC_ID == tmpDocFact.DOC_ID && x.POL_ID == tmpWP.AP_ID))
                                                     {
                                                         // With a constant limit, earlier facts of the same
                                                         // document are only added up in PDV_LIMfk and never
@@ -1561,7 +1561,7 @@ namespace BelteVo
                                                 }
                                                 else
                                                 {
-                                                    var tmpFact = CurrentCalcDocFacts.Where(x => x.DOC_ID == tmpDocFact.DOC_ID).FirstOrDefault();
+                                                    var tmpFact = CurrentCalcDocFacts.Where(x => x.DOC_ID == tmpDocFact.DOC_ID && x.POL_ID == tmpWP.WST_ID).FirstOrDefault();
                                                     tmpDocFact.RSG1 = tmpFact == null ? RSG1 : tmpFact.RSG1;
                                                     tmpDocFact.SLIM = Math.Round(LimEp - tmpDocFact.RSG1, 13);
                                                 }

@@ -431,6 +431,17 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             {
                 context.Configuration.AutoDetectChangesEnabled = false;
 
+                // The additional document rows are kept for all facts together, so they are
+                // cleared once before the facts are added. Rows from an earlier run must not
+                // carry over.
+                calc.ClearAdditionalCalcDocFacts();
+
+                //'''Очищение таблицы CURRENT_CALC_DOC_FACT
+                calc.ClearCurrentCalcDocFacts();
+
+                // Facts of the same waste share their earlier-period rows, which are added once.
+                var loadedPrevDocs = new HashSet<CpWasteFactDocEntity>();
+
                 foreach (ICpWasteFact f in fList)
                 {
                     IWastePollution wastePollution = objTypeWaste.AddNewWastePollution();
@@ -490,10 +501,6 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     List<string> cpList = new List<string>();
                     List<CpWasteFactEntity> prevFactList = new List<CpWasteFactEntity>();
 
-                    // The additional document rows are per fact, so they are cleared before each
-                    // fact is added. Rows from the previous fact must not carry over.
-                    calc.ClearAdditionalCalcDocFacts();
-
                     // Only periods 2 to 4 have earlier periods of the same year. For 0, 1 and 5,
                     // cpList and prevFactList stay empty, so the fallback limits below come out as
                     // 0.
@@ -543,6 +550,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                             // under the same document earlier in the year.
                             foreach (var EntRSG1 in context.CpWasteFactDocs.Where(t => DocIdList.Contains(t.DocId) && PrevFactIdList.Contains(t.CpWasteFactId)))
                             {
+                                if (!loadedPrevDocs.Add(EntRSG1)) continue;
                                 IDocFact additionalCalcDocFactData = calc.AddNewAddCalcDocFactData();
                                 additionalCalcDocFactData.POL_ID = EntRSG1.CpWasteFact.OrgPollutantId;
                                 additionalCalcDocFactData.DOC_ID = EntRSG1.DocId;
@@ -572,9 +580,6 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         wastePollution.FRAZM_LIMIT = Convert.ToDouble(prevFactList.Any() ? prevFactList.Sum(t => t.FRazmLimit ?? 0) : 0);
                         wastePollution.FRAZM_SVLIMIT = Convert.ToDouble(prevFactList.Any() ? prevFactList.Sum(t => t.FRazmSVLimit ?? 0) : 0);
                     }
-
-                    //'''Очищение таблицы CURRENT_CALC_DOC_FACT
-                    calc.ClearCurrentCalcDocFacts();
 
                     //'''Заполнение CURRENT_CALC_DOC_FACT таблицы
                     if (objTypeWaste.WSP_TKO == 0)
@@ -730,6 +735,12 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     // Any id whose length is not 32 is cleared here, so the caller still sees the
                     // fact as unsaved and CreateOrUpdate will insert it.
                     if (cpFact.Id.Length != 32) cpFact.Id = null;
+                }
+
+                // Facts outside lc may also carry a line-number id; they are cleared the same way.
+                foreach (ICpWasteFact other in fList)
+                {
+                    if (other.Id != null && other.Id.Length != 32) other.Id = null;
                 }
             }
         }
