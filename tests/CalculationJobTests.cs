@@ -383,6 +383,13 @@ namespace PelveRel.Tests
 			TheBusinessLayer.CalculateLogic.CreateOrUpdateWaterFact(fact.Id, section.CObjectId, section.CpTotalOkatoId, fact, section.WoLim);
 			// 1,5*975,4*1,08
 			Assert.Equal(new[] { 1580.15m, 0m, 0m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
+
+			// Карточка раздела (ViewModelCpWaterPayment.Save): коэффициент бассейна исправлен на 2, строка
+			// сохранена вновь - 1,5*975,4*2*1,08.
+			TheBusinessLayer.CpWaterPaymentLogic.CreateOrUpdate(Data<ICpWaterPaymentData>(w => { w.Id = section.Id; w.LineNum = section.LineNum; w.WoLim = section.WoLim; w.CfEsWt = 2m; w.CfPa = section.CfPa; w.CfPi = section.CfPi; w.MgFon = section.MgFon; w.LocAddr = section.LocAddr; w.CpTotalOkatoId = section.CpTotalOkatoId; w.CObjectId = section.CObjectId; }));
+			TheBusinessLayer.CpWaterPaymentLogic.CLLoadCalc(section.Id, true);
+			TheBusinessLayer.CalculateLogic.CreateOrUpdateWaterFact(fact.Id, section.CObjectId, section.CpTotalOkatoId, fact, section.WoLim);
+			Assert.Equal(new[] { 3160.3m, 0m, 0m }, TheBusinessLayer.CalculateLogic.GetSumCpWaterFact(section.CpTotalOkatoId));
 		}
 
 		// 22. Размещение отходов (addCpWastePayment(0)) за 2024 год: раздел по промплощадке без объекта

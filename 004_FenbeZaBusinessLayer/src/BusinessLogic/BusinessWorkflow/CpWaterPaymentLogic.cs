@@ -231,16 +231,13 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     objTypeWater = totalOkato.AddNewObjTypeWater();
                     objTypeWater.OBT_ID = id;
                 }
-                else
-                {
-                    // For a reused entry, the stored coefficients are reset to the engine's null
-                    // value so stale values from an earlier load are not used. A new entry keeps
-                    // its defaults.
-                    objTypeWater.CF_PA = mainCalc.GetDoubleNull();
-                    objTypeWater.CF_PI = mainCalc.GetDoubleNull();
-                    objTypeWater.CF_ES_WT = mainCalc.GetDoubleNull();
-                }
                 objTypeWater.WO_LIM = totalLim.WoLim;
+                // The stored coefficients and background concentration are copied to reused and
+                // new entries alike, so no value from an earlier load is used.
+                objTypeWater.CF_PA = Convert.ToDouble(totalLim.CfPa);
+                objTypeWater.CF_PI = Convert.ToDouble(totalLim.CfPi);
+                objTypeWater.CF_ES_WT = Convert.ToDouble(totalLim.CfEsWt);
+                objTypeWater.MG_FON = Convert.ToDouble(totalLim.MgFon);
                 if (totalLim.CObject == null)
                 {
                     objTypeWater.OBJ_ID = null;
