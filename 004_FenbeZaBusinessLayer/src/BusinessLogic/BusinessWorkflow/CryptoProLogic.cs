@@ -98,7 +98,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             {
                 // Current User is checked before Local Machine, so a per-user install wins over a
                 // machine-wide one.
-                key = Registry.CurrentUser.OpenSubKey(RegistrySubKeyPathProvider) ?? Registry.LocalMachine.OpenSubKey(RegistrySubKeyPathProvider);
+                key = OpenProviderKey(Registry.CurrentUser) ?? OpenProviderKey(Registry.LocalMachine);
                 if (key != null)
                     val = key.GetValue(CspProviderName); //проверяем в Current User, если нет, то Local Machine
 
@@ -126,6 +126,24 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             // An empty string means the provider or the csptest entry is missing. Callers should
             // test for empty, not null.
             return cspTestPath;
+        }
+
+        /// <summary>
+        /// Открывает запись провайдера, имя которой совпадает с шаблоном, где %s - любая часть имени
+        /// </summary>
+        private static RegistryKey OpenProviderKey(RegistryKey root)
+        {
+            int sep = RegistrySubKeyPathProvider.LastIndexOf('\\');
+            string[] parts = RegistrySubKeyPathProvider.Substring(sep + 1).Split(new string[] { "%s" }, StringSplitOptions.None);
+            using (RegistryKey parent = root.OpenSubKey(RegistrySubKeyPathProvider.Substring(0, sep)))
+            {
+                if (parent == null)
+                    return null;
+                foreach (string name in parent.GetSubKeyNames())
+                    if (name.StartsWith(parts[0], StringComparison.OrdinalIgnoreCase) && name.EndsWith(parts[parts.Length - 1], StringComparison.OrdinalIgnoreCase))
+                        return parent.OpenSubKey(name);
+            }
+            return null;
         }
 
         /// <summary>
