@@ -105,9 +105,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             catch (DbUpdateException dbEx)
             {
                 // The duplicate-site message depends on the database constraint name
-                // UK_DOC_COBJECT. This reads two levels of inner exception with no null check, so
-                // an update error without that nesting throws a NullReferenceException here.
-                throw new DbUpdateException(dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
+                // UK_DOC_COBJECT. It is read from two levels of inner exception; without that
+                // nesting the outer message is used.
+                throw new DbUpdateException(dbEx.InnerException != null && dbEx.InnerException.InnerException != null && dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
             }
             catch (Exception ex)
             {
@@ -168,7 +168,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             }
             catch (DbUpdateException dbEx)
             {
-                throw new DbUpdateException(dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
+                throw new DbUpdateException(dbEx.InnerException != null && dbEx.InnerException.InnerException != null && dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
             }
             catch (Exception ex)
             {
@@ -209,7 +209,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             }
             catch (DbUpdateException dbEx)
             {
-                throw new DbUpdateException(dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
+                throw new DbUpdateException(dbEx.InnerException != null && dbEx.InnerException.InnerException != null && dbEx.InnerException.InnerException.Message.Contains("UK_DOC_COBJECT") ? "Выбираемый объект уже указан в документе." : dbEx.Message, dbEx.InnerException);
             }
             catch (Exception ex)
             {
