@@ -32,9 +32,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 if (!string.IsNullOrEmpty(cobjectTerrId))
                 {
                     // When a site id is given, a document is kept only if one of its DocObjs
-                    // points at that site. An empty string is treated as "no site" here. The
-                    // branches below test only for null, so an empty string takes the site branch
-                    // and then matches no DocObjs.
+                    // points at that site. An empty string is treated as "no site" here, and the
+                    // branches below treat it the same way.
                     documents = documents.Where(d => d.DocObjs != null && d.DocObjs.Any(dc => dc.CObjectId == cobjectTerrId));
                 }
 
@@ -49,7 +48,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         // With no site id, only pollutants attached directly to the document are
                         // read, so DocObj must be null. The site-level pollutants are added
                         // further down, and only when fromCalc is true.
-                        if (cobjectTerrId == null)
+                        if (string.IsNullOrEmpty(cobjectTerrId))
                         {
                             // A document yields one row for each pollutant and limit-year pair
                             // that matches cobjId and reportYear. It is dropped entirely if no
@@ -141,7 +140,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         }
                         break;
                     case 2:
-                        if (cobjectTerrId == null)
+                        if (string.IsNullOrEmpty(cobjectTerrId))
                         {
                             // This is the same as case 1, but it uses WasteTrLimitYears. Those
                             // limits must also belong to organizationId, which can differ from
@@ -229,7 +228,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                         }
                         break;
                     default:
-                        if (cobjectTerrId == null)
+                        if (string.IsNullOrEmpty(cobjectTerrId))
                         {
                             // The default branch selects documents whose Kind 3 pollutants have no
                             // limit rows of either type. No reporting year is checked here, so
