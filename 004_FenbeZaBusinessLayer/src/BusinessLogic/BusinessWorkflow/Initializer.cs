@@ -965,7 +965,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 		/// <param name="e">Аргументы обработанного события</param>
 		void workCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			DalsaZo.ApplicationFacade.InitializerEventArgs args = e.Result as DalsaZo.ApplicationFacade.InitializerEventArgs;
+			// Result may be read only when the work neither failed nor was cancelled.
+			DalsaZo.ApplicationFacade.InitializerEventArgs args = (e.Error == null && !e.Cancelled) ? e.Result as DalsaZo.ApplicationFacade.InitializerEventArgs : null;
 			// Result is null when the work returned before setting it.
 			if (args == null) args = new DalsaZo.ApplicationFacade.InitializerEventArgs();
 			if (e.Error != null)
@@ -976,6 +977,11 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 			if (e.Cancelled)
 			{
 				args.Stage = "Отменено";
+			}
+			else if (!string.IsNullOrEmpty(args.ErrorInfo))
+			{
+				args.Stage = "Ошибка";
+				args.Successful = false;
 			}
 			else
 			{
