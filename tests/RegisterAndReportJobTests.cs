@@ -47,6 +47,8 @@ namespace PelveRel.Tests
 			TheBusinessLayer.OrganizationLogic.CreateOrUpdate(org);
 			TheBusinessLayer.OrganizationLogic.CreateOrUpdateOkved(org.Id, "OKVED_10", null, true);
 			TheBusinessLayer.OrganizationLogic.CreateOrUpdateOkved(org.Id, "OKVED_35", null, true);
+			// Замена дополнительного ОКВЭД не снимает признак с главного.
+			TheBusinessLayer.OrganizationLogic.CreateOrUpdateOkved(org.Id, "OKVED_C", "OKVED_10", false);
 			var aero = AeroPollutant(org.Id);
 			var aqua = TheBusinessLayer.OrganizationLogic.CreateOrUpdateAquaOrgPollutant(org.Id, new Pollutant { PolId = "AQUA_2", PolName = " Нефтепродукты ", Class = 3 });
 			var waste = Waste(org.Id, "47110101521");

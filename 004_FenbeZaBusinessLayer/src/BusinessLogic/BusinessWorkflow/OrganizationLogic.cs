@@ -404,7 +404,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 				//Deciding active okved.
 				var organizationOkvedFromBase =
 					context.OrgOkveds.FirstOrDefault(t => t.OrganizationId == orgId && t.OkvedId != okvedId && t.IsMain);
-				if (organizationOkvedFromBase != null)
+				if (IsMain && organizationOkvedFromBase != null)
 				{
 					organizationOkvedFromBase.IsMain = false;
 				}
