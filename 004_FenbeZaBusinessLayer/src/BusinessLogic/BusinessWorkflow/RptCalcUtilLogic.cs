@@ -232,7 +232,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                     // The fee uses the not-recycled quantity, so it must follow the
                     // WasteNNUtilValue updates above.
-                    fact.SumEco = TheBusinessLayer.RptCalcUtilFactLogic.CalcSumEco(fact.Rec.Rate, fact.WasteNNUtilValue, fact.UnitMeasureId);
+                    if (fact.Rec != null)
+                        fact.SumEco = TheBusinessLayer.RptCalcUtilFactLogic.CalcSumEco(fact.Rec.Rate, fact.WasteNNUtilValue, fact.UnitMeasureId);
                 }
 
                 // A single save writes all line changes together, or none if it fails.
