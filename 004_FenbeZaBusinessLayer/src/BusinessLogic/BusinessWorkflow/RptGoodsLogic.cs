@@ -71,9 +71,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             }
             catch (Exception ex)
             {
-                // Rewrapping drops the type, the stack trace and the inner exception, and an
-                // update error from the database reaches callers only as its outer message.
-                throw new Exception(ex.Message);
+                // Rewrapping changes the type; the original exception, with its stack trace and
+                // the database cause, is kept as the inner exception.
+                throw new Exception(ex.Message, ex);
             }
         }
 
