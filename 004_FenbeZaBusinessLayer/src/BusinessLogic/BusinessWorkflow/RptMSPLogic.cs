@@ -352,7 +352,9 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
               OrgPollutant = context.OrgPollutants.Find(fg.Key),
             };
             fact.NoneFKKOName = fact.OrgPollutant.NoneFKKOName;
-            if (fact.OrgPollutant.Waste != null)
+            if (rpt.DocYear < CommonHelper.FKKO2014StartDate.Year)
+              fact.Code = fact.OrgPollutant.Waste2002 == null ? null : fact.OrgPollutant.Waste2002.Code;
+            else if (fact.OrgPollutant.Waste != null)
               fact.Code = fact.OrgPollutant.Waste.Code;
             fact.WSType = fact.OrgPollutant.WSType.Value;
             fact.RptMspWaste = rpt;
