@@ -248,10 +248,10 @@ namespace DraroRo
 			object regvalue = null;
 
 			//здесь сначала проверяем в текущем пользователе
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistrySubKeyPathProvider);
+			RegistryKey key = OpenProviderKey(Registry.CurrentUser);
 			//если нет, ищем в локальной машине
 			if (key == null)
-				key = Registry.LocalMachine.OpenSubKey(RegistrySubKeyPathProvider);
+				key = OpenProviderKey(Registry.LocalMachine);
 
 			try
 			{
@@ -284,6 +284,24 @@ namespace DraroRo
 
 			//возвращаем путь до exe или String.Empty
 			return path;
+		}
+
+		//открывает раздел провайдера, имя которого подходит под шаблон RegistrySubKeyPathProvider
+		private static RegistryKey OpenProviderKey(RegistryKey root)
+		{
+			int sep = RegistrySubKeyPathProvider.LastIndexOf('\\');
+			string[] parts = RegistrySubKeyPathProvider.Substring(sep + 1).Split(new string[] { "%s" }, StringSplitOptions.None);
+			using (RegistryKey parent = root.OpenSubKey(RegistrySubKeyPathProvider.Substring(0, sep)))
+			{
+				if (parent == null)
+					return null;
+				foreach (string name in parent.GetSubKeyNames())
+					if (name.Length >= parts[0].Length + parts[1].Length &&
+						name.StartsWith(parts[0], StringComparison.OrdinalIgnoreCase) &&
+						name.EndsWith(parts[1], StringComparison.OrdinalIgnoreCase))
+						return parent.OpenSubKey(name);
+			}
+			return null;
 		}
 
 		#endregion
