@@ -291,6 +291,7 @@ public partial class ExportXLSLogic : IExportXLSLogic
                   }
               });
           }
+          workbook.SaveToStream(outputStream, FileFormat.Excel8);
       }
       #endregion
   }
