@@ -312,7 +312,7 @@ namespace BelneVia
                             ws.Range["AK14"].Value = page3.InSame ? "V" : null;
                             // первичный отчет о конверсионных выбросах вариант 2
                             ws.Range["H10"].Value = page3.Exceed ? "V" : null;
-                            range = ws.Cells["A" + rowStart.ToString() + ":AF" + (15 + decl.RecsCount).ToString()];
+                            range = ws.Cells["A" + rowStart.ToString() + ":AF" + (rowStart + decl.RecsCount - 1).ToString()];
                             range.Value = page3.Data2;
                             ws.Cells[rowStart, 0].EntireRow.AutoFit();
 
