@@ -92,9 +92,9 @@ public partial class ExportXLSLogic : IExportXLSLogic
                           SpreadsheetGear.IWorksheet ws1 = workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0];
                           ws1.CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                           ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                          // The sheet name always uses the first territory's code together with a
+                          // The sheet name takes the current territory's code together with a
                           // running counter, which keeps names unique across territories.
-                          ws.Name = wsn[emiss.ApgEmiss] + OkatoList[0].Code + "-" + strCount.ToString();
+                          ws.Name = wsn[emiss.ApgEmiss] + okato.Code + "-" + strCount.ToString();
 
                       if (!CommonHelper.SignAllCalcPages)
                       {

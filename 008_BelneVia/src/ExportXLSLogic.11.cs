@@ -440,7 +440,7 @@ namespace BelneVia
 
             #endregion
             // The territory list drives the water, waste and TKO loops below. Every sheet name
-            // uses okatoList[0].Code, whichever territory is being exported.
+            // uses the code of the territory being exported.
             var okatoList = CpTotalOkato.GetOkatoList(cpId);
 
             okatoList.ForEach(okato =>
@@ -469,7 +469,7 @@ namespace BelneVia
                         s.Read(buf, 0, (int)s.Length);
                         workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                         ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                        ws.Name = "вод. " + okatoList[0].Code + "-" + strCount.ToString();
+                        ws.Name = "вод. " + okato.Code + "-" + strCount.ToString();
                         // Without SignAllCalcPages the signature rows 35-38 of the page5 template
                         // are removed first, before the permit and fact inserts shift them.
                         if (!CommonHelper.SignAllCalcPages)
@@ -652,7 +652,7 @@ namespace BelneVia
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
                     // Each waste payment produces a pair of sheets. The suffix "-1" marks the
                     // declaration sheet and "-2" the calculation sheet.
-                    ws.Name = "отх. " + okatoList[0].Code + "-" + strCount.ToString() + "-1";
+                    ws.Name = "отх. " + okato.Code + "-" + strCount.ToString() + "-1";
 
                     // Without SignAllCalcPages the signature rows 43-46 of page6 are removed
                     // first, before any insert moves them.
@@ -729,7 +729,7 @@ namespace BelneVia
 
                     workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                    ws.Name = "отх. " + okatoList[0].Code + "-" + strCount.ToString() + "-2";
+                    ws.Name = "отх. " + okato.Code + "-" + strCount.ToString() + "-2";
 
                     if (d > 0)
                         for (int i = 1; i < d; i++)
@@ -780,7 +780,7 @@ namespace BelneVia
 
                     workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                    ws.Name = "отх. ТКО " + okatoList[0].Code + "-" + strCount.ToString();
+                    ws.Name = "отх. ТКО " + okato.Code + "-" + strCount.ToString();
 
                     // The signature rows 43-46 are removed before any row shifts.
                     if (!CommonHelper.SignAllCalcPages)

@@ -149,8 +149,7 @@ namespace BelneVia
                     CpScope.s.Read(CpScope.buf, 0, (int)CpScope.s.Length);
                     CpScope.workbookSet.Workbooks.OpenFromMemory(CpScope.buf).Worksheets[0].CopyAfter(CpScope.workbook.Worksheets[CpScope.workbook.Worksheets.Count - 1]);
                     CpScope.ws = CpScope.workbook.Worksheets[CpScope.workbook.Worksheets.Count - 1];
-                    // The name uses the first territory in OkatoList, not the okato argument.
-                    CpScope.ws.Name = CpScope.wsn[emiss.ApgEmiss] + OkatoList[0].Code + "-" + CpScope.strCount.ToString();
+                    CpScope.ws.Name = CpScope.wsn[emiss.ApgEmiss] + okato.Code + "-" + CpScope.strCount.ToString();
                     if (!CommonHelper.SignAllCalcPages)
                         CpScope.ws.Range["A19:AE23"].EntireRow.Delete();
                     // ApgEmiss 0 leaves B9 as it is in the template.

@@ -62,9 +62,9 @@ namespace BelneVia
                     // Copying after the last sheet keeps the sheets in the order they are built.
                     workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                    // The name takes the code of the first territory in the list, not of the
-                    // current one, so strCount alone keeps sheet names unique.
-                    ws.Name = "вод. " + OkatoList[0].Code + "-" + strCount;
+                    // The name takes the code of the current territory, and strCount keeps
+                    // sheet names unique.
+                    ws.Name = "вод. " + okato.Code + "-" + strCount;
                     // The signature rows are removed before any row is inserted, while the
                     // template addresses are still unchanged.
                     if (!CommonHelper.SignAllCalcPages)
@@ -165,7 +165,7 @@ namespace BelneVia
                     s.Read(buf, 0, (int)s.Length);
                     workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                    ws.Name = "отх. " + OkatoList[0].Code + "-" + strCount + "-1";
+                    ws.Name = "отх. " + okato.Code + "-" + strCount + "-1";
                     if (!CommonHelper.SignAllCalcPages)
                         ws.Range["A26:X29"].EntireRow.Delete();
                     if (page6.RegnumWso != null)
@@ -236,7 +236,7 @@ namespace BelneVia
                     s.Read(buf, 0, (int)s.Length);
                     workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                     ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                    ws.Name = "отх. " + OkatoList[0].Code + "-" + strCount + "-2";
+                    ws.Name = "отх. " + okato.Code + "-" + strCount + "-2";
                     if (!CommonHelper.SignAllCalcPages)
                         ws.Range["A26:X29"].EntireRow.Delete();
                     // The page 7 sheet reuses the permit count from page 6 so its fact rows line
