@@ -148,6 +148,38 @@ namespace PelveRel.Tests
 			Assert.True(sheet.GetRow(86) == null || sheet.GetRow(86).GetCell(2) == null || sheet.GetRow(86).GetCell(2).CellType == CellType.Blank);
 		}
 
+		// Два кода ОКАТО: суммы каждого встают на страницу раздела 1 своего кода.
+		[Fact]
+		public void ExportCP_EachTerritorySumsOnItsOwnPage()
+		{
+			using (var context = NewDatabase())
+			{
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "46000000000", Name = "Московская область" });
+				context.Okatos.Add(new OkatoEntity { Id = "okato2", Code = "47000000000", Name = "Мурманская область" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201010016000120", Name = "Плата за выбросы" });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", Kind = 1, OrganizationId = "org" });
+				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2013, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
+				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total", LineNum = 1, CalcPaymentId = "calc", OkatoId = "okato", BudgetClassCodeId = "kbk" });
+				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total2", LineNum = 2, CalcPaymentId = "calc", OkatoId = "okato2", BudgetClassCodeId = "kbk" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "stat", LineNum = 1, CpTotalOkatoId = "total" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "stat2", LineNum = 2, CpTotalOkatoId = "total2" });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f1", LineNum = 1, CpStatObjEmissId = "stat", OrgPollutantId = "pol", SEmiss = 100m, SumRsg1 = 100m });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f2", LineNum = 1, CpStatObjEmissId = "stat2", OrgPollutantId = "pol", SEmiss = 20m, SumRsg1 = 20m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.CP2.xls");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.Export("calc", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			Assert.Equal(100, wb.GetSheet("стр.2 46000000000-1").GetRow(72).GetCell(2).NumericCellValue);
+			Assert.Equal(20, wb.GetSheet("стр.2 47000000000-1").GetRow(72).GetCell(2).NumericCellValue);
+		}
+
 		// Декларация (ViewModelCalculate.exportXLS -> Export, год после 2015): выбросы при сжигании ПНГ и кроме ПНГ
 		// (ApgEmiss 1 и 2), страница присоединения и размещение отходов встают каждая на свой лист с своим именем.
 		// На странице присоединения (объекты 1 и 2) факты стоят в своих строках под шапкой, итоги - в строке

@@ -213,6 +213,7 @@ namespace BelneVia
             }
 
             object[,] objData;
+            var groupSheets = new Dictionary<List<CpTotalOkato>, IWorksheet>();
 
             foreach (var okatoList in okatoGroupList)
             {
@@ -273,6 +274,7 @@ namespace BelneVia
                     // Sheet names contain the group code. Two groups with the same code would
                     // produce the same name.
                     ws.Name = "стр.2 " + okatoList[0].Code;
+                    groupSheets[okatoList] = ws;
 
                     ws.Range["AE1"].Value = pg2.PageNum1;
                     ws.Range["AF1"].Value = pg2.PageNum2;
@@ -370,6 +372,7 @@ namespace BelneVia
                             // "45" are named with the shared code, followed by the section suffix,
                             // for example "-7".
                             ws.Name = "стр.2 " + (CommonHelper.UseCommonOkatoMsk && okatoList[0].Code.Substring(0, 2) == "45" ? commonOkatoMsk.Code : okatoList[0].Code) + "-" + pageNums[i];
+                            groupSheets[okatoList] = ws;
 
                             ws.Range["AE1"].Value = pg2.PageNum1;
                             ws.Range["AF1"].Value = pg2.PageNum2;
@@ -381,11 +384,14 @@ namespace BelneVia
                 }
             }
 
-            // These totals are written to ws, which is the last sheet added, or the title sheet
-            // when no page was added.
+            // These totals are written to the last sheet added for the group, or to ws when the
+            // group added no page.
             foreach (var OkatoList in okatoGroupList)
             {
                 List<string> okatoIds = OkatoList.Select(t => t.Id).ToList();
+                IWorksheet groupSheet;
+                if (groupSheets.TryGetValue(OkatoList, out groupSheet))
+                    ws = groupSheet;
                 // strCount restarts at 1 for every group, so every group writes from the same
                 // starting rows.
                 strCount = 1;
