@@ -112,6 +112,31 @@ namespace PelveRel.Tests
 			Assert.Equal("2. Упаковка|№|1|PAP|2", string.Join("|", cell("A16"), cell("A17"), cell("A19"), cell("C19"), cell("G19")));
 			Assert.Equal("Руководитель|Иванов И. И.", cell("A24") + "|" + cell("G24"));
 		}
+
+		// Товар без группы: строки без номера группы идут под своей подписью группы, выгрузка не падает.
+		[Fact]
+		public void ExportGoods2018_RowWithoutGroup()
+		{
+			using (var context = NewDatabase())
+			{
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45000000000", Name = "Москва" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", Manufacturer = true, AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.UnitMeasures.Add(new UnitMeasureEntity { Id = "t", Name = "тонна", Code = "т", OKEI = 168 });
+				context.RptGoods.Add(new RptGoodsEntity { Id = "rpt", DocYear = 2018, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", RPNId = "rpn", OrganizationId = "org", OkatoId = "okato" });
+				context.RptGoodsFacts.Add(new RptGoodsFactEntity { Id = "g", RptGoodsId = "rpt", ProductType = 0, UnitMeasureId = "t", TotalValue = 5m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.RptGoods2018NoGroup.xlsx");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.ExportGoods2018("rpt", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = WorkbookFactory.Create(stream);
+			var row = wb.GetSheetAt(1).GetRow(9);
+			Assert.Equal("1|5", row.GetCell(0) + "|" + row.GetCell(6));
+		}
 			// Расчет платы до 2016 года (ViewModelCalculate.exportXLS -> Export): на странице раздела 1 под
 		// таблицей строки кода ОКАТО: сумма платы за выбросы стационарных объектов (C73), учтенный объем
 		// (C84); строки без записи остаются пустыми.

@@ -276,9 +276,9 @@ namespace BelneVia
                     sheet.Range[startRow, 0].EntireRow.Insert();
                     sheet.Range[startRow, 0, startRow, 10].Merge();
                     sheet.Range[startRow, 0, startRow, 10].HorizontalAlignment = HAlign.Center;
-                    sheet.Range[startRow, 0].Value = "Группа " + servedRows.First(t => t.GroupNum == grp).Group;
+                    sheet.Range[startRow, 0].Value = "Группа " + servedRows.First(t => (t.GroupNum ?? 0) == grp).Group;
                     startRow++;
-                    foreach (var row in servedRows.Where(t => t.GroupNum == grp))
+                    foreach (var row in servedRows.Where(t => (t.GroupNum ?? 0) == grp))
                     {
                         // The row below the current one is inserted, so the row being written is
                         // one that already exists. This keeps a spare template row beneath the
@@ -330,9 +330,9 @@ namespace BelneVia
                     sheet.Range[startRow, 0].EntireRow.Insert();
                     sheet.Range[startRow, 0, startRow, 10].Merge();
                     sheet.Range[startRow, 0, startRow, 10].HorizontalAlignment = HAlign.Center;
-                    sheet.Range[startRow, 0].Value = "Группа " + servedRows.First(t => t.GroupNum == grp).Group;
+                    sheet.Range[startRow, 0].Value = "Группа " + servedRows.First(t => (t.GroupNum ?? 0) == grp).Group;
                     startRow++;
-                    foreach (var row in servedRows.Where(t => t.GroupNum == grp))
+                    foreach (var row in servedRows.Where(t => (t.GroupNum ?? 0) == grp))
                     {
                         sheet.Range[startRow + 1, 0].EntireRow.Insert();
                         sheet.Range[startRow, 0].Value = num;

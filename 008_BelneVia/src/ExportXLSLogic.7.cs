@@ -335,10 +335,10 @@ namespace BelneVia
                     ws.Range[pos, 0].EntireRow.Insert();
                     ws.Range[pos, 0, pos, 21].Merge();
                     ws.Range[pos, 0, pos, 21].HorizontalAlignment = HAlign.Center;
-                    ws.Range[pos, 0].Value = "Группа " + records.First(t => t.GroupNum == group).Group;
+                    ws.Range[pos, 0].Value = "Группа " + records.First(t => (t.GroupNum ?? 0) == group).Group;
                     pos++;
 
-                    foreach (var rec in records.Where(t => t.GroupNum == group))
+                    foreach (var rec in records.Where(t => (t.GroupNum ?? 0) == group))
                     {
                         // Inserting below the row being written leaves a template-formatted row
                         // ready for the next record and pushes the rest of the sheet down.
@@ -412,10 +412,10 @@ namespace BelneVia
                     // of the first table.
                     ws.Range[pos, 0, pos, 10].Merge();
                     ws.Range[pos, 0, pos, 10].HorizontalAlignment = HAlign.Center;
-                    ws.Range[pos, 0].Value = "Группа " + records.First(t => t.GroupNum == group).Group;
+                    ws.Range[pos, 0].Value = "Группа " + records.First(t => (t.GroupNum ?? 0) == group).Group;
                     pos++;
 
-                    foreach (var rec in records.Where(t => t.GroupNum == group))
+                    foreach (var rec in records.Where(t => (t.GroupNum ?? 0) == group))
                     {
                         ws.Range[pos + 1, 0].EntireRow.Insert();
                         ws.Range[pos, 0].Value = num;
