@@ -107,7 +107,7 @@ namespace BelneVia.Model
                         // Appending to a null string treats it as empty, so the first entry has no
                         // leading separator.
                         apg.FactorsOrg2 += str;
-                        apg.FactorsOrg.Add(f);
+                        apg.FactorsOrg?.Add(f);
                     }
                     else
                     {
@@ -119,8 +119,8 @@ namespace BelneVia.Model
                 {
                     if (f.IsOrg)
                     {
-                        apg.FactorsOrg1.Add(f);
-                        apg.FactorsOrg.Add(f);
+                        apg.FactorsOrg1?.Add(f);
+                        apg.FactorsOrg?.Add(f);
                     }
                     else
                     {
