@@ -173,6 +173,36 @@ namespace PelveRel.Tests
 			Assert.True(sheet.GetRow(86) == null || sheet.GetRow(86).GetCell(2) == null || sheet.GetRow(86).GetCell(2).CellType == CellType.Blank);
 		}
 
+		// Выбросы при сжигании ПНГ (раздел 7) идут по КБК выбросов в атмосферный воздух.
+		[Fact]
+		public void ExportCP_ApgPageHasAirEmissionBcc()
+		{
+			using (var context = NewDatabase())
+			{
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "46000000000", Name = "Московская область" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201010016000120", Name = "Плата за выбросы" });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", Kind = 1, OrganizationId = "org" });
+				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2013, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
+				context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total", LineNum = 1, CalcPaymentId = "calc", OkatoId = "okato", BudgetClassCodeId = "kbk" });
+				context.CpStatObjEmisses.Add(new CpStatObjEmissEntity { Id = "apg", LineNum = 1, CpTotalOkatoId = "total", ApgEmiss = 1 });
+				context.CpStatObjEmissFacts.Add(new CpStatObjEmissFactEntity { Id = "f1", LineNum = 1, CpStatObjEmissId = "apg", OrgPollutantId = "pol", SEmiss = 100m, SumRsg1 = 100m });
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.CPApg.xls");
+			File.Delete(file);
+
+			TheExportXLS.ExportXLSLogic.Export("calc", file);
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			var row = wb.GetSheet("стр.2 46000000000-7").GetRow(5);
+			string bcc = "";
+			for (int i = 11; i <= 30; i++) bcc += row.GetCell(i).NumericCellValue;
+			Assert.Equal("04811201010016000120", bcc);
+		}
+
 		// Два кода ОКАТО: суммы каждого встают на страницу раздела 1 своего кода.
 		[Fact]
 		public void ExportCP_EachTerritorySumsOnItsOwnPage()

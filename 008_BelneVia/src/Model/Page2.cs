@@ -420,7 +420,7 @@ namespace BelneVia.Model
 
             if (calcType[4])
             {
-                Bcc = "04811201040016000120";
+                Bcc = "04811201010016000120";
                 // This rewrites the same air cells with the same sums written above when
                 // calcType[0] is also set.
                 NumberToCells("SAirPDV", 12, summAir_PDV);
