@@ -275,7 +275,8 @@ namespace BelleVex.BusinessLayer.BusinessLogic
             var result = new InitializerEventArgs(String.Empty, 0, false, String.Empty);
             if (e.Error != null)
             {
-                throw e.Error;
+                result.ErrorInfo = e.Error.Message;
+                result.Successful = false;
             }
             else if (e.Cancelled)
             {
@@ -323,6 +324,11 @@ namespace BelleVex.BusinessLayer.BusinessLogic
                     int bytes;
                     while ((bytes = responseStream.Read(buffer, 0, bufferSize)) > 0)
                     {
+                        if (worker.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         fileStream.Write(buffer, 0, bytes);
                         bytesReceived += bytes;
                         result.Progress += progresStep * bytes;
