@@ -1,121 +1,149 @@
 using System;
-using System.Data.Common;
-using System.Dynamic;
+using System.Collections.Generic;
+using System.Linq;
+using FenbeZa.BusinessLayer.ApplicationFacade;
+using CaltaVia;
 
 namespace BelneVia.Model
 {
     /// <summary>
-    /// Organisation details for page 2. The codes are kept as strings, so leading zeros stay as
-    /// they are and nothing is checked or converted here.
+    /// Представление данных для печати
     /// </summary>
-    public class Page2TPDocRow
+    public class Page2TP
     {
         /// <summary>
-        /// Краткое название организации
+        /// Признак, что в соглашении ТП отчитывается обособленное подразделение
         /// </summary>
-        public string FName { get; set; }
+        public String Org
+        {
+            get;
+            set;
+        }
 
         /// <summary>
-        /// Полное название организации
+        /// Адрес юридического лица или организации
         /// </summary>
-        public string SName { get; set; }
+        public String LocAddr
+        {
+            get;
+            set;
+        }
 
         /// <summary>
-        /// Головная организация
+        /// Строки отчета "Расчет нормативов образования отходов и лимитов на их размещение", Раздел 2
         /// </summary>
-        public string ParentId { get; set; }
+        public List<Page2TPFactRow> Page2TPRows
+        {
+            get;
+            set;
+        }
 
         /// <summary>
-        /// Фактический адрес
+        /// Данные шапки отчета "Расчет нормативов образования отходов и лимитов на их размещение", Раздел 2
         /// </summary>
-        public string PostAddr { get; set; }
+        public Page2TPDocRow Page2TPDocData
+        {
+            get;
+            set;
+        }
+
+        public Page2TP()
+        {
+        }
 
         /// <summary>
-        /// ОКПО код 
+        /// Loads the header first, because the row query below reads RptClose and DocYear from it.
         /// </summary>
-        public string Okpo { get; set; }
+        public void GetData(string RptId)
+        {
+            // When RptClose is set, the name, OGRN, INN and OKPO come from the report itself
+            // rather than the current organisation record, so a closed report prints the details
+            // it was filed with. From 2014 on, the OKTMO code is used if present, otherwise the
+            // OKATO code.
+            this.Page2TPDocData =
+                 TheBusinessLayer.Rpt2TPLogic.GetRpt2TP<Page2TPDocRow>(RptId,
+                 rpt => new Page2TPDocRow
+                 {
+                     FName = rpt.RptClose ? rpt.FName : rpt.Organization.Fname,
+                     RptClose = rpt.RptClose,
+                     ParentId = rpt.Organization.ParentId,
+                     SName = rpt.RptClose ? rpt.SName : rpt.Organization.Sname,
+                     PostAddr = rpt.AddrStr,
+                     Ogrn = rpt.RptClose ? rpt.Ogrn : rpt.Organization.Ogrn,
+                     Inn = rpt.RptClose ? rpt.Inn : rpt.Organization.Inn,
+                     Okpo = rpt.RptClose ? rpt.Okpo : rpt.Organization.Okpo,
+                     Okato = rpt.DocYear > 2013 ? rpt.RptOkato.OktmoCode ?? rpt.RptOkato.Code : rpt.RptOkato.Code,
+                     Phone = rpt.Phone,
+                     DocYear = rpt.DocYear,
+                     Official = rpt.Official,
+                     FioOfficial = rpt.FioOfficial,
+                     CreateDate = rpt.CreateDate,
+                     NExpDispFasil = rpt.NExpDispFasil,
+                     NExpBadDispFasil = rpt.NExpBadDispFasil,
+                     SExpDispFasil = rpt.SExpDispFasil
+                 });
 
-        /// <summary>
-        /// ОКАТО код 
-        /// </summary>
-        public string Okato { get; set; }
+            // Если это обособленное подразделение, подставляем полное название юридического лица
+            if (this.Page2TPDocData.ParentId != null)
+            {
+                // ParentId has a value here, so the organisation is looked up by its parent.
+                var org = TheBusinessLayer.OrganizationLogic.GetOrganization(this.Page2TPDocData.ParentId,
+                                                                          a => new { PName = a.Fname });
+                // The parent's full name is appended after a comma, so calling GetData twice on
+                // one instance appends it twice.
+                this.Page2TPDocData.FName += ", " + org.PName;
+            }
 
-        /// <summary>
-        /// ОКВЭД код 
-        /// </summary>
-        public string Okved { get; set; }
+            // Основной ОКВЭД предприятия
+            var oaCodes = TheBusinessLayer.RptBaseLogic.GetOkveds<Page2TPOkved>(RptId, 
+                t => t.Select(a => new Page2TPOkved { Id = a.Id, Code = a.Code}).OrderBy(f => f.Code));
+            // Codes are sorted ascending and the first one is taken as the main activity; with no
+            // codes, Okved stays unset.
+            if (oaCodes.Count > 0)
+            {
+                this.Page2TPDocData.Okved = oaCodes[0].Code;
+            }
 
-        /// <summary>
-        /// ОГРН код 
-        /// </summary>
-        public string Ogrn { get; set; }
-
-        /// <summary>
-        /// ИНН код
-        /// </summary>
-        public string Inn { get; set; }
-
-        /// <summary>
-        /// Прекращение выполнения работ в сфере сбора, обработки и вывоза ТКО
-        /// </summary>
-        public bool RptClose { get; set; }
-
-        /// <summary>
-        /// Количество случаев оказания экспертной оценки фактического физического состояния сооружений по обезвреживанию и размещению / захоронению твердых коммунальных отходов (в том числе консервация или ликвидация СУЗ)
-        /// </summary>
-        public short? NExpDispFasil { get; set; }
-
-        /// <summary>
-        /// Количество случаев выдачи заключений об оценке физического состояния, не соответствующих требованиям природоохранного законодательства Российской Федерации
-        /// </summary>
-        public short? NExpBadDispFasil { get; set; }
-
-        /// <summary>
-        /// Площадь земли, на которых (или на части которых) расположены сооружения по обезвреживанию и размещению / захоронению твердых коммунальных отходов, в отношении которой вынесено заключение об оценке физического состояния
-        ///  
-        /// </summary>
-        public decimal? SExpDispFasil { get; set; }
-
-        /// <summary>
-        /// Номер телефона
-        /// </summary>
-        public string Phone { get; set; }
-
-        /// <summary>
-        /// Должность исполнителя
-        /// </summary>
-        public string Official { get; set; }
-
-        /// <summary>
-        /// ФИО исполнителя
-        /// </summary>
-        public string FioOfficial { get; set; }
-
-        /// <summary>
-        /// Дата создания
-        /// </summary>
-        public DateTime? CreateDate { get; set; }
-
-        /// <summary>
-        /// Год, используемый при истечении валидности ОКТМО
-        /// </summary>
-        public short? DocYear { get; set; }
-
-    }
-
-    /// <summary>
-    /// Строка данных по ОКВЭД
-    /// </summary>
-    public class Page2TPOkved
-    {
-        /// <summary>
-        /// ИД из таблицы okved
-        /// </summary>
-        public string Id { get; set; }
-
-        /// <summary>
-        /// Код ОКВЭД
-        /// </summary>
-        public string Code { get; set; }
+            // Each waste row reads its name, code and hazard class from the report when it is
+            // closed, otherwise from the organisation's pollutant record; a missing name or code
+            // prints as "-".
+            this.Page2TPRows =
+                TheBusinessLayer.Rpt2TPFactLogic.GetRpt2TPFacts<Page2TPFactRow>(RptId,
+                t => (from a in t
+                     select new Page2TPFactRow
+                     {
+                         // LineNum is left at 0 here and is not numbered in this method.
+                         LineNum = 0,
+                         TPF_ID = a.Id,
+                         NONE_FKKO_NAME = (this.Page2TPDocData.RptClose ? a.NoneFKKOName : a.OrgPollutant.NoneFKKOName) ?? "-",
+                         WST_CODE = (this.Page2TPDocData.RptClose ? a.Code : a.OrgPollutant.Waste.Code) ?? "-",
+                         WSTYPE = this.Page2TPDocData.RptClose ? a.WSType : (byte)a.OrgPollutant.WSType,
+                         TP2_BP_ACCUM_WASTE = a.BpAccumWaste,
+                         TP2_FORMING = a.Forming,
+                         TP2_ARRIVAL = a.Arrival, //Приход из др.организаций
+                         TP2_IMP_ARRIVAL = a.ImpArrival, //Ввоз отходов
+                         TP2_ISPOTX = a.ISPOTX, //Использовано
+                         TP2_SOTX = a.SOTX, //Передано
+                         TP2_TRANSF = a.Transf, //Перемещено в др подразделения
+                         TP2_TR_ISPOTX = a.TrISPOTX, //Поступило: Использовано
+                         TP2_TR_SOTX = a.TrSOTX, //Поступило: Передано
+                         TP2_TR_STOR = a.TrStor, //Поступило: Хранение
+                         TP2_TR_DISP = a.TrDisp, //Поступило: Обезвреживание
+                         TP2_RAZM = a.Razm, //Размещение
+                         TP2_RAZM_STOR = a.RazmStor, //Хранение
+                         TP2_RAZM_DISP = a.RazmDisp, //Обезвреживание
+                         TP2_ACCUM_WASTE = a.AccumWaste,
+                         Form2017 = this.Page2TPDocData.DocYear >= 2017,
+                         // 2017 год
+                         TP2_PROC = a.Proc,
+                         TP2_ISPOTX_RECICL = a.ISPOTXRecicl,
+                         TP2_ISPOTX_PROC = a.ISPOTXProc,
+                         TP2_SOTX_PROC = a.SOTXProc,
+                         TP2_TR_PROC = a.TrProc
+                     })
+                     .OrderBy(f => f.WSTYPE)
+                     .ThenBy(f => f.WST_CODE)
+                     .ThenBy(f => f.NONE_FKKO_NAME));
+        }
     }
 }
