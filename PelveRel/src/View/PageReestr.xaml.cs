@@ -56,7 +56,7 @@ namespace PelveRel.View
             e.Handled = true;
         }
 
-        private void BelteVia_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+        private void AdiTextEdit_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Enter in the search box runs the same Find command, passing this page as the
             // parameter.

@@ -45,7 +45,7 @@ namespace PelveRel.View
             }
         }
 
-        void BelteVia_PreviewKeyUp(object sender, KeyEventArgs e)
+        void AdiTextEdit_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {

@@ -8,9 +8,9 @@ namespace PelveRel.View
     /// A TextEdit that writes each change to the bound source immediately and binds Escape to Undo.
     /// The mouse wheel keeps its default behaviour here.
     /// </summary>
-    public class BelteVia : TextEdit
+    public class AdiTextEdit : TextEdit
     {
-        public BelteVia()
+        public AdiTextEdit()
             : base()
         {
             EditValueChanged += TextEditValueChanged;
