@@ -87,7 +87,7 @@ namespace PelveRel
             {
                 try
                 {
-                    FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer.UpdateLogic.AutoUpdate(Utils.ValbeFen.GetProxy());
+                    FenbeZa.BusinessLayer.ApplicationFacade.TheBusinessLayer.UpdateLogic.AutoUpdate(Utils.AppHelper.GetProxy());
                 }
                 catch (Exception ex)
                 {

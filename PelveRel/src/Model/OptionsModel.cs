@@ -390,7 +390,7 @@ namespace PelveRel.Model
             // The password is kept protected in settings and unprotected only in memory for
             // editing. SaveChanges applies Protect to the same property, so Protect and UnProtect
             // must stay a matched pair or the saved password becomes unreadable on the next load.
-            ProxyPass = ValbeFen.UnProtect(Properties.Settings.Default.ProxyPass);
+            ProxyPass = AppHelper.UnProtect(Properties.Settings.Default.ProxyPass);
         }
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace PelveRel.Model
             Properties.Settings.Default.ProxyServer = ProxyServer;
             Properties.Settings.Default.ProxyPort = ProxyPort ?? 0;
             Properties.Settings.Default.ProxyUser = ProxyUser;
-            Properties.Settings.Default.ProxyPass = ValbeFen.Protect(ProxyPass);
+            Properties.Settings.Default.ProxyPass = AppHelper.Protect(ProxyPass);
 
             // Settings are saved to disk before CLLoadSettings runs, so the business layer reloads
             // the values just written rather than the previous ones.

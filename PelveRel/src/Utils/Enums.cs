@@ -50,7 +50,7 @@ namespace PelveRel.Utils
 		/// </summary>
 		RptCalcUtilAll, RptCalcUtil, None}
 	/// <summary>
-	/// Состояние строки (ValbeFen.SetActionType): 1 - добавлена, 2 - изменена, 3 - удалена
+	/// Состояние строки (AppHelper.SetActionType): 1 - добавлена, 2 - изменена, 3 - удалена
 	/// </summary>
 	public enum enRowState { Inserted = 1, Modified, Deleted }
 }

@@ -145,18 +145,18 @@ namespace PelveRel.ViewModel
             case 0:
               // The organization card can be edited only on the registry tab; the calculation and
               // report tabs set it read-only.
-              ValbeFen.viewOrganization.ViewModel.Model.IsReadOnly = false;
+              AppHelper.viewOrganization.ViewModel.Model.IsReadOnly = false;
               InnerReestrFrame.ViewModel.SelectObject.Execute(null);
               break;
             case 1:
-              ValbeFen.viewOrganization.ViewModel.Model.IsReadOnly = true;
+              AppHelper.viewOrganization.ViewModel.Model.IsReadOnly = true;
               InnerCalculateFrame.ViewModel.SelectObject.Execute(null);
               // The calculation tab reruns CLInit every time it is opened, so its data is rebuilt
               // on each entry.
               ApplicationFacade.TheBusinessLayer.GeneralLogic.CLInit();
               break;
             case 2:
-              ValbeFen.viewOrganization.ViewModel.Model.IsReadOnly = true;
+              AppHelper.viewOrganization.ViewModel.Model.IsReadOnly = true;
               InnerReportFrame.ViewModel.SelectObject.Execute(null);
               break;
           }
@@ -730,7 +730,7 @@ namespace PelveRel.ViewModel
       {
         // Shows a message only when AutoUpdate returns true. A false result shows nothing;
         // failures come as exceptions and are shown as warnings.
-        if(ApplicationFacade.TheBusinessLayer.UpdateLogic.AutoUpdate(ValbeFen.GetProxy()))
+        if(ApplicationFacade.TheBusinessLayer.UpdateLogic.AutoUpdate(AppHelper.GetProxy()))
           DXMessageBox.Show("Установлена последняя версия.", "Обновление Модуля природопользователя",
             System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
       }

@@ -718,7 +718,7 @@ namespace PelveRel.Model.CpWaterPaymentEdit
             {
                 // null keeps the default brush. The field is highlighted when the stored value
                 // differs from the computed one, but never in a closed period.
-                return IsCalcPaymentClose || CfEsWt == CfEsWtValid ? null : ValbeFen.NotValidBrush;
+                return IsCalcPaymentClose || CfEsWt == CfEsWtValid ? null : AppHelper.NotValidBrush;
             }
         }
 
@@ -732,7 +732,7 @@ namespace PelveRel.Model.CpWaterPaymentEdit
             get
             {
                 // Same rule as CfEsWtBrush, applied to CfPa.
-                return IsCalcPaymentClose || CfPa == CfPaValid ? null : ValbeFen.NotValidBrush;
+                return IsCalcPaymentClose || CfPa == CfPaValid ? null : AppHelper.NotValidBrush;
             }
         }
 
@@ -746,7 +746,7 @@ namespace PelveRel.Model.CpWaterPaymentEdit
             {
                 // Same rule, applied to MgFon. Both sides are nullable, so null and 0 count as
                 // different.
-                return IsCalcPaymentClose || MgFon == MgFonValid ? null : ValbeFen.NotValidBrush;
+                return IsCalcPaymentClose || MgFon == MgFonValid ? null : AppHelper.NotValidBrush;
             }
         }
 

@@ -1634,7 +1634,7 @@ namespace PelveRel.Model.OrganizationEdit
         /// </summary>
         string ValidateOgrn()
         {
-            if (!string.IsNullOrEmpty(Ogrn) && !ValbeFen.CheckOGRN(Ogrn))
+            if (!string.IsNullOrEmpty(Ogrn) && !AppHelper.CheckOGRN(Ogrn))
                 return "Введённый ОГРН некорректен.";
             return null;
         }

@@ -95,23 +95,23 @@ namespace PelveRel.Model.ReestrTree
         {
             switch (type)
             {
-                case TypeInReestrTree.CobjectAll: return ValbeFen.CobjectAll;
-                case TypeInReestrTree.CobjectTerritory: return ValbeFen.CobjectTerritoryAll;
-                case TypeInReestrTree.CobjectShop: return ValbeFen.CobjectShopAll;
-                case TypeInReestrTree.CobjectOut: return ValbeFen.CobjectOutAll;
-                case TypeInReestrTree.CobjectWaste: return ValbeFen.CobjectWasteAll;
-                case TypeInReestrTree.PooPonAll: return ValbeFen.PooPonAll;
-                case TypeInReestrTree.PooAll: return ValbeFen.PooAll;
-                case TypeInReestrTree.PonAll: return ValbeFen.PonAll;
-                case TypeInReestrTree.DocumentCtrlAll: return ValbeFen.DocumentCtrlAll;
-                case TypeInReestrTree.DocumentCtrlEjection: return ValbeFen.DocumentCtrlEjectionAll;
-                case TypeInReestrTree.DocumentCtrlThrow: return ValbeFen.DocumentCtrlThrowAll;
-                case TypeInReestrTree.DocumentCtrlLimit: return ValbeFen.DocumentCtrlLimitAll;
-                case TypeInReestrTree.DocumentCtrlLicWaste: return ValbeFen.DocumentCtrlLicWasteAll;
-                case TypeInReestrTree.DocumentCtrlAgrWaste: return ValbeFen.DocumentCtrlAgrWasteAll;
-                case TypeInReestrTree.DocumentCtrlActWaste: return ValbeFen.DocumentCtrlActWasteAll;
-                case TypeInReestrTree.DocumentCtrlActUtil: return ValbeFen.DocumentCtrlActUtilAll;
-                case TypeInReestrTree.DocumentCtrlGee: return ValbeFen.DocumentCtrlGeeAll;
+                case TypeInReestrTree.CobjectAll: return AppHelper.CobjectAll;
+                case TypeInReestrTree.CobjectTerritory: return AppHelper.CobjectTerritoryAll;
+                case TypeInReestrTree.CobjectShop: return AppHelper.CobjectShopAll;
+                case TypeInReestrTree.CobjectOut: return AppHelper.CobjectOutAll;
+                case TypeInReestrTree.CobjectWaste: return AppHelper.CobjectWasteAll;
+                case TypeInReestrTree.PooPonAll: return AppHelper.PooPonAll;
+                case TypeInReestrTree.PooAll: return AppHelper.PooAll;
+                case TypeInReestrTree.PonAll: return AppHelper.PonAll;
+                case TypeInReestrTree.DocumentCtrlAll: return AppHelper.DocumentCtrlAll;
+                case TypeInReestrTree.DocumentCtrlEjection: return AppHelper.DocumentCtrlEjectionAll;
+                case TypeInReestrTree.DocumentCtrlThrow: return AppHelper.DocumentCtrlThrowAll;
+                case TypeInReestrTree.DocumentCtrlLimit: return AppHelper.DocumentCtrlLimitAll;
+                case TypeInReestrTree.DocumentCtrlLicWaste: return AppHelper.DocumentCtrlLicWasteAll;
+                case TypeInReestrTree.DocumentCtrlAgrWaste: return AppHelper.DocumentCtrlAgrWasteAll;
+                case TypeInReestrTree.DocumentCtrlActWaste: return AppHelper.DocumentCtrlActWasteAll;
+                case TypeInReestrTree.DocumentCtrlActUtil: return AppHelper.DocumentCtrlActUtilAll;
+                case TypeInReestrTree.DocumentCtrlGee: return AppHelper.DocumentCtrlGeeAll;
                 default: return null;
             }
         }

@@ -369,7 +369,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -464,7 +464,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -548,7 +548,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -630,7 +630,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
         
@@ -681,7 +681,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -734,7 +734,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -825,7 +825,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -910,7 +910,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 

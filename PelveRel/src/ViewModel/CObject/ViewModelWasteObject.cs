@@ -142,7 +142,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -177,7 +177,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -212,7 +212,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -226,7 +226,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -259,7 +259,7 @@ namespace PelveRel.ViewModel.CObject
         }
 
         /// <summary>
-        /// Обратно ValbeFen.GetBytes: i-я отметка - i-й разряд.
+        /// Обратно AppHelper.GetBytes: i-я отметка - i-й разряд.
         /// </summary>
         private static int Pack(List<EntypesWasteModel> list)
         {

@@ -100,7 +100,7 @@ namespace PelveRel.ViewModel.CObject
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 

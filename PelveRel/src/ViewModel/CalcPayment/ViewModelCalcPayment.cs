@@ -586,7 +586,7 @@ namespace PelveRel.ViewModel.CalcPayment
       }
       catch (Exception ex)
       {
-        ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+        AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
       }
     }
     #endregion
@@ -674,7 +674,7 @@ namespace PelveRel.ViewModel.CalcPayment
       }
       catch (Exception ex)
       {
-        ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+        AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
       }
     }
     #endregion
@@ -762,7 +762,7 @@ namespace PelveRel.ViewModel.CalcPayment
       }
       catch (Exception ex)
       {
-        ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+        AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
       }
     }
     #endregion

@@ -772,7 +772,7 @@ namespace PelveRel.ViewModel.CalculateTree
 
                 // Action type 1 marks the form as a new insert. SaveInView checks it to decide
                 // whether a tree node must be added.
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
             }
 
             catch (Exception e)
@@ -810,7 +810,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 viewTotalOkato.Visibility = Visibility.Visible;
                 this.InnerFrame = this.viewTotalOkato;
 
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
 
                 viewTotalOkato.ViewModel.RaisePropertyChanged("IsDeclarationVisible");
                 viewTotalOkato.ViewModel.RaisePropertyChanged("IsNotDeclarationVisible");
@@ -872,7 +872,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 this.viewStat.ViewModel.Model.GetData(null, this.GetHierarhyParentId(3));
                 this.BeforeShowStatObjEmiss();
 
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
             }
 
             catch (Exception e)
@@ -904,7 +904,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 this.viewVehicle.Visibility = Visibility.Visible;
                 this.InnerFrame = this.viewVehicle;
 
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
             }
 
             catch (Exception e)
@@ -928,7 +928,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 this.viewWater.ViewModel.Model.GetData(null, this.GetHierarhyParentId(3));
                 this.BeforeShowWaterPayment();
 
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
             }
 
             catch (Exception e)
@@ -959,7 +959,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 this.viewWaste.ViewModel.Model.GetData(null, this.GetHierarhyParentId(3), this.GetHierarhyParentId(1));
                 this.BeforeShowWastePayment();
 
-                ValbeFen.SetActionType(1, this.Model);
+                AppHelper.SetActionType(1, this.Model);
             }
 
             catch (Exception e)
@@ -986,7 +986,7 @@ namespace PelveRel.ViewModel.CalculateTree
         {
             // ОКАТО nodes are named by their note alone. Every other type gets the word "расчет"
             // prefixed in the confirmation text.
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox((this.Model.SelectedObject.TypeInTree == TypeInCalculateTree.CpOkato ? "" : "расчет ") + this.Model.SelectedObject.Note) != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox((this.Model.SelectedObject.TypeInTree == TypeInCalculateTree.CpOkato ? "" : "расчет ") + this.Model.SelectedObject.Note) != MessageBoxResult.Yes)
                 return;
 
             try
@@ -1019,13 +1019,13 @@ namespace PelveRel.ViewModel.CalculateTree
                 }
 
                 // Action type 3 marks a deletion and is set before the node leaves the tree.
-                ValbeFen.SetActionType(3, this.Model);
+                AppHelper.SetActionType(3, this.Model);
                 this.Model.DeleteSelected();
             }
 
             catch (Exception e)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox(this.Model.SelectedObject.Note, e.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox(this.Model.SelectedObject.Note, e.Message);
             }
         }
 
@@ -1149,7 +1149,7 @@ namespace PelveRel.ViewModel.CalculateTree
         {
             // Navigation is keyed by the organisation of the selection. When the selected node is
             // the organisation itself, RootOrg is null and its own Id is used.
-            ValbeFen.goToPage(int.Parse(param.ToString()), this.Model.SelectedObject.RootOrg ?? this.Model.SelectedObject.Id);
+            AppHelper.goToPage(int.Parse(param.ToString()), this.Model.SelectedObject.RootOrg ?? this.Model.SelectedObject.Id);
         }
 
         /// <summary>
@@ -1529,7 +1529,7 @@ namespace PelveRel.ViewModel.CalculateTree
                 // AddTreeItem.
                 if (this.Model.ActionType != Action.Insert)
                 {
-                    ValbeFen.SetActionType(2, this.Model);
+                    AppHelper.SetActionType(2, this.Model);
                     this.Model.UpdateSelectedObjectNote();
                 }
 
@@ -1576,13 +1576,13 @@ namespace PelveRel.ViewModel.CalculateTree
             switch (this.Model.SelectedObject.TypeInTree)
             {
                 case TypeInCalculateTree.Organization:
-                    ValbeFen.viewOrganization.ViewModel.Model.GetData(this.Model.SelectedObject.Id);
-                    ValbeFen.viewOrganization.ViewModel.TabIndex = 0;
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
-                    ValbeFen.viewOrganization.Visibility = Visibility.Visible;
-                    this.InnerFrame = ValbeFen.viewOrganization;
+                    AppHelper.viewOrganization.ViewModel.Model.GetData(this.Model.SelectedObject.Id);
+                    AppHelper.viewOrganization.ViewModel.TabIndex = 0;
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
+                    AppHelper.viewOrganization.Visibility = Visibility.Visible;
+                    this.InnerFrame = AppHelper.viewOrganization;
                     break;
                 case TypeInCalculateTree.CalcPayment:
                     // The calculation model is replaced with a newly loaded one. The notifications

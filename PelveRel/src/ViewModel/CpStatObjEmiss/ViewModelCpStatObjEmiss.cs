@@ -128,7 +128,7 @@ namespace PelveRel.ViewModel.CpStatObjEmiss
 
         void deleteFact(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox("выброс " + (CurrentFact.AeroPollName ?? CurrentFact.NoneSPBName)) != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox("выброс " + (CurrentFact.AeroPollName ?? CurrentFact.NoneSPBName)) != MessageBoxResult.Yes)
                 return;
             try
             {
@@ -137,7 +137,7 @@ namespace PelveRel.ViewModel.CpStatObjEmiss
             }
             catch (System.Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("выброс", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("выброс", ex.Message);
             }
         }
 

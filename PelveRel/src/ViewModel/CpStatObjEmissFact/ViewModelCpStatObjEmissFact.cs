@@ -223,7 +223,7 @@ namespace PelveRel.ViewModel.CpStatObjEmissFact
         private void rightFact(object param)
         {
             bool bSaveFactsMove = true;
-            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes)
+            if (Model.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes)
                 bSaveFactsMove = beforeSave();
 
             if (bSaveFactsMove)
@@ -233,7 +233,7 @@ namespace PelveRel.ViewModel.CpStatObjEmissFact
         private void leftFact(object param)
         {
             bool bSaveFactsMove = true;
-            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes)
+            if (Model.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes)
                 bSaveFactsMove = beforeSave();
 
             if (bSaveFactsMove)

@@ -154,7 +154,7 @@ namespace PelveRel.ViewModel.CpTotalOkato
       }
       catch (System.Exception ex)
       {
-        ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+        AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
       }
       // Runs even when the delete failed or nothing was selected, so sums are refreshed on every
       // delete attempt.
@@ -235,7 +235,7 @@ namespace PelveRel.ViewModel.CpTotalOkato
       }
       catch (System.Exception ex)
       {
-        ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+        AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
       }
       this.Model.RefreshCpSum();
     }

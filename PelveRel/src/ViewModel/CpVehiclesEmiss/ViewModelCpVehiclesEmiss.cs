@@ -239,7 +239,7 @@ namespace PelveRel.ViewModel.CpVehiclesEmiss
 			}
 			catch
 			{
-				ValbeFen.GetInvalidMessageBox();
+				AppHelper.GetInvalidMessageBox();
 			}
 		}
         
@@ -306,7 +306,7 @@ namespace PelveRel.ViewModel.CpVehiclesEmiss
         protected void refresh(object param)
         {
             if (CurrentFact != null && CurrentFact.IsEdited)
-                ValbeFen.ContinueRefreshMessageBox();
+                AppHelper.ContinueRefreshMessageBox();
             else
                 Model.RefreshFactData();
         }

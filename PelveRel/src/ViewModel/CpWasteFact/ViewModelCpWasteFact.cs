@@ -219,14 +219,14 @@ namespace PelveRel.ViewModel.CpWasteFact
         /// </summary>
         private void rightFact(object param)
         {
-            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes) beforeSave();
+            if (Model.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes) beforeSave();
 
             Model.RightFactMove();
         }
 
         private void leftFact(object param)
         {
-            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes) beforeSave();
+            if (Model.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes) beforeSave();
 
             Model.LeftFactMove();
         }

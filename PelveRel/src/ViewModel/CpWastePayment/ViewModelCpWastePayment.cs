@@ -137,7 +137,7 @@ namespace PelveRel.ViewModel.CpWastePayment
 
         void deleteFact(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox("отход " + (CurrentFact.WastePolName ?? CurrentFact.NoneFKKOName)) != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox("отход " + (CurrentFact.WastePolName ?? CurrentFact.NoneFKKOName)) != MessageBoxResult.Yes)
                 return;
             try
             {
@@ -146,7 +146,7 @@ namespace PelveRel.ViewModel.CpWastePayment
             }
             catch (System.Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("отход", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("отход", ex.Message);
             }
         }
 

@@ -137,7 +137,7 @@ namespace PelveRel.ViewModel.CpWaterFact
         /// </summary>
         void MoveFact(System.Action move)
         {
-            if (Model.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes && !beforeSave())
+            if (Model.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes && !beforeSave())
                 return;
             move();
         }

@@ -151,7 +151,7 @@ namespace PelveRel.ViewModel.CpWaterPayment
 
         void deleteFact(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox("сброс " + CurrentFact.WaterPollutantName) != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox("сброс " + CurrentFact.WaterPollutantName) != MessageBoxResult.Yes)
                 return;
             try
             {
@@ -161,7 +161,7 @@ namespace PelveRel.ViewModel.CpWaterPayment
             }
             catch (System.Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("сброс", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("сброс", ex.Message);
             }
         }
 

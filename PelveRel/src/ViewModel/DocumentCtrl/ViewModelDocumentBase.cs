@@ -74,7 +74,7 @@ namespace PelveRel.ViewModel.DocumentCtrl
         /// </summary>
         public void delAttach(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox("вложение") != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox("вложение") != MessageBoxResult.Yes)
                 return;
             if (File.Exists(Model.AttachFileName))
                 File.Delete(Model.AttachFileName);

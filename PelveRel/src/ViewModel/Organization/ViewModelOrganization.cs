@@ -272,7 +272,7 @@ namespace PelveRel.ViewModel.Organization
 
         public void delAttach(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox("вложение") != MessageBoxResult.Yes)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox("вложение") != MessageBoxResult.Yes)
                 return;
             if (File.Exists(Model.AttachFileName))
                 File.Delete(Model.AttachFileName);
@@ -302,7 +302,7 @@ namespace PelveRel.ViewModel.Organization
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("строку", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("строку", ex.Message);
             }
         }
 

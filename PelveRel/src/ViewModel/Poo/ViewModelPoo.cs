@@ -300,7 +300,7 @@ namespace PelveRel.ViewModel.Poo
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -352,7 +352,7 @@ namespace PelveRel.ViewModel.Poo
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 

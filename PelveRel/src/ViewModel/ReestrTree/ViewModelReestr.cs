@@ -48,14 +48,14 @@ namespace PelveRel.ViewModel.ReestrTree
             AddObjTerr = new RelayCommand(addObjTerr);
             AddObjOut = new RelayCommand(addObjOut);
             AddObjWaste = new RelayCommand(addObjWaste);
-            AddDoc20074 = new RelayCommand(p => addDocument("20074", ValbeFen.DocumentCtrlEjection));
-            AddDoc20075 = new RelayCommand(p => addDocument("20075", ValbeFen.DocumentCtrlThrow));
-            AddDoc20107 = new RelayCommand(p => addDocument("20107", ValbeFen.DocumentCtrlLimit));
-            AddDoc20170 = new RelayCommand(p => addDocument("20170", ValbeFen.DocumentCtrlLicWaste));
-            AddDoc20084 = new RelayCommand(p => addDocument("20084", ValbeFen.DocumentCtrlAgrWaste));
-            AddDoc20085 = new RelayCommand(p => addDocument("20085", ValbeFen.DocumentCtrlActWaste));
-            AddDoc20191 = new RelayCommand(p => addDocument("20191", ValbeFen.DocumentCtrlActUtil));
-            AddDoc20192 = new RelayCommand(p => addDocument("20192", ValbeFen.DocumentCtrlGee));
+            AddDoc20074 = new RelayCommand(p => addDocument("20074", AppHelper.DocumentCtrlEjection));
+            AddDoc20075 = new RelayCommand(p => addDocument("20075", AppHelper.DocumentCtrlThrow));
+            AddDoc20107 = new RelayCommand(p => addDocument("20107", AppHelper.DocumentCtrlLimit));
+            AddDoc20170 = new RelayCommand(p => addDocument("20170", AppHelper.DocumentCtrlLicWaste));
+            AddDoc20084 = new RelayCommand(p => addDocument("20084", AppHelper.DocumentCtrlAgrWaste));
+            AddDoc20085 = new RelayCommand(p => addDocument("20085", AppHelper.DocumentCtrlActWaste));
+            AddDoc20191 = new RelayCommand(p => addDocument("20191", AppHelper.DocumentCtrlActUtil));
+            AddDoc20192 = new RelayCommand(p => addDocument("20192", AppHelper.DocumentCtrlGee));
             AddPoo = new RelayCommand(addPoo);
             AddPon = new RelayCommand(addPon);
             Delete = new RelayCommand(delete, canDelete);
@@ -170,13 +170,13 @@ namespace PelveRel.ViewModel.ReestrTree
             switch (Model.SelectedObject.TypeInTree)
             {
                 case TypeInReestrTree.Organization:
-                    ValbeFen.viewOrganization.ViewModel.Model.GetData(Model.SelectedObject.Id);
-                    ValbeFen.viewOrganization.ViewModel.TabIndex = 0;
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
-                    ValbeFen.viewOrganization.Visibility = Visibility.Visible;
-                    InnerFrame = ValbeFen.viewOrganization;
+                    AppHelper.viewOrganization.ViewModel.Model.GetData(Model.SelectedObject.Id);
+                    AppHelper.viewOrganization.ViewModel.TabIndex = 0;
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
+                    AppHelper.viewOrganization.Visibility = Visibility.Visible;
+                    InnerFrame = AppHelper.viewOrganization;
                     break;
                 case TypeInReestrTree.Cobject1:
                     viewObjTerritory.ViewModel.Model = CObjectModel.GetData(Model.SelectedObject.Id);
@@ -265,12 +265,12 @@ namespace PelveRel.ViewModel.ReestrTree
                 return;
             try
             {
-                Model.SelectedNote = ValbeFen.Organization;
-                ValbeFen.viewOrganization.ViewModel.Model.GetData(null);
-                ValbeFen.viewOrganization.ViewModel.TabIndex = 0;
-                ValbeFen.viewOrganization.Visibility = Visibility.Visible;
-                InnerFrame = ValbeFen.viewOrganization;
-                ValbeFen.SetActionType(1, Model);
+                Model.SelectedNote = AppHelper.Organization;
+                AppHelper.viewOrganization.ViewModel.Model.GetData(null);
+                AppHelper.viewOrganization.ViewModel.TabIndex = 0;
+                AppHelper.viewOrganization.Visibility = Visibility.Visible;
+                InnerFrame = AppHelper.viewOrganization;
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -296,7 +296,7 @@ namespace PelveRel.ViewModel.ReestrTree
                 createModel(Model.SelectedObject.RootOrg);
                 Model.SelectedNote = note;
                 ShowPage(page);
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -310,19 +310,19 @@ namespace PelveRel.ViewModel.ReestrTree
         private void addObjTerr(object param)
         {
             if (Model.SelectedObject != null && (Model.SelectedObject.TypeInTree == TypeInReestrTree.CobjectShop || Model.SelectedObject.TypeInTree == TypeInReestrTree.Cobject4))
-                AddObject(viewObjShop, orgId => viewObjShop.ViewModel.Model = new EmissObjectModel(orgId), ValbeFen.CobjectShop);
+                AddObject(viewObjShop, orgId => viewObjShop.ViewModel.Model = new EmissObjectModel(orgId), AppHelper.CobjectShop);
             else
-                AddObject(viewObjTerritory, orgId => viewObjTerritory.ViewModel.Model = new CObjectModel(orgId), ValbeFen.CobjectTerritory);
+                AddObject(viewObjTerritory, orgId => viewObjTerritory.ViewModel.Model = new CObjectModel(orgId), AppHelper.CobjectTerritory);
         }
 
         private void addObjOut(object param)
         {
-            AddObject(viewObjOut, orgId => viewObjOut.ViewModel.Model = new WaterObjectModel(orgId), ValbeFen.CobjectOut);
+            AddObject(viewObjOut, orgId => viewObjOut.ViewModel.Model = new WaterObjectModel(orgId), AppHelper.CobjectOut);
         }
 
         private void addObjWaste(object param)
         {
-            AddObject(viewObjWaste, orgId => viewObjWaste.ViewModel.Model = new WasteObjectModel(orgId), ValbeFen.CobjectWaste);
+            AddObject(viewObjWaste, orgId => viewObjWaste.ViewModel.Model = new WasteObjectModel(orgId), AppHelper.CobjectWaste);
         }
 
         /// <summary>
@@ -336,12 +336,12 @@ namespace PelveRel.ViewModel.ReestrTree
                 viewPoo.ViewModel.RaisePropertyChanged("Type");
                 viewPoo.ViewModel.RaisePropertyChanged("IsMovable");
                 viewPoo.ViewModel.RaisePropertyChanged("IsNotMovable");
-            }, ValbeFen.Poo);
+            }, AppHelper.Poo);
         }
 
         private void addPon(object param)
         {
-            AddObject(viewPon, orgId => viewPon.ViewModel.Model.CreateNew(orgId), ValbeFen.Pon);
+            AddObject(viewPon, orgId => viewPon.ViewModel.Model.CreateNew(orgId), AppHelper.Pon);
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace PelveRel.ViewModel.ReestrTree
 
         private void delete(object param)
         {
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox(Model.SelectedObject.Note) == MessageBoxResult.No)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox(Model.SelectedObject.Note) == MessageBoxResult.No)
                 return;
             try
             {
@@ -428,13 +428,13 @@ namespace PelveRel.ViewModel.ReestrTree
                         TheBusinessLayer.DocumentCtrlLogic.Delete(id);
                         break;
                 }
-                ValbeFen.SetActionType(3, Model);
+                AppHelper.SetActionType(3, Model);
                 InnerFrame = null;
                 Model.DeleteSelected();
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox(Model.SelectedObject.Note, ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox(Model.SelectedObject.Note, ex.Message);
             }
         }
 
@@ -463,9 +463,9 @@ namespace PelveRel.ViewModel.ReestrTree
                     territory.Id = null;
                     territory.IsCopy = true;
                     viewObjTerritory.ViewModel.Model = territory;
-                    Model.SelectedNote = ValbeFen.CobjectTerritory;
+                    Model.SelectedNote = AppHelper.CobjectTerritory;
                     ShowPage(viewObjTerritory);
-                    ValbeFen.SetActionType(1, Model);
+                    AppHelper.SetActionType(1, Model);
                     return;
                 }
                 if (Model.SelectedObject.TypeInTree != TypeInReestrTree.Poo)
@@ -474,7 +474,7 @@ namespace PelveRel.ViewModel.ReestrTree
                     var icType = DocumentType(Model.SelectedObject.TypeInTree);
                     var sourceId = Model.SelectedObject.Id;
                     ShowPage(LoadDocument(icType, d => d.CopyData(sourceId, icType)));
-                    ValbeFen.SetActionType(1, Model);
+                    AppHelper.SetActionType(1, Model);
                     return;
                 }
                 string id = TheBusinessLayer.CObjectLogic.CopyPoo(Model.SelectedObject.Id);
@@ -504,11 +504,11 @@ namespace PelveRel.ViewModel.ReestrTree
                 switch (InnerFrame.GetType().Name)
                 {
                     case "PageOrganization":
-                        if (!ValbeFen.viewOrganization.ViewModel.CanSave())
-                            DXMessageBox.Show(ValbeFen.viewOrganization.ViewModel.Model.Error, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                        if (!AppHelper.viewOrganization.ViewModel.CanSave())
+                            DXMessageBox.Show(AppHelper.viewOrganization.ViewModel.Model.Error, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
                         else
                         {
-                            resId = ValbeFen.viewOrganization.ViewModel.Save();
+                            resId = AppHelper.viewOrganization.ViewModel.Save();
                             if (Model.ActionType == PelveRel.Utils.Action.Insert && !string.IsNullOrEmpty(resId))
                             {
                                 Model.GetDataForTree();
@@ -568,7 +568,7 @@ namespace PelveRel.ViewModel.ReestrTree
                 }
                 if (Model.ActionType != PelveRel.Utils.Action.Insert)
                 {
-                    ValbeFen.SetActionType(2, Model);
+                    AppHelper.SetActionType(2, Model);
                     Model.UpdateSelectedObjectNote();
                 }
             }

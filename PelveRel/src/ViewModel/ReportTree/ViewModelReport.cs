@@ -576,7 +576,7 @@ namespace PelveRel.ViewModel.ReportTree
                 // The model is assigned first and the page is shown second, so the visible page
                 // already holds the new empty report when the action is set to the add state (code
                 // 1).
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -593,7 +593,7 @@ namespace PelveRel.ViewModel.ReportTree
                 Model.SelectedNote = "2-ТП (отходы)";
                 viewRpt2TP.ViewModel.Model = new Rpt2TPModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShow2TP();
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
                 // Always start a new report on the first tab, because the cached page keeps
                 // whatever tab was open last.
                 viewRpt2TP.ViewModel.TabIndex = 0;
@@ -613,7 +613,7 @@ namespace PelveRel.ViewModel.ReportTree
                 Model.SelectedNote = "2-ТП (рекультивация)";
                 viewRpt2TPRecult.ViewModel.Model = new Rpt2TPRecultModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShow2TPRecult();
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
                 viewRpt2TPRecult.ViewModel.TabIndex = 0;
             }
             catch (Exception ex)
@@ -632,7 +632,7 @@ namespace PelveRel.ViewModel.ReportTree
                 viewRptMSP.ViewModel.Model = new RptMSPModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShowMSP();
                 viewRptMSP.ViewModel.TabIndex = 0;
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -650,7 +650,7 @@ namespace PelveRel.ViewModel.ReportTree
                 viewRptGoods.ViewModel.Model = new RptGoodsModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShowGoods();
                 viewRptGoods.ViewModel.TabIndex = 0;
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -668,7 +668,7 @@ namespace PelveRel.ViewModel.ReportTree
                 viewRptGoodsUtil.ViewModel.Model = new RptGoodsUtilModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShowGoodsUtil();
                 viewRptGoodsUtil.ViewModel.TabIndex = 0;
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -686,7 +686,7 @@ namespace PelveRel.ViewModel.ReportTree
                 viewRptCalcUtil.ViewModel.Model = new RptCalcUtilModel(Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
                 BeforeShowCalcUtil();
                 viewRptCalcUtil.ViewModel.TabIndex = 0;
-                ValbeFen.SetActionType(1, Model);
+                AppHelper.SetActionType(1, Model);
             }
             catch (Exception ex)
             {
@@ -697,7 +697,7 @@ namespace PelveRel.ViewModel.ReportTree
         private void delete(object param)
         {
             // Answering No cancels. Any other answer goes ahead with the delete.
-            if (ValbeFen.GetQuestionDeleteWithNoteMessageBox(Model.SelectedObject.Note) == MessageBoxResult.No)
+            if (AppHelper.GetQuestionDeleteWithNoteMessageBox(Model.SelectedObject.Note) == MessageBoxResult.No)
                 return;
             try
             {
@@ -707,14 +707,14 @@ namespace PelveRel.ViewModel.ReportTree
                 ApplicationFacade.TheBusinessLayer.RptBaseLogic.Delete(Model.SelectedObject.Id);
                 // Code 3 marks a delete, where the add commands pass 1 and the save update passes
                 // 2.
-                ValbeFen.SetActionType(3, Model);
+                AppHelper.SetActionType(3, Model);
                 // The node is removed from the tree only after the database delete succeeded. On
                 // failure the tree is left as it was and the error is shown with the node's note.
                 Model.DeleteSelected();
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox(Model.SelectedObject.Note, ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox(Model.SelectedObject.Note, ex.Message);
             }
         }
 
@@ -743,15 +743,15 @@ namespace PelveRel.ViewModel.ReportTree
             switch (Model.SelectedObject.TypeInTree)
             {
                 case TypeInReportTree.Organization:
-                    // The organisation page is shared through ValbeFen. Its dependent
+                    // The organisation page is shared through AppHelper. Its dependent
                     // properties are raised by hand after GetData, because replacing the data does
                     // not notify them.
-                    ValbeFen.viewOrganization.ViewModel.Model.GetData(Model.SelectedObject.Id);
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
-                    ValbeFen.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
-                    ValbeFen.viewOrganization.Visibility = System.Windows.Visibility.Visible;
-                    InnerFrame = ValbeFen.viewOrganization;
+                    AppHelper.viewOrganization.ViewModel.Model.GetData(Model.SelectedObject.Id);
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("MergeCpm");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("ParentOrganizationId");
+                    AppHelper.viewOrganization.ViewModel.RaisePropertyChanged("IsParentEnabled");
+                    AppHelper.viewOrganization.Visibility = System.Windows.Visibility.Visible;
+                    InnerFrame = AppHelper.viewOrganization;
                     break;
                 case TypeInReportTree.RptTechWaste:
                     viewRptTechWaste.ViewModel.Model = RptTechWasteModel.GetData(Model.SelectedObject.Id);
@@ -1105,7 +1105,7 @@ namespace PelveRel.ViewModel.ReportTree
         {
             // The command parameter must be a numeric string. Anything else makes Int32.Parse
             // throw, and nothing here catches it.
-            ValbeFen.goToPage(Int32.Parse(param.ToString()), Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
+            AppHelper.goToPage(Int32.Parse(param.ToString()), Model.SelectedObject.RootOrg ?? Model.SelectedObject.Id);
         }
 
         private bool canGoToPage(object param)
@@ -1312,7 +1312,7 @@ namespace PelveRel.ViewModel.ReportTree
                 // as an update and refreshes the selected node's note text.
                 if (Model.ActionType != PelveRel.Utils.Action.Insert)
                 {
-                    ValbeFen.SetActionType(2, Model);
+                    AppHelper.SetActionType(2, Model);
                     Model.UpdateSelectedObjectNote();
                 }
                 GC.Collect();

@@ -64,7 +64,7 @@ namespace PelveRel.ViewModel.RptWaste
             set
             {
                 if (_CurrentFactIndex == value) return;
-                if (CurrentFact != null && CurrentFact.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes && !SaveFact())
+                if (CurrentFact != null && CurrentFact.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes && !SaveFact())
                     return;
                 _CurrentFactIndex = value;
                 CurrentFact = new Rpt2TPFactModel(_Facts[value]);

@@ -117,7 +117,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("показатель", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("показатель", ex.Message);
             }
         }
     }

@@ -144,7 +144,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("ОКВЭД", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("ОКВЭД", ex.Message);
             }
         }
 

@@ -220,7 +220,7 @@ namespace PelveRel.ViewModel.RptWaste
             catch (Exception exc)
             {
                 // A failed delete is only reported; the row stays in its collection.
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
             }
         }
 

@@ -184,7 +184,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception exc)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
             }
         }
 

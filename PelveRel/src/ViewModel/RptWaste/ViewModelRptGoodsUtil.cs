@@ -268,7 +268,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception exc)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("показатель", exc.Message);
             }
         }
 
@@ -337,7 +337,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception exc)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("Документ", exc.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("Документ", exc.Message);
             }
         }
 

@@ -202,7 +202,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("организацию", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("организацию", ex.Message);
             }
         }
 
@@ -218,7 +218,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("передачу", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("передачу", ex.Message);
             }
         }
 
@@ -237,7 +237,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("отход", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("отход", ex.Message);
             }
         }
     }

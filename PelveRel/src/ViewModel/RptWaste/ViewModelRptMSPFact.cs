@@ -162,7 +162,7 @@ namespace PelveRel.ViewModel.RptWaste
                         // The question is asked only when there are edits. Answering anything
                         // other than Yes clears IsChanged, and the record is then treated as not
                         // kept.
-                        CurrentFact.IsChanged = CurrentFact.IsChanged && ValbeFen.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes;
+                        CurrentFact.IsChanged = CurrentFact.IsChanged && AppHelper.GetQuestionSaveFactMessageBox() == MessageBoxResult.Yes;
                         // Kept edits that fail validation cancel the move: the index stays where
                         // it was and the invalid copy remains on screen.
                         if (CurrentFact.IsChanged && !CurrentFact.IsValid(null, null))

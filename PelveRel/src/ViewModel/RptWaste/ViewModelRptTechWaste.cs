@@ -147,7 +147,7 @@ namespace PelveRel.ViewModel.RptWaste
             }
             catch (Exception exc)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("документ", exc.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("документ", exc.Message);
             }
         }
 

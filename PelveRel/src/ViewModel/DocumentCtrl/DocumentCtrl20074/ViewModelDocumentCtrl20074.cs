@@ -475,7 +475,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20074
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -490,7 +490,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20074
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -503,7 +503,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20074
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 

@@ -214,7 +214,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20075
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", ex.Message);
             }
         }
 
@@ -227,7 +227,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20075
             }
             catch (Exception ex)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("ЗВ", ex.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("ЗВ", ex.Message);
             }
         }
 

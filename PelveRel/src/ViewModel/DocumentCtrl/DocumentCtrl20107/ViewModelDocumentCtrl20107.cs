@@ -550,7 +550,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
             }
             catch (Exception e)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", e.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", e.Message);
             }
         }
         /// <summary>
@@ -569,7 +569,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
             }
             catch (Exception e)
             {
-                ValbeFen.GetInvalidDeleteWithNoteMessageBox("объект", e.Message);
+                AppHelper.GetInvalidDeleteWithNoteMessageBox("объект", e.Message);
             }
         }
         /// <summary>
@@ -582,7 +582,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
                 ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.DeleteWasteLimitYear(CurrentWasteLimit.Id);
                 Model.ListWasteLimitYear.Remove(CurrentWasteLimit);
             }
-            catch { ValbeFen.GetInvalidMessageBox(); }
+            catch { AppHelper.GetInvalidMessageBox(); }
         }
         /// <summary>
         /// Удаление трансграничного лимита
@@ -594,7 +594,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
                 ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.DeleteWasteTrLimitYear(CurrentWasteTrLimit.WId);
                 Model.ListWasteTrLimitYear.Remove(CurrentWasteTrLimit);
             }
-            catch { ValbeFen.GetInvalidMessageBox(); }
+            catch { AppHelper.GetInvalidMessageBox(); }
         }
         /// <summary>
         /// Удаление норматива
@@ -606,7 +606,7 @@ namespace PelveRel.ViewModel.DocumentCtrl.DocumentCtrl20107
                 ApplicationFacade.TheBusinessLayer.DocumentCtrlLogic.DeleteWasteNormy(CurrentWasteNormy.Id);
                 Model.ListWasteNormy.Remove(CurrentWasteNormy);
             }
-            catch { ValbeFen.GetInvalidMessageBox(); }
+            catch { AppHelper.GetInvalidMessageBox(); }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ using System.IO;
 using PelveRel.View;
 
 namespace PelveRel.Utils {
-    public static class ValbeFen {
+    public static class AppHelper {
         /// <summary>
         /// Product identifier for this application.
         /// </summary>
@@ -293,7 +293,7 @@ namespace PelveRel.Utils {
             return System.Text.Encoding.Default.GetString(ProtectedData.Unprotect(System.Text.Encoding.Default.GetBytes(str), null, DataProtectionScope.CurrentUser));
         }
         /// <summary>
-        /// A single shared page instance, created once when ValbeFen is first used.
+        /// A single shared page instance, created once when AppHelper is first used.
         /// </summary>
         public static PageOrganization viewOrganization = new PageOrganization();
 
