@@ -266,7 +266,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             };
             // Waste-object attributes are looked up only for objects of type 3. For any other type
             // or a null object, IndSpec and IndZone become false and RegnumWso stays null.
-            var wastObj = cpWastePayment.CObjectId != null && cpWastePayment.CObject.Type == 3
+            var wastObj = cpWastePayment.CObjectId != null && cpWastePayment.CObject.Type == CObjectEntity.CObjectType.Waste
                 ? mainContext.WasteObjects.Find(cpWastePayment.CObjectId) : null;
             // A null flag on the waste object counts as false.
             cpWastePayment.IndSpec = wastObj != null && wastObj.IndSpec == true;

@@ -28,7 +28,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 if (!CheckVehiclesEmissOnly)
                 {
                     //проверка на действующий орган РПН
-                    //(issue 21389 разрешена передача через портал для не действующих органов если только пересчет из выбросов передвижный объектов)
+                    //(разрешена передача через портал для не действующих органов если только пересчет из выбросов передвижный объектов)
                     if (!TheBusinessLayer.GeneralLogic.GetRPNAgency(calcPayment.RPN.Id, t => t.Code).HasValue)
                     {
                         result += "Указанный орган Росприроднадзора не действует!" + Environment.NewLine +
@@ -37,7 +37,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     }
                 }
 
-                //Проверка на пересчет из выбросов передвижных объектов (issue 25421)
+                //Проверка на пересчет из выбросов передвижных объектов
                 //письмо Минприроды от 23.07.2015 № 02-12-44/17039
                 if (calcPayment.RptYear >= 2015)
                 {

@@ -42,7 +42,7 @@ namespace PelveRel.Model.CObjectEdit
             this.organizationId = organizationId;
             // The reference lists are loaded eagerly with codes 4 and 5, because DataCobject
             // resolves each object's type and purpose names against them.
-            ListCobjectType = EntypesModel.GetData(4);
+            ListCobjectType = EntypesModel.GetData((int)EntypesConst.CObjectType);
             ListCobjectExpl = EntypesModel.GetData(5);
         }
 

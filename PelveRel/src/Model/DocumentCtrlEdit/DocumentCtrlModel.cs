@@ -1342,7 +1342,7 @@ namespace PelveRel.Model.DocumentCtrlEdit
         {
             // Every instance loads the waste class reference list on construction, including the
             // temporary one built in GetData.
-            ListWasteClassFull = EntypesModel.GetData(11);
+            ListWasteClassFull = EntypesModel.GetData((int)Entype.WasteClass);
         }
 
         [Cancel]

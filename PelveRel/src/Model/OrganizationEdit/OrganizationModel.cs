@@ -143,7 +143,7 @@ namespace PelveRel.Model.OrganizationEdit
         public OrganizationModel()
         {
             ListOrgScaleFull = EntypesModel.GetData(1);
-            ListWasteClassFull = EntypesModel.GetData(11);
+            ListWasteClassFull = EntypesModel.GetData((int)Entype.WasteClass);
             ListWsIndTypeFull = EntypesModel.GetData(10);
         }
         /// <summary>

@@ -46,7 +46,7 @@ namespace PelveRel.Model.PooEdit
             if (getPoo)
             {
                 // TypeNameList stays null when getPoo is false.
-                TypeNameList = EntypesModel.GetData(21);
+                TypeNameList = EntypesModel.GetData(EKindObject.OrgEmission);
 
                 PooList.AddRange(
                     TheBusinessLayer.PooLogic.GetPoosByOrg(orgId, t => t.Select(a => new PooRowModel

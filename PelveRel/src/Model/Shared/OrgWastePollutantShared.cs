@@ -21,7 +21,7 @@ namespace PelveRel.Model.Shared
         /// </summary>
         public List<EntypesRowModel> ListWasteClassFull
         {
-            get { return listWasteClassFull ?? (listWasteClassFull = EntypesModel.GetData(11)); }
+            get { return listWasteClassFull ?? (listWasteClassFull = EntypesModel.GetData((int)Entype.WasteClass)); }
         }
 
         /// <summary>

@@ -1138,7 +1138,7 @@ namespace PelveRel.ViewModel.CalculateTree
         /// <param name="param">Параметр</param>
         private void linkRPN(object param)
         {
-            CommonHelper.OpenUrl("https://lk.fsrpn.ru");
+            CommonHelper.OpenUrl(AppHelper.RPNUrl);
         }
 
         /// <summary>

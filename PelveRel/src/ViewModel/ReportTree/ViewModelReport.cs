@@ -1091,7 +1091,7 @@ namespace PelveRel.ViewModel.ReportTree
 
         private void linkRPN(object param)
         {
-            DalsaZo.CommonHelper.OpenUrl("https://lk.fsrpn.ru");
+            DalsaZo.CommonHelper.OpenUrl(AppHelper.RPNUrl);
         }
 
         private void find(object param)
