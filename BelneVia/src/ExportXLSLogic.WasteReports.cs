@@ -434,7 +434,7 @@ namespace BelneVia
                 rowC = rowC + rowLen2 + rowCg;
             }
 
-            worksheetRange = worksheet.Range["A" + (rowC + 1).ToString() + ":C" + (rowC + 1).ToString().ToString()];
+            worksheetRange = worksheet.Range["A" + (rowC + 1).ToString() + ":C" + (rowC + 1).ToString()];
             worksheetRange.Merge();
             worksheetRange.EntireRow.RowHeight = 71.25;
             worksheetRange.Value = " Руководитель юридического лица/индивидуальный предприниматель__________________________________________" + Environment.NewLine +

@@ -319,14 +319,14 @@ namespace BelneVia.Model
         t => t.Select(a => new EnTypeEntity { Code = a.Code, Name = a.Name }), 15).OrderBy(t1 => t1.Code).ToList();
       if (tmpObj.PrtSys != null)//24
       {
-        if ((int)tmpObj.PrtSys == 0) {
+        if (tmpObj.PrtSys == 0) {
           this.PrtSysStr = "99";
         }
         else
         {
           for (int i = 0; i < 13; i++)
           {
-            if ((((int?)tmpObj.PrtSys) >> (i) << 31 & 0x80000000) != 0)
+            if ((tmpObj.PrtSys >> (i) << 31 & 0x80000000) != 0)
             {
               this.PrtSysStr += (Ss[i].Code == 12 ? 98 : (Ss[i].Code + 1)) + ", ";
             }
@@ -341,7 +341,7 @@ namespace BelneVia.Model
         t => t.Select(a => new EnTypeEntity { Code = a.Code, Name = a.Name }), 16).OrderBy(t1 => t1.Code).ToList();
       if (tmpObj.MonitorKnd != null)//25
       {
-        if ((int)tmpObj.MonitorKnd == 0)
+        if (tmpObj.MonitorKnd == 0)
         {
           this.MonitorKndStr = "99";
         }
@@ -349,7 +349,7 @@ namespace BelneVia.Model
         {
           for (int i = 0; i < 6; i++)
           {
-            if ((((int?)tmpObj.MonitorKnd) >> (i) << 31 & 0x80000000) != 0)
+            if ((tmpObj.MonitorKnd >> (i) << 31 & 0x80000000) != 0)
             {
               this.MonitorKndStr += (kndLst[i].Code + 1) + ", " ;
             }

@@ -316,8 +316,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             using (var mainContext = new MainContext())
             {
                 mainContext.Configuration.AutoDetectChangesEnabled = false;
-                var test = projectionMethod(mainContext.CObjects.Where(t => t.ParentId == id)).ToList();
-                return test;
+                return projectionMethod(mainContext.CObjects.Where(t => t.ParentId == id)).ToList();
             }
         }
         #endregion
@@ -917,14 +916,14 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     // Objects other than type 1 take their own OrdNum and are then replaced by
                     // their parent. The parent's details fill the remaining fields only when that
                     // parent is type 1.
-                    if ((int)cobj.Type != 1)
+                    if (cobj.Type != 1)
                     {
                         obj.ObjOrdNum = cobj.OrdNum;
                         if (cobj.ParentId != null)
                             cobj = mainContext.CObjects.Find(cobj.ParentId);
                     }
 
-                    if ((int)cobj.Type == 1)
+                    if (cobj.Type == 1)
                     {
                         obj.ObjCategory = cobj.DeclCategory;
                         obj.EoObjName = cobj.Name;

@@ -519,9 +519,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
 
                 // The closed flag is read through the CpTotalOkato's parent calculation. The
                 // navigation is loaded while the context is open.
-                var recordsCnt = rptContext.CpTotalOkatos.Find(cpTotalOkatoId).CalcPayment.CpmClose;
-
-                return recordsCnt;
+                return rptContext.CpTotalOkatos.Find(cpTotalOkatoId).CalcPayment.CpmClose;
             }
         }
 
