@@ -186,7 +186,7 @@ namespace PelveRel.Utils {
 		/// </summary>
 		/// <param name="value">В десятичной системе</param>
 		/// <returns>Массив 0-1, начиная с младшего разряда</returns>
-		public static int[] GetBytes(int value) {
+		public static int[] GetBits(int value) {
 			// The bit count comes from the binary string length, so 0 yields one element. Example:
 			// 6 -> "110" -> [0,1,1], lowest bit first. A negative value gives 32 elements (two's
 			// complement).

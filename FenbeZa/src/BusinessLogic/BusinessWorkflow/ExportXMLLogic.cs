@@ -1277,32 +1277,32 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                                 // so discharge permits precede limits, while emission permits are
                                 // appended directly.
                                 docNodeList.Insert(0, XmlDoc.ImportNode(GetDocNode(doc, 20075), true));
-                                var daticoll = DB.DocObjs.Where(t => t.DocId == doc.Id);
+                                var docObjs = DB.DocObjs.Where(t => t.DocId == doc.Id);
                                 // Discharge permits without object links get no date elements.
-                                if (!daticoll.Any())
+                                if (!docObjs.Any())
                                     break;
-                                DateTime? date = daticoll.Min(t => t.DateBeginWO);
+                                DateTime? date = docObjs.Min(t => t.DateBeginWO);
                                 if (date != null)
                                 {
                                     XmlNode date_begin = XmlDoc.CreateElement("DATE_BEGIN");
                                     date_begin.InnerText = ((DateTime)date).ToString(CommonHelper.XMLDateFormat);
                                     docNodeList[0].AppendChild(date_begin);
                                 }
-                                date = daticoll.Max(t => t.DateEndWO);
+                                date = docObjs.Max(t => t.DateEndWO);
                                 if (date != null)
                                 {
                                     XmlNode date_end = XmlDoc.CreateElement("DATE_END");
                                     date_end.InnerText = ((DateTime)date).ToString(CommonHelper.XMLDateFormat);
                                     docNodeList[0].AppendChild(date_end);
                                 }
-                                date = daticoll.Min(t => t.ExtBDate);
+                                date = docObjs.Min(t => t.ExtBDate);
                                 if (date != null)
                                 {
                                     XmlNode doc_ext_bdate = XmlDoc.CreateElement("DOC_EXT_BDATE");
                                     doc_ext_bdate.InnerText = ((DateTime)date).ToString(CommonHelper.XMLDateFormat);
                                     docNodeList[0].AppendChild(doc_ext_bdate);
                                 }
-                                date = daticoll.Max(t => t.ExtEDate);
+                                date = docObjs.Max(t => t.ExtEDate);
                                 if (date == null)
                                     break;
                                 XmlNode doc_ext_edate = XmlDoc.CreateElement("DOC_EXT_EDATE");

@@ -350,19 +350,19 @@ namespace PelveRel.Model.CObjectEdit
             // into ListPrtSysInfo by position. A null PrtSys is treated as 0. The loop indexes
             // ListPrtSysInfo directly, so GetBytes must never return more entries than the list
             // built in Init holds, or an index exception is thrown.
-            int[] QPrtSys = AppHelper.GetBytes(Data.PrtSys ?? 0);
+            int[] QPrtSys = AppHelper.GetBits(Data.PrtSys ?? 0);
             for (int i = 0; i < QPrtSys.Count(); i++)
                 Data.ListPrtSysInfo[i].Value = QPrtSys[i];
 
             // Same unpacking for RecType into ListRecultInfo; order of the returned values must
             // match the order of the list items loaded from entry type 13.
-            int[] QRecult = AppHelper.GetBytes(Data.RecType ?? 0);
+            int[] QRecult = AppHelper.GetBits(Data.RecType ?? 0);
             for (int i = 0; i < QRecult.Count(); i++)
                 Data.ListRecultInfo[i].Value = QRecult[i];
 
             // Same unpacking for MonitorKnd into ListMonitorInfo, matched by position to the items
             // loaded from entry type 16.
-            int[] QMonitor = AppHelper.GetBytes(Data.MonitorKnd ?? 0);
+            int[] QMonitor = AppHelper.GetBits(Data.MonitorKnd ?? 0);
             for (int i = 0; i < QMonitor.Count(); i++)
                 Data.ListMonitorInfo[i].Value = QMonitor[i];
 

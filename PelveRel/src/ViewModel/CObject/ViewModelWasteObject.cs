@@ -259,7 +259,7 @@ namespace PelveRel.ViewModel.CObject
         }
 
         /// <summary>
-        /// Обратно AppHelper.GetBytes: i-я отметка - i-й разряд.
+        /// Обратно AppHelper.GetBits: i-я отметка - i-й разряд.
         /// </summary>
         private static int Pack(List<EntypesWasteModel> list)
         {
