@@ -191,6 +191,17 @@ namespace PelveRel.Tests
 		{
 			var srcId = TheBusinessLayer.CalculateLogic.CreateCalculatePayment(r.OrgId, Rpn, 2020, 5);
 			EnterStatMass(srcId, r.TerrId, 13m); // 10*138,8*1,08 + 3*694*1,08
+			// Передвижной объект на топливе, норматив платы которого заведен под своим кодом: единица измерения
+			// строки - по нормативу топлива, копия в новый период берет КФБ (индекс 2020 года 1,08) по нему же.
+			using (var context = new MainContext())
+			{
+				context.Fuels.Add(new FuelEntity { Id = "FUEL_3", Name = "Газ сжиженный", Code = "3" });
+				context.FuelPays.Add(new FuelPayEntity { Id = "FUEL_PAY_3", FuelId = "FUEL_3", Date = new DateTime(2016, 1, 1), UnitMeasureId = FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow.CalculateLogic.UnitMeasureId, NormPay = 1m });
+				context.SaveChanges();
+			}
+			var vehicles = Data<ICpVehiclesEmissData>(v => { v.CpTotalOkatoId = StatSection(srcId, r.TerrId).CpTotalOkatoId; v.CObjectId = r.TerrId; v.LineNum = 1; });
+			TheBusinessLayer.CpVehiclesEmissLogic.CreateOrUpdate(vehicles);
+			TheBusinessLayer.CpVehiclesEmissFactLogic.CreateOrUpdate(Data<ICpVehiclesEmissFactData>(f => { f.CpVehiclesEmissId = vehicles.Id; f.FuelId = "FUEL_3"; f.UnitMeasureId = TheBusinessLayer.CpVehiclesEmissFactLogic.GetUnitMeasure("FUEL_3", u => u.Id); f.Rasx = 1m; f.CfFb = 1m; }));
 
 			string corr1, corr2, copy;
 			Assert.True(TheBusinessLayer.CalculateLogic.CreateCorrectedOrFromExistCalculatePayment(srcId, 1, null, null, out corr1));
@@ -213,6 +224,7 @@ namespace PelveRel.Tests
 					facts.Add(fact.Id);
 				}
 				Assert.Equal(4, facts.Distinct().Count());
+				Assert.Equal(1.08m, context.CpVehiclesEmissFacts.Single(f => f.CpVehiclesEmiss.CpTotalOkato.CalcPaymentId == copy).CfFb);
 			}
 		}
 

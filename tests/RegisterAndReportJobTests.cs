@@ -444,6 +444,12 @@ namespace PelveRel.Tests
 			Assert.Equal(18m, facts[2].TotalPackValue);
 			TheBusinessLayer.RptGoodsUtilFactLogic.CreateOrUpdateDoc(facts[0].Id, act, null);
 			Assert.Equal(new[] { "А-28" }, TheBusinessLayer.RptGoodsUtilFactLogic.GetRptGoodsUtilFactDocs(facts[0].Id, q => q.Select(d => d.Number)));
+			// В декларации уточнена тара (10 т упаковки группы 37 использованы повторно): повторное заполнение берет
+			// новую массу, упаковка (40 - 10) * 0,45 = 13,5.
+			TheBusinessLayer.RptGoodsFactLogic.CreateOrUpdate(Data<IRptGoodsFactData>(f => { f.Id = TheBusinessLayer.RptGoodsFactLogic.GetRptGoodsFacts(goods, q => q.Where(g => g.GroupId == 37).Select(g => g.Id)).Single(); f.RptId = goods; f.ProductType = 1; f.GroupId = 37; f.PackMaterialId = "PM_1"; f.UnitMeasureId = Ton; f.TotalValue = 50m; f.InclExpValue = 10m; f.PackValue = 40m; f.RePackValue = 10m; }));
+			TheBusinessLayer.RptGoodsUtilLogic.AutoCreateFacts(rpt.Id);
+			var repacked = TheBusinessLayer.RptGoodsUtilFactLogic.GetRptGoodsUtilFacts(rpt.Id, q => q.Where(f => f.GroupId == 37).Select(f => new { f.RePackValue, f.PackValue })).Single();
+			Assert.Equal(new decimal?[] { 10m, 13.5m }, new[] { repacked.RePackValue, repacked.PackValue });
 		}
 
 		// 29. Расчет экологического сбора: масса из декларации, неутилизированная масса из отчета об утилизации,

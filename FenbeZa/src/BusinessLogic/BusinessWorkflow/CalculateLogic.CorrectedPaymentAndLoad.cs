@@ -223,7 +223,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                                                 // CFFB1 or CFFB2.
                                                 var fuelPay =
                                                     ctx.FuelPays
-                                                        .Where(t => t.Id == cpVehiclesEmissFactNew.Fuel.Id && t.Date <= reportBeginDate)
+                                                        .Where(t => t.FuelId == cpVehiclesEmissFactNew.Fuel.Id && t.Date <= reportBeginDate)
                                                         .OrderByDescending(t => t.Date)
                                                         .FirstOrDefault();
                                                 cpVehiclesEmissFactNew.CfFb = fuelPay == null ? 1 : GetPayCoeffValueByCode(reportBeginDate,

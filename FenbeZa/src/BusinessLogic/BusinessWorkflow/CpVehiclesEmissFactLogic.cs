@@ -146,7 +146,7 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
             using (var ctx = new MainContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
-                var fp = ctx.FuelPays.Find(FuelId);
+                var fp = ctx.FuelPays.FirstOrDefault(t => t.FuelId == FuelId);
                 return projectionMethod(fp.UnitMeasure);
             }
         }

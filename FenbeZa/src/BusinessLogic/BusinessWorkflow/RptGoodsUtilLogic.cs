@@ -200,9 +200,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 //Создать объект для сохранения
                 if (ent == null)
                 {
-                    // A new line is created only once per group key; RePackValue and Util are set
-                    // here and nowhere else, so on a rerun an existing line keeps its earlier
-                    // RePackValue and norm even if the packaging figures changed.
+                    // A new line is created only once per group key; Util is set here and nowhere
+                    // else, so on a rerun an existing line keeps its norm.
                     ent = new RptGoodsUtilFactEntity
                     {
                         Id = Common.NewGuid(),
@@ -218,12 +217,12 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                     // as 0. The lookup returns an id, and Find gives null when no such norm
                     // exists, which makes the Util.Ratio reads below throw.
                     ent.Util = mainContext.Utils.Find(TheBusinessLayer.RptBaseLogic.GetUtil(ent.GroupId ?? 0, Rpt.DocYear, t => t.Id));
-                    ent.RePackValue = fg.Sum(t => t.RePackValue ?? 0); //2.2.1.12. Масса перерабатываемого пакетов,упаковочного материала из группы материалов, кг с учетом НРМПТ
 
                     // Adding the line to the report's collection is enough for it to be inserted
                     // by the single SaveChanges at the end.
                     Rpt.RptGoodsUtilFacts.Add(ent);
                 }
+                ent.RePackValue = fg.Sum(t => t.RePackValue ?? 0); //2.2.1.12. Масса перерабатываемого пакетов,упаковочного материала из группы материалов, кг с учетом НРМПТ
 
                 //Обороты в упаковках
                 if (ent.ProductType == (byte)RptGoodsProductType.Goods)
@@ -298,8 +297,8 @@ namespace FenbeZa.BusinessLayer.BusinessLogic.BusinessWorkflow
                 else
                 {
                     ent.GoodsValue = fg.Sum(t => t.PackValue ?? 0); //7    Масса товаров, упакованных в потребительскую тару, кг
-                    // Unlike the 2018+ path, RePackValue is refreshed on every run here, but only
-                    // for lines that are not goods.
+                    // RePackValue is refreshed on every run here, but only for lines that are not
+                    // goods.
                     ent.RePackValue = fg.Sum(t => t.RePackValue ?? 0); //2.2.1.12. Масса перерабатываемого пакетов,упаковочного материала из группы материалов, кг с учетом НРМПТ
                     ent.LowerCoeff = TheBusinessLayer.RptGoodsUtilFactLogic.CalcLowerCoeff(ent.RePackRatio);
                     ent.RePackLCValue = TheBusinessLayer.RptGoodsUtilFactLogic.CalcRePackLC(ent.RePackValue, ent.Util.Ratio, ent.LowerCoeff); //8	Масса переработанных пакетов, упаковочного материала из классификационных групп материалов, шт (кг), кг (м3),с учетом НРМПТ
