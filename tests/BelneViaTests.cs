@@ -5,6 +5,7 @@ using System.Data.Entity.Infrastructure;
 using System.IO;
 using BelneVia;
 using CaltaVia;
+using DalsaZo;
 using FenbeZa.BusinessLayer.ApplicationFacade;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -282,6 +283,56 @@ namespace PelveRel.Tests
 			Assert.Equal("Метан|3", conn.GetRow(29).GetCell(1).StringCellValue + "|" + conn.GetRow(29).GetCell(2).NumericCellValue);
 			Assert.Equal("Итого:|15|150.5", conn.GetRow(31).GetCell(1).StringCellValue + "|" + conn.GetRow(31).GetCell(23).NumericCellValue + "|" + conn.GetRow(31).GetCell(24).NumericCellValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			Assert.Equal(92.42, Math.Round(conn.GetRow(18).GetCell(18).NumericCellValue, 2));
+		}
+
+		// Декларация с общим ОКАТО Москвы (настройка UseCommonOkatoMsk): два кода 45... - одна группа, одна страница
+		// раздела 2 на общем коде с платой обоих (100 + 20); страница отходов каждого кода - со своим кодом.
+		[Fact]
+		public void ExportDeclaration_MoscowCodesShareOneSummaryPage()
+		{
+			using (var context = NewDatabase())
+			{
+				context.Okatos.Add(new OkatoEntity { Id = "msk", Code = "45000000000", OktmoCode = "45000000", Name = "Москва" });
+				context.Okatos.Add(new OkatoEntity { Id = "okato", Code = "45263000000", Name = "Москва, район 1" });
+				context.Okatos.Add(new OkatoEntity { Id = "okato2", Code = "45268000000", Name = "Москва, район 2" });
+				context.RPNAgencys.Add(new RPNAgencyEntity { Id = "rpn", FName = "Управление", SName = "Упр", RpnType = 1 });
+				context.BudgetClassCodes.Add(new BudgetClassCodeEntity { Id = "kbk", Code = "04811201040016000120", Name = "Плата за размещение отходов" });
+				context.Organizations.Add(new OrganizationEntity { Id = "org", Fname = "ООО Ромашка", Sname = "Ромашка", Inn = "7701234567", AddjIndex = "101000", AddrJur = "Москва", AddjStreet = "Тверская, 1", OkatoJurId = "okato" });
+				context.OrgPollutants.Add(new OrgPollutantEntity { Id = "pol", Kind = 3, OrganizationId = "org" });
+				context.CalcPayments.Add(new CalcPaymentEntity { Id = "calc", RptYear = 2020, RptPeriod = 0, TypeDoc = 1, Rosprir = "Управление", FName = "ООО Ромашка", AddrStr = "Москва", OrganizationId = "org", RPNId = "rpn" });
+				foreach (var n in new[] { "", "2" })
+				{
+					context.CpTotalOkatos.Add(new CpTotalOkatoEntity { Id = "total" + n, LineNum = (short)(n.Length + 1), CalcPaymentId = "calc", OkatoId = "okato" + n, BudgetClassCodeId = "kbk" });
+					context.CpWastePayments.Add(new CpWastePaymentEntity { Id = "waste" + n, LineNum = 1, CpTotalOkatoId = "total" + n });
+					context.CpWasteFacts.Add(new CpWasteFactEntity { Id = "f" + n, LineNum = 1, CpWastePaymentId = "waste" + n, OrgPollutantId = "pol", TotalLCostLim = n == "" ? 100m : 20m });
+				}
+				context.SaveChanges();
+			}
+			string file = Path.Combine(Path.GetTempPath(), "BelneViaTests.DeclarationMsk.xls");
+			File.Delete(file);
+
+			CommonHelper.UseCommonOkatoMsk = true;
+			CommonHelper.CommonOkatoMskId = "msk";
+			try
+			{
+				TheExportXLS.ExportXLSLogic.Export("calc", file);
+			}
+			finally
+			{
+				CommonHelper.UseCommonOkatoMsk = false;
+				CommonHelper.CommonOkatoMskId = null;
+			}
+
+			IWorkbook wb;
+			using (var stream = File.OpenRead(file)) wb = new HSSFWorkbook(stream);
+			var names = new string[wb.NumberOfSheets - 1];
+			for (int i = 1; i < wb.NumberOfSheets; i++) names[i - 1] = wb.GetSheetName(i);
+			Assert.Equal("стр.2 45000000000|отх. 45000000000-1|отх. 45000000000-2", string.Join("|", names));
+			// Строка 020 (сумма платы): по знаку в каждой третьей ячейке.
+			string sum = "";
+			for (int c = 71; c < 105; c += 3) sum += wb.GetSheet("стр.2 45000000000").GetRow(8).GetCell(c);
+			Assert.Equal(120m, decimal.Parse(sum, System.Globalization.CultureInfo.InvariantCulture));
+			Assert.Equal("45268000000", wb.GetSheet("отх. 45000000000-2").GetRow(7).GetCell(2).StringCellValue);
 		}
 }
 }

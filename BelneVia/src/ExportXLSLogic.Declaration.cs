@@ -136,8 +136,8 @@ namespace BelneVia
             {
                 foreach (var okatoRow in lOkato)
                 {
-                    // A summary page is added for each row of the group that has at least one kind
-                    // of payment data, but its figures come from the whole group through
+                    // One summary page is added for the group, at its first row that has at least
+                    // one kind of payment data; its figures come from the whole group through
                     // dd.GetData(lOkato).
                     if ((TheBusinessLayer.CpStatObjEmissLogic.IsExist(okatoRow.Id, false)) || (TheBusinessLayer.CpWaterPaymentLogic.IsExist(okatoRow.Id)) || (TheBusinessLayer.CpWastePaymentLogic.IsExist(okatoRow.Id)) || (TheBusinessLayer.CpStatObjEmissLogic.IsExist(okatoRow.Id, true)))
                     {
@@ -282,6 +282,7 @@ namespace BelneVia
                         ws.Range[rowStart + 75, 73, rowStart + 97, 106].Value = dd.Data150160;
 
                         pageCount++;
+                        break;
                     }
                 }
             }
@@ -440,14 +441,14 @@ namespace BelneVia
                 }
 
                 strCount = 1;
-                // One water page is added for each row of the group that has water payments, but
-                // each page is filled from the data of the group's first row.
+                // One water page is added for each row of the group that has water payments,
+                // filled from that row's data.
                 OkatoList.ForEach(OkatoRow =>
                 {
                     if (TheBusinessLayer.CpWaterPaymentLogic.IsExist(OkatoRow.Id))
                     {
                         Model.Declaration.Page3x tt = new Model.Declaration.Page3x(pageCount);
-                        tt.GetData(cpId, OkatoList[0].Id,  null, null,null,  OkatoList[0].Code, null);
+                        tt.GetData(cpId, OkatoRow.Id,  null, null,null,  OkatoRow.Code, null);
 
                         s = ResAssembly.GetManifestResourceStream("BelneVia.Resources.Declaration.page" + epn[3] + ".xls");
                         buf = new byte[s.Length];
@@ -517,13 +518,13 @@ namespace BelneVia
 
                 strCount = 1;
                 // One waste page is added per row of the group with waste payments, again filled
-                // from the group's first row.
+                // from that row.
                 OkatoList.ForEach(OkatoRow =>
                 {
                     if (TheBusinessLayer.CpWastePaymentLogic.IsExist(OkatoRow.Id))
                     {
                         Model.Declaration.Page3x tt = new Model.Declaration.Page3x(pageCount);
-                        tt.GetData(cpId, OkatoList[0].Id, null,  null, null, OkatoList[0].Code ,null);
+                        tt.GetData(cpId, OkatoRow.Id, null,  null, null, OkatoRow.Code ,null);
 
                         s = ResAssembly.GetManifestResourceStream("BelneVia.Resources.Declaration.page" + epn[2] + ".xls");
                         buf = new byte[s.Length];
@@ -594,7 +595,7 @@ namespace BelneVia
                     if (TheBusinessLayer.CpStatObjEmissLogic.IsExist(OkatoRow.Id, true))
                     {
                         Model.Declaration.Page3x tt = new Model.Declaration.Page3x(pageCount);
-                        tt.GetData(cpId, OkatoList[0].Id, null, null, null, OkatoList[0].Code, ConstModelLib.ConvOkato);
+                        tt.GetData(cpId, OkatoRow.Id, null, null, null, OkatoRow.Code, ConstModelLib.ConvOkato);
 
                         s = ResAssembly.GetManifestResourceStream("BelneVia.Resources.Declaration.page" + epn[1] + ".xls");
                         buf = new byte[s.Length];

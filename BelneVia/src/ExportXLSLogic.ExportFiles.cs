@@ -39,9 +39,10 @@ namespace BelneVia
             string[] wsn;
 
 
-            // One counter runs through all sections. It numbers declarations, not sheets: every
-            // sheet of one air declaration gets the same "атм. N" name, and the counter moves on
-            // only after the whole declaration.
+            // One counter runs through all sections. It numbers declarations, not sheets: the
+            // first sheet of one air declaration is named "атм. N" and each further sheet
+            // "атм. N-K", K being its place in the workbook; the counter moves on only after the
+            // whole declaration.
             int strCount = 1;
 
             int rowStart;
@@ -145,7 +146,7 @@ namespace BelneVia
                             s.Read(buf, 0, (int)s.Length);
                             workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                             ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                            ws.Name = "атм. " + strCount.ToString();
+                            ws.Name = "атм. " + strCount.ToString() + "-" + workbook.Worksheets.Count.ToString();
 
                             // Without SignAllCalcPages the signature rows of the calculation pages
                             // are removed. Here they are rows 45-46 of the page2 template. This
@@ -214,7 +215,7 @@ namespace BelneVia
                             s.Read(buf, 0, (int)s.Length);
                             workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                             ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                            ws.Name = "атм. " + strCount.ToString();
+                            ws.Name = "атм. " + strCount.ToString() + "-" + workbook.Worksheets.Count.ToString();
 
                             // The page21 template keeps its signature rows at 47-48. They are
                             // removed before the inserts below can shift them.
@@ -288,7 +289,7 @@ namespace BelneVia
                             s.Read(buf, 0, (int)s.Length);
                             workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                             ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                            ws.Name = "атм. " + strCount.ToString();
+                            ws.Name = "атм. " + strCount.ToString() + "-" + workbook.Worksheets.Count.ToString();
 
                             d = page3.Data == null ? 0 : page3.Data.GetLength(0);
                             rowStart = 20 + d;
@@ -333,7 +334,7 @@ namespace BelneVia
                             s.Read(buf, 0, (int)s.Length);
                             workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                             ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                            ws.Name = "атм. " + strCount.ToString();
+                            ws.Name = "атм. " + strCount.ToString() + "-" + workbook.Worksheets.Count.ToString();
 
                             d = page4.Data == null ? 0 : page4.Data.GetLength(0);
                             rowStart = 19;
@@ -389,7 +390,7 @@ namespace BelneVia
                             s.Read(buf, 0, (int)s.Length);
                             workbookSet.Workbooks.OpenFromMemory(buf).Worksheets[0].CopyAfter(workbook.Worksheets[workbook.Worksheets.Count - 1]);
                             ws = workbook.Worksheets[workbook.Worksheets.Count - 1];
-                            ws.Name = "атм. " + strCount.ToString();
+                            ws.Name = "атм. " + strCount.ToString() + "-" + workbook.Worksheets.Count.ToString();
 
                             rowStart = 12;
                             // d-5 rows are inserted at row 9 to make room for all blocks. The

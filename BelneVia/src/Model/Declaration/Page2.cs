@@ -94,9 +94,16 @@ namespace BelneVia.Model.Declaration
             var mainOktmoCode = okatoList[0].OktmoCode != null ? okatoList[0].OktmoCode : okatoList[0].Code;
             MainOktmo = Str2Array(mainOktmoCode);
 
+            // The group's figures add up over its entries: each pass writes the totals so far, and
+            // the last pass those of the whole group.
+            var cps = new decimal[5, 9];
+            var advPayments = new List<AdvPayment>();
             foreach (var okato in okatoList)
             {
-                var cps = TheBusinessLayer.CpTotalOkatoLogic.GetCpSum(okato.Id, true);
+                var okatoCps = TheBusinessLayer.CpTotalOkatoLogic.GetCpSum(okato.Id, true);
+                for (int i = 0; i < cps.GetLength(0); i++)
+                    for (int j = 0; j < cps.GetLength(1); j++)
+                        cps[i, j] += okatoCps[i, j];
                 // Row index 0 to 3 of the cps table is the impact type in the order emissions,
                 // APG, water, waste; column 4 is its payment total.
                 Sum020 = Dec2Array(cps[0, 4] + cps[1, 4] + cps[2, 4] + cps[3, 4]);
@@ -174,14 +181,19 @@ namespace BelneVia.Model.Declaration
                     okato.Year > 2016 ? "04811201041016000120" : "2012_13"                  
                 };
 
-                var advPayments = TheBusinessLayer.CpTotalOkatoLogic.GetCpAdvPayments
+                foreach (var adv in TheBusinessLayer.CpTotalOkatoLogic.GetCpAdvPayments
                     (okato.Id, t => t.Select(a => new AdvPayment
                         {
                             BccId = a.BudgetClassCodeId,
                             Q1 = a.Q1 ?? 0,
                             Q2 = a.Q2 ?? 0,
                             Q3 = a.Q3 ?? 0
-                        }));
+                        })))
+                {
+                    var same = advPayments.Find(t => t.BccId == adv.BccId);
+                    if (same == null) advPayments.Add(adv);
+                    else { same.Q1 += adv.Q1; same.Q2 += adv.Q2; same.Q3 += adv.Q3; }
+                }
                 if (advPayments.Count > 0)
                 {
                     byte j = 0;
@@ -205,7 +217,9 @@ namespace BelneVia.Model.Declaration
                 }
 
                 // Column 8 is split by sign: positive amounts add to Sum150, zero and negative
-                // ones are negated into Sum160.
+                // ones are negated into Sum160. Each pass splits the totals so far afresh.
+                Sum150 = Sum160 = 0;
+                Data150160 = new object[23, 34];
                 for (byte i = 0; i < 4; i++)
                 {
                     var num = cps[i, 8];
@@ -223,8 +237,6 @@ namespace BelneVia.Model.Declaration
                     }
                 }
 
-                // Sum150 and Sum160 are never reset, so with several entries each total carries
-                // over and the rows are overwritten with the running total.
                 AddData(Sum150, 0, 2);
                 AddData(Sum160, 12, 2);
             }
