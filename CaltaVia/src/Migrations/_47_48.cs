@@ -27,6 +27,17 @@ namespace CaltaVia.Migrations
                 })
                 .PrimaryKey(t => t.GROUP_ID);
             
+            CreateTable(
+                "R_PACK_MATERIAL",
+                c => new
+                {
+                    PM_ID = c.String(nullable: false, maxLength: 32),
+                    PM_NAME = c.String(nullable: false, maxLength: 100),
+                    UNIT_CODE = c.String(nullable: false, maxLength: 5),
+                    SORT_NUMBER = c.Short(nullable: false),
+                })
+                .PrimaryKey(t => t.PM_ID);
+            
             // Deleting a group also deletes its mappings. The other keys do not cascade.
             CreateTable(
                 "R_GRP_OKPD_TNVD_MAP",
@@ -53,17 +64,6 @@ namespace CaltaVia.Migrations
             // constraint, so a group can hold only one row with the same NULL pattern.
             Sql("ALTER TABLE R_GRP_OKPD_TNVD_MAP ADD CONSTRAINT UK_R_GRP_OKPD_TNVD_MAP UNIQUE (GROUP_ID, OKPD_ID, TNVD_ID, PM_ID)");
 
-            CreateTable(
-                "R_PACK_MATERIAL",
-                c => new
-                {
-                    PM_ID = c.String(nullable: false, maxLength: 32),
-                    PM_NAME = c.String(nullable: false, maxLength: 100),
-                    UNIT_CODE = c.String(nullable: false, maxLength: 5),
-                    SORT_NUMBER = c.Short(nullable: false),
-                })
-                .PrimaryKey(t => t.PM_ID);
-            
             // Precision 14 and scale 3 allow 11 integer digits, up to 99999999999.999.
             AddColumn("RPT_GOODS_FACT", "TOTAL_VALUE", c => c.Decimal(precision: 14, scale: 3));
             AddColumn("RPT_GOODS_FACT", "INCL_EXP_VALUE", c => c.Decimal(precision: 14, scale: 3));
