@@ -275,22 +275,21 @@ namespace PelveRel.Utils {
 
         /// <summary>
         /// Encrypts with DPAPI for the current Windows user, so only the same user account can
-        /// decrypt the result. The cipher bytes are carried in a string through Encoding.Default.
+        /// decrypt the result. The cipher bytes are carried in a string as Base64.
         /// Null or empty input is returned unchanged.
         /// </summary>
         public static string Protect(string str) {
             if (String.IsNullOrEmpty(str)) return str;
-            return System.Text.Encoding.Default.GetString(ProtectedData.Protect(System.Text.Encoding.Default.GetBytes(str), null, DataProtectionScope.CurrentUser));
+            return Convert.ToBase64String(ProtectedData.Protect(System.Text.Encoding.Default.GetBytes(str), null, DataProtectionScope.CurrentUser));
         }
 
         /// <summary>
-        /// Reverses Protect: the string is turned back into bytes with the same Encoding.Default
-        /// and decrypted under the current user's DPAPI scope. Null or empty input is returned
-        /// unchanged.
+        /// Reverses Protect: the string is turned back into bytes from Base64 and decrypted under
+        /// the current user's DPAPI scope. Null or empty input is returned unchanged.
         /// </summary>
         public static string UnProtect(string str) {
             if (String.IsNullOrEmpty(str)) return str;
-            return System.Text.Encoding.Default.GetString(ProtectedData.Unprotect(System.Text.Encoding.Default.GetBytes(str), null, DataProtectionScope.CurrentUser));
+            return System.Text.Encoding.Default.GetString(ProtectedData.Unprotect(Convert.FromBase64String(str), null, DataProtectionScope.CurrentUser));
         }
         /// <summary>
         /// A single shared page instance, created once when AppHelper is first used.

@@ -490,8 +490,9 @@ namespace PelveRel.Model.ReportTree
                     break;
             }
             // The report lookup runs only inside the matching group. If type has no group case
-            // (the default branch), or the group or report is not present, all or obj stays null.
-            obj = all.Contents.Where((o) => o.Id == id && o.TypeInTree == type).FirstOrDefault();
+            // (the default branch), or the group or report is not present, nothing is selected.
+            obj = all?.Contents.Where((o) => o.Id == id && o.TypeInTree == type).FirstOrDefault();
+            if (obj == null) return;
             all.IsExpanded = true;
             obj.IsSelected = true;
         }

@@ -804,13 +804,12 @@ namespace PelveRel.Model.RptWaste
 			Decimal wrec = CalcWRec();
 			Decimal oobu = CalcOobu();
 			Decimal oost = CalcOost();
-			// AccumWaste is computed from WRec and Oobu before they are raised on the lines below,
-			// so it uses the values as they stood when this method was entered.
-			Decimal accum = CalcAccumWaste();
 
 			if (WRec.GetValueOrDefault() < wrec) WRec = wrec;
 			if (Oobu.GetValueOrDefault() < oobu) Oobu = oobu;
 			if (Oost.GetValueOrDefault() < oost) Oost = oost;
+			// AccumWaste is computed after WRec and Oobu are raised, so it uses the values saved.
+			Decimal accum = CalcAccumWaste();
 			if (AccumWaste.GetValueOrDefault() < accum) AccumWaste = accum;
 		}
 

@@ -152,6 +152,8 @@ namespace PelveRel.Model.Shared
                             Id = a.Id,
                             Number = a.Number,
                             Date = a.Date,
+                            BeginDate = a.BeginDate,
+                            EndDate = a.EndDate,
                             Permanent = a.Permanent
                         }).OrderBy(t1 => t1.Number));
             // Same dual assignment as in GetData: Note ends up as the last row's caption, or keeps
